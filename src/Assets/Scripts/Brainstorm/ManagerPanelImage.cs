@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ManagerPanelImage : MonoBehaviour
+{
+    public void HidePanel()
+    {
+        gameObject.SetActive(false);
+    }
+}

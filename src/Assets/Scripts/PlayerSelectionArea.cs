@@ -1,0 +1,7 @@
+using UnityEngine;
+using TMPro;
+using UnityEngine.Scripting.APIUpdating;
+
+public class PlayerSelectionArea : MonoBehaviour
+{
+}

@@ -1,0 +1,23 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class WebGlInputFix : MonoBehaviour, IPointerDownHandler
+     {
+          private TMP_InputField inputField;
+
+          private void Awake()
+          {
+               inputField = GetComponent<TMP_InputField>();
+          }
+
+          void Start()
+          {
+               Destroy(this);
+          }
+
+          public void OnPointerDown(PointerEventData eventData)
+          {
+          }
+
+     }

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class PanelInformation : MonoBehaviour
+{
+     public GameObject panelCreerNote;
+     public GameObject panelModifierNote;
+
+     void Awake()
+     {
+          panelCreerNote.SetActive(false);
+          panelModifierNote.SetActive(false);
+     }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using System;
+
+public class ChildChangeListener : MonoBehaviour
+{
+    public event Action OnChildChanged;
+
+    private void OnTransformChildrenChanged()
+    {
+        OnChildChanged?.Invoke();
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Position_Result : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

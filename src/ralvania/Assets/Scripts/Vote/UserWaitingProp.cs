@@ -1,0 +1,11 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UserWaitingProp : MonoBehaviour
+{
+    public int idUser;
+
+    public Image imgUser;
+    public TextMeshProUGUI txtUserName;
+}
