@@ -1,0 +1,98 @@
+// Stand-in for Unity's Input System package (not the package): actions with a binding path whose started /
+// performed / canceled callbacks the host fires, and Mouse.current's position (Input.mousePosition).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.InputSystem
+{
+    public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
+    public enum InputActionType { Value, Button, PassThrough }
+
+    public class InputAction
+    {
+        static readonly List<InputAction> enabledActions = new List<InputAction>();
+        readonly List<string> bindings = new List<string>();
+        public string name { get; }
+        public InputActionType type { get; }
+        public bool enabled { get; private set; }
+        public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
+        object value;
+
+        public event Action<CallbackContext> started, performed, canceled;
+
+        public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
+        {
+            this.name = name; this.type = type;
+            if (binding != null) bindings.Add(binding);
+        }
+        public InputAction AddBinding(string path) { bindings.Add(path); return this; }
+        public IReadOnlyList<string> bindingPaths => bindings;
+
+        public void Enable() { if (enabled) return; enabled = true; phase = InputActionPhase.Waiting; enabledActions.Add(this); }
+        public void Disable() { if (!enabled) return; enabled = false; phase = InputActionPhase.Disabled; enabledActions.Remove(this); }
+        public TValue ReadValue<TValue>() where TValue : struct => value is TValue v ? v : default;
+
+        void Fire(InputActionPhase p, object v)
+        {
+            value = v;
+            phase = p;
+            var ctx = new CallbackContext(this, p);
+            (p == InputActionPhase.Started ? started : p == InputActionPhase.Performed ? performed : canceled)?.Invoke(ctx);
+            if (p == InputActionPhase.Canceled) phase = InputActionPhase.Waiting;
+        }
+
+        /// <summary>Host: the control at that binding path changes phase (started, performed, canceled) with a value.</summary>
+        public static void Trigger(string bindingPath, InputActionPhase p, object v)
+        {
+            foreach (InputAction a in enabledActions.Where(a => a.bindings.Contains(bindingPath)).ToArray())
+            {
+                try { a.Fire(p, v); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
+        public readonly struct CallbackContext
+        {
+            readonly InputAction a;
+            public CallbackContext(InputAction action, InputActionPhase phase) { a = action; this.phase = phase; }
+            public InputAction action => a;
+            public InputActionPhase phase { get; }
+            public bool started => phase == InputActionPhase.Started;
+            public bool performed => phase == InputActionPhase.Performed;
+            public bool canceled => phase == InputActionPhase.Canceled;
+            public TValue ReadValue<TValue>() where TValue : struct => a != null ? a.ReadValue<TValue>() : default;
+            public bool ReadValueAsButton() => a != null && (a.value is float f ? f > 0.5f : a.value is bool b && b);
+        }
+    }
+
+    public class InputActionMap
+    {
+        readonly List<InputAction> actions = new List<InputAction>();
+        public string name { get; }
+        public InputActionMap(string name) { this.name = name; }
+        public InputAction AddAction(string actionName, InputActionType type = InputActionType.Value, string binding = null)
+        {
+            var a = new InputAction(actionName, type, binding);
+            actions.Add(a);
+            return a;
+        }
+        public InputAction FindAction(string actionName) => actions.FirstOrDefault(a => a.name == actionName);
+        public void Enable() { foreach (var a in actions) a.Enable(); }
+        public void Disable() { foreach (var a in actions) a.Disable(); }
+    }
+
+    public class Vector2Control
+    {
+        readonly Func<Vector2> read;
+        internal Vector2Control(Func<Vector2> read) { this.read = read; }
+        public Vector2 ReadValue() => read();
+    }
+
+    public class Mouse
+    {
+        static readonly Mouse instance = new Mouse();
+        public static Mouse current => instance;
+        public Vector2Control position { get; } = new Vector2Control(() => Input.mousePosition);
+    }
+}
