@@ -297,6 +297,7 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
+            if (c is MonoBehaviour) InitSerialized(c);
             if (c is Behaviour b && Awakens(c.gameObject) && c.gameObject.activeInHierarchy) Wake(b);
         }
 
@@ -447,7 +448,26 @@ namespace UnityEngine
             t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
             || (t.IsArray && t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType()))
             || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && IsSerializableType(t.GetGenericArguments()[0]))
-            || (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(IDictionary).IsAssignableFrom(t) && !t.IsAbstract);
+            || (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !(t.Namespace ?? "").StartsWith("System"));
+
+        /// <summary>As Unity's serializer leaves them: no null string, list or serializable object in a serialized field.</summary>
+        internal static void InitSerialized(object o, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo f in SerializedFields(o.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(o) != null || !IsSerializableType(t) || typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
+                if (t == typeof(string)) f.SetValue(o, "");
+                else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    object v = Activator.CreateInstance(t);
+                    if (!(v is IList)) InitSerialized(v, depth + 1);
+                    f.SetValue(o, v);
+                }
+            }
+        }
 
         static void CopyFields(object from, object to, Dictionary<object, object> map, bool all = false)
         {

@@ -3,8 +3,6 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using static WaitingRoomManager;
-using static WidgetBrainstorm;
-using static WidgetBrainstormInitialisation;
 
 public class WS_LobbyBrainstorm : WS_Client
 {

@@ -7,8 +7,6 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using static NoteGestion;
-using static ReactionHandler;
-using static ReactionHandler.ReactionContainer;
 using static VotePhase;
 using static VoteTool;
 
@@ -139,17 +137,17 @@ public class WS_ViewBrainstorm : WS_Client
                     if (noteGestion?.note.reactionListWrapper.reactionList.Count > reactions.reactionList.Count)
                     {
                         // Uncompare
-                        noteReaction.NewServerReaction(NoteReaction.Compare.Uncompare, reactions);
+                        noteReaction.NewServerReaction(-1, reactions);
                     }
                     else if (noteGestion?.note.reactionListWrapper.reactionList.Count < reactions.reactionList.Count)
                     {
                         // Compare
-                        noteReaction.NewServerReaction(NoteReaction.Compare.Compare, reactions);
+                        noteReaction.NewServerReaction(1, reactions);
                     }
                     else
                     {
                         // Change
-                        noteReaction?.NewServerReaction(NoteReaction.Compare.NotChange, reactions);
+                        noteReaction?.NewServerReaction(0, reactions);
                     }
                     break;
 
@@ -297,7 +295,7 @@ public class WS_ViewBrainstorm : WS_Client
                             break;
                         case "voting":
                             voteManager.votePanel.InitializeVote(voteManager.voteManagerData.modelTypeSelected, voteManager.voteManagerData.participants);
-                            voteManager.voteManagerData.SetPhase(Phase.VOTING, VoteResult.UNDEFINED);
+                            voteManager.voteManagerData.SetPhase(0, (int)VoteResult.UNDEFINED);
                             voteManager.votePhase.StartVotePhase();
                             break;
                         case "result":

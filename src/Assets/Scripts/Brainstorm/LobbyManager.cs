@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WS;
 using TMPro;
 using System.Collections.Generic;
 using UnsplashExplorerForUnity;
@@ -10,7 +9,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System;
 using System.Threading.Tasks;
-using UserLogManagerSpace;
 
 public class LobbyManager : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DesignPatterns.Observer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -75,7 +74,7 @@ public class SetCommentMenu : MonoBehaviour
 
         commentReaction = commentManager.actualComment.GetComponent<BrainstormCommentObject>().commentReaction;
         userWhoReacted.Add(commentReaction.client.gameManager.idMember);
-        commentReaction.NewReaction(commentManager.commentReactionSprites[idReactIndex], userWhoReacted);
+        commentReaction.NewReaction(commentManager.commentReactionSprites[idReactIndex], userWhoReacted, false);
     }
 
     public void CommentMenuModificationInteraction()

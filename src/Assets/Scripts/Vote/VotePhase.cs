@@ -4,7 +4,6 @@ using TMPro;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using Carrot.Vote;
 using System;
 
 public class VotePhase : MonoBehaviour

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Carrot.Vote;
 using TMPro;
 using UnityEngine;
 

@@ -1,0 +1,7 @@
+namespace EnumCollection
+{
+    public enum VoteResult
+    {
+        UNDEFINED
+    }
+}
