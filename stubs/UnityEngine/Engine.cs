@@ -54,6 +54,8 @@ namespace UnityEngine
         internal static int RootIndex(GameObject go) => RootsOf(go.scene).IndexOf(go);
         internal static void MoveRoot(GameObject go, Scene from, Scene to) { RootsOf(from).Remove(go); RootsOf(to).Add(go); }
         internal static GameObject[] RootsArray(Scene s) => RootsOf(s).ToArray();
+        /// <summary>The roots of the active scene, then those kept with DontDestroyOnLoad (the host shows both).</summary>
+        public static GameObject[] Roots() => RootsOf(activeScene).Concat(RootsOf(dontDestroyScene)).ToArray();
 
         internal static void RequestLoad(string name, int index) => pendingLoad = (name, index);
 
@@ -138,11 +140,17 @@ namespace UnityEngine
             finally { inFrame = false; }
         }
 
-        /// <summary>Runs frames for that much game time, pausing a little each frame so that I/O can come back.</summary>
+        /// <summary>Runs frames for that much time, at the pace of real time (so that I/O comes back as it would).</summary>
         public static void Run(float seconds)
         {
             int frames = Math.Max(1, (int)MathF.Round(seconds / deltaTime));
-            for (int i = 0; i < frames; i++) { Frame(); Thread.Sleep(1); }
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 1; i <= frames; i++)
+            {
+                Frame();
+                int ahead = (int)(i * deltaTime * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0) Thread.Sleep(ahead);
+            }
         }
 
         /// <summary>Runs frames until the condition holds or the real time is out; returns the condition.</summary>
@@ -432,7 +440,7 @@ namespace UnityEngine
         }
 
         static bool Serialized(FieldInfo f) =>
-            !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)
+            !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !typeof(Delegate).IsAssignableFrom(f.FieldType)
             && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference)));
 
         internal static IEnumerable<FieldInfo> SerializedFields(Type type)

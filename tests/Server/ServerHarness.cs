@@ -115,6 +115,19 @@ namespace UniNote.Tests
 
         public async Task<JsonNode> NextJson(string action) => JsonNode.Parse(await Next(action));
 
+        /// <summary>The properties of a message with this action that already came, else null (the client tests poll it between frames).</summary>
+        public string Take(string action)
+        {
+            lock (inbox)
+            {
+                int i = inbox.FindIndex(m => m.action == action);
+                if (i < 0) return null;
+                var found = inbox[i].properties;
+                inbox.RemoveAt(i);
+                return found;
+            }
+        }
+
         /// <summary>A JSON string literal holding JSON (the client's DeserializeObject&lt;string&gt; then parse).</summary>
         public async Task<JsonNode> NextLiteral(string action) => JsonNode.Parse((string)await NextJson(action));
 

@@ -1,0 +1,299 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using static SceneBuilder;
+
+/// <summary>
+/// The lobby (desktop and mobile) : the brainstorm widgets, the right panel (details, participants, comments),
+/// the create / edit panel with its members and gallery, the dialogs, and their prefabs
+/// </summary>
+public static class LobbyScene
+{
+    public static void Build()
+    {
+        EventSystem();
+        WS_LobbyBrainstorm client = Add<WS_LobbyBrainstorm>("WS_LobbyBrainstorm", null);
+        Transform managers = Obj("--- LOBBY ---", null).transform;
+        LobbyManager lobbyManager = Add<LobbyManager>("LobbyManager", managers);
+        BrainstormCommentsManager commentsManager = Add<BrainstormCommentsManager>("BrainstormCommentsManager", managers);
+        BrainstormParticipantsManager participantsManager = Add<BrainstormParticipantsManager>("BrainstormParticipantsManager", managers);
+        BrainstormOptionsManager optionsManager = Add<BrainstormOptionsManager>("BrainstormOptionsManager", managers);
+        InvitationManager invitationManager = Add<InvitationManager>("InvitationManager", managers);
+        WaitingRoomManager waitingRoomManager = Add<WaitingRoomManager>("WaitingRoomManager", managers);
+        client.lobbyManager = lobbyManager;
+        client.brainstormCommentsManager = commentsManager;
+
+        Transform canvas = Canvas("Canvas").transform;
+
+        // Search and widgets
+        SearchBrainstorm search = Add<SearchBrainstorm>("Search", canvas);
+        search.inputField = Input("SearchField", search.transform, -560, 480);
+        search.inputField.onValueChanged.AddListener(_ => search.OnInputChanged());
+        GameObject grid = Ui("BrainstormGrid", canvas, -400, 0, 1000, 800, typeof(VerticalLayoutGroup));
+        search.brainstormGrid = grid;
+
+        // Right panel : details of the selected brainstorm
+        Transform rightPanel = Inactive(Ui("RightPanel", canvas, 660, 0, 600, 1000, typeof(Image), typeof(RightPanelManager))).transform;
+        Set(lobbyManager, "brainstormName", Text("BrainstormName", rightPanel, "", 0, 450));
+        Set(lobbyManager, "creationDate", Text("CreationDate", rightPanel, "", -150, 400));
+        Set(lobbyManager, "creationHour", Text("CreationHour", rightPanel, "", 50, 400));
+        Set(lobbyManager, "organisatorName", Text("OrganisatorName", rightPanel, "", 0, 350));
+        Set(lobbyManager, "brainstormStatus", Text("BrainstormStatus", rightPanel, "", 0, 300));
+        Set(lobbyManager, "wait", Inactive(Ui("Wait", rightPanel, 200, 300, 40, 40, typeof(Image))));
+        Set(lobbyManager, "paused", Inactive(Ui("Paused", rightPanel, 200, 300, 40, 40, typeof(Image))));
+        Set(lobbyManager, "started", Inactive(Ui("Started", rightPanel, 200, 300, 40, 40, typeof(Image))));
+        Set(lobbyManager, "cancel", Inactive(Ui("Cancel", rightPanel, 200, 300, 40, 40, typeof(Image))));
+        Button join = Button("JoinButton", rightPanel, 0, -450);
+        Set(lobbyManager, "joinBrainstorm", join);
+        invitationManager.btnJoin = join.gameObject;
+        invitationManager.btnsObject = Inactive(Ui("InvitationButtons", rightPanel, 0, -400, 400, 40));
+        Button("AcceptButton", invitationManager.btnsObject.transform, -100, 0).onClick.AddListener(invitationManager.AcceptInvitation);
+        Button("DeclineButton", invitationManager.btnsObject.transform, 100, 0).onClick.AddListener(invitationManager.AskDeclineInvitation);
+        join.onClick.AddListener(lobbyManager.JoinBrainstorm);
+        GameObject participantsTab = Ui("ParticipantsTab", rightPanel, 0, 150, 560, 250, typeof(VerticalLayoutGroup));
+        GameObject commentsTab = Ui("CommentsTab", rightPanel, 0, -150, 560, 300);
+        Set(lobbyManager, "participantsTab", participantsTab);
+        Set(lobbyManager, "commentsTab", commentsTab);
+        GameObject comments = Ui("Comments", commentsTab.transform, 0, 30, 560, 240, typeof(VerticalLayoutGroup), typeof(ScrollRectEx));
+        TMP_InputField commentInput = Input("CommentInputField", commentsTab.transform, -50, -130, 460);
+        Button("SendCommentButton", commentsTab.transform, 240, -130, 60).onClick.AddListener(commentsManager.CommentInteraction);
+        Set(lobbyManager, "commentInputField", commentInput);
+
+        WidgetSelectFeedBack feedBack = Inactive(Ui("WidgetSelectFeedBack", canvas, 0, 0, 0, 0, typeof(WidgetSelectFeedBack))).GetComponent<WidgetSelectFeedBack>();
+
+        // Comment menu : modify, answer, react, delete one's comment
+        SetCommentMenu commentMenu = Ui<SetCommentMenu>("CommentMenu", canvas, 0, 0, 200, 40);
+        commentMenu.commentManager = commentsManager;
+        commentMenu.modifyBtn = Button("ModifyButton", commentMenu.transform, -60, 0, 40).gameObject;
+        commentMenu.answerBtn = Button("AnswerButton", commentMenu.transform, -60, 0, 40).gameObject;
+        commentMenu.reactPanel = Inactive(Ui("ReactPanel", commentMenu.transform, 0, 50, 250, 40, typeof(HorizontalLayoutGroup)));
+        List<Sprite> reactionSprites = AppStart.Sprites("Like", "Love", "Laugh", "Wow", "Idea");
+        foreach (Sprite sprite in reactionSprites)
+        {
+            Button react = Button(sprite.name, commentMenu.reactPanel.transform, 0, 0, 40);
+            react.GetComponent<Image>().sprite = sprite;
+            react.onClick.AddListener(() => commentMenu.CommentMenuReactionInteraction(react.gameObject));
+        }
+        Transform moreOptions = Ui("MoreOptions", commentMenu.transform, 60, -60, 160, 160, typeof(VerticalLayoutGroup)).transform;
+        Button modify = Button("ModifyOption", moreOptions, 0, 0), answer = Button("AnswerOption", moreOptions, 0, 0), delete = Button("DeleteOption", moreOptions, 0, 0);
+        modify.onClick.AddListener(commentMenu.CommentMenuModificationInteraction);
+        answer.onClick.AddListener(commentMenu.CommentMenuAnswerInteraction);
+        delete.onClick.AddListener(commentsManager.TryDeleteCommentOnBdd);
+        commentMenu.modifyOption = modify.gameObject;
+        commentMenu.answerOption = answer.gameObject;
+        commentMenu.deleteOption = delete.gameObject;
+        commentMenu.copyOption = Ui("CopyOption", moreOptions, 0, 0, 160, 40, typeof(Image), typeof(EventTrigger));
+
+        // Brainstorm options : edit or delete the selected brainstorm
+        BrainstormOption option = Ui<BrainstormOption>("BrainstormOptions", canvas, 0, 0, 160, 80);
+        option.parent = canvas;
+
+        // Confirm dialog and waiting room
+        DeleteManager deleteManager = Inactive(Ui("DeletePanel", canvas, 0, 0, 400, 200, typeof(Image), typeof(DeleteManager))).GetComponent<DeleteManager>();
+        Text("Question", deleteManager.transform, "Are you sure ?", 0, 40);
+        Button("ConfirmButton", deleteManager.transform, -90, -50).onClick.AddListener(deleteManager.Confirm);
+        Button("CancelButton", deleteManager.transform, 90, -50).onClick.AddListener(deleteManager.HidePanel);
+        waitingRoomManager.wsClient = client;
+        waitingRoomManager.waitingRoom = Inactive(Ui("WaitingRoom", canvas, 0, 0, 600, 400, typeof(Image)));
+        Text("Message", waitingRoomManager.waitingRoom.transform, "The brainstorm has not started yet", 0, 50);
+        Button("LeaveButton", waitingRoomManager.waitingRoom.transform, 0, -100).onClick.AddListener(waitingRoomManager.LeaveWaitingRoom);
+
+        CreateBrainstormPanel createPanel = BuildCreatePanel(canvas, lobbyManager);
+        Button("CreateButton", canvas, -200, 480).onClick.AddListener(() => { createPanel.ResetPanel(); createPanel.SetModeCreation(true); createPanel.ShowPanel(); });
+        Button("EditButton", option.transform, 0, 20).onClick.AddListener(() => { optionsManager.SetBrainstormInfo(); createPanel.SetModeCreation(false); createPanel.ShowPanel(); });
+        Button("DeleteButton", option.transform, 0, -20).onClick.AddListener(optionsManager.AskDeleteBrainstorm);
+
+        // Managers' references, as the inspector sets them
+        Set(lobbyManager, "galleryExampleScript", createPanel.GetComponentInChildren<GalleryExampleScript>(true));
+        Set(lobbyManager, "createBrainstormPanel", createPanel);
+        Set(lobbyManager, "searchBrainstorm", search);
+        lobbyManager.rightPanelManager = rightPanel.GetComponent<RightPanelManager>();
+        lobbyManager.rightPanel = rightPanel.gameObject;
+        lobbyManager.brainstormGrid = grid;
+        lobbyManager.brainstormRoles = AppStart.Roles();
+        lobbyManager.brainstormPrefab = BrainstormWidgetPrefab();
+        lobbyManager.widgetSelectFeedBack = feedBack;
+        lobbyManager.brainstormParticipantsManager = participantsManager;
+        lobbyManager.brainstormCommentsManager = commentsManager;
+        lobbyManager.brainstormOptionsManager = optionsManager;
+        lobbyManager.brainstormInvitationManager = invitationManager;
+        lobbyManager.waitingRoomManager = waitingRoomManager;
+        lobbyManager.wsClient = client;
+
+        participantsManager.participantsParent = participantsTab.transform;
+        participantsManager.participantPrefab = ParticipantPrefab();
+
+        commentsManager.ws = client;
+        commentsManager.brainstormGrid = grid;
+        commentsManager.commentParent = comments;
+        commentsManager.scrollRect = comments.GetComponent<ScrollRectEx>();
+        commentsManager.commentAction = commentMenu;
+        commentsManager.commentsInputField = commentInput;
+        commentsManager.commentReactionSprites = reactionSprites;
+        commentsManager.commentPrefab = CommentPrefab();
+
+        optionsManager.brainstormOptions = option.gameObject;
+        optionsManager.createBrainstormPanel = createPanel;
+        optionsManager.deleteManager = deleteManager;
+        optionsManager.lobbyManager = lobbyManager;
+        invitationManager.deleteManager = deleteManager;
+        invitationManager.lobbyManager = lobbyManager;
+    }
+
+    /// <summary>
+    /// Create / edit a brainstorm : theme, date, hour, minute, background, members and their roles, photo
+    /// </summary>
+    static CreateBrainstormPanel BuildCreatePanel(Transform canvas, LobbyManager lobbyManager)
+    {
+        // The member list starts with the scene (it clears its children then), the panel when it is opened
+        MemberSelectorManager members = Ui<MemberSelectorManager>("MemberList", canvas, 300, 0, 300, 600);
+        members.gameObject.AddComponent<VerticalLayoutGroup>();
+        members.prefabMember = MemberPrefab();
+
+        GameObject panelObject = Inactive(Ui("CreateBrainstormPanel", canvas, 0, 0, 900, 900, typeof(Image), typeof(CreateBrainstormPanel)));
+        CreateBrainstormPanel panel = panelObject.GetComponent<CreateBrainstormPanel>();
+        Transform p = panelObject.transform;
+        GameObject fond = Ui("Fond", p, 0, 0, 400, 900, typeof(Image), typeof(FlexibleAnimationController));
+        Set(panel, "fondPanel", fond.GetComponent<FlexibleAnimationController>());
+        Set(panel, "fondPanelRectTransform", fond.GetComponent<RectTransform>());
+        Button close = Button("CloseButton", p, 420, 420, 40);
+        close.onClick.AddListener(panel.ClosePanel);
+        Set(panel, "closeImage", close.GetComponent<Image>());
+        Set(panel, "lobbyManager", lobbyManager);
+        panel.brainstormImage = Ui<RawImage>("BrainstormImage", p, 0, 330, 300, 120);
+        panel.brainstormTheme = Input("ThemeField", p, 0, 250);
+        panel.brainstormDate = Input("DateField", p, -150, 180, 200);
+        List<string> hours = new List<string>(), minutes = new List<string>();
+        for (int h = 0; h < 24; h++) hours.Add(h.ToString("00"));
+        for (int m = 0; m < 60; m += 5) minutes.Add(m.ToString("00"));
+        panel.brainstormHour = Dropdown("HourDropdown", p, 50, 180, hours.ToArray());
+        panel.brainstormMinute = Dropdown("MinuteDropdown", p, 230, 180, minutes.ToArray());
+
+        ChooseBrainstormBkgd backgrounds = Ui<ChooseBrainstormBkgd>("Backgrounds", p, 0, 100, 600, 60);
+        List<GameObject> marks = new List<GameObject>();
+        string[] names = { "Empty", "SWOT", "Kanban" };
+        for (int i = 0; i < names.Length; i++)
+        {
+            int index = i;
+            Button button = Button(names[i], backgrounds.transform, 0, 0, 120);
+            button.onClick.AddListener(() => backgrounds.SetBackground(index));
+            marks.Add(Inactive(Ui("Selected", button.transform, 0, 0, 120, 60, typeof(Image))));
+        }
+        marks[0].SetActive(true);
+        Set(backgrounds, "selectedMarks", marks);
+        panel.chooseBrainstormBkgd = backgrounds;
+        panel.memberSelectorManager = members;
+        Button("ValidateButton", p, 0, -420).onClick.AddListener(panel.ValidateInfo);
+        Button("PhotoButton", p, 300, 250).onClick.AddListener(panel.OpenUnsplash);
+
+        // Gallery of photos
+        GameObject container = Inactive(Ui("Gallery", p, 0, -200, 800, 300));
+        GameObject content = Ui("Viewport Content", container.transform, 0, 0, 800, 300, typeof(GridLayoutGroup));
+        GameObject loading = Inactive(Ui("LoadingIndicator", content.transform, 0, 0, 40, 40, typeof(Image)));
+        GameObject preview = Inactive(Ui("Preview", p, 300, 330, 200, 120, typeof(RawImage)));
+        GalleryExampleScript gallery = container.AddComponent<GalleryExampleScript>();
+        Set(gallery, "viewportContent", content.transform);
+        Set(gallery, "loadingIndicator", loading);
+        Set(gallery, "preview", preview.GetComponent<RawImage>());
+        GameObject photo = Prefab("Photo", typeof(RectTransform), typeof(RawImage), typeof(Button));
+        photo.GetComponent<RectTransform>().sizeDelta = new Vector2(120, 80);
+        Set(gallery, "photoPrefab", photo);
+        Set(panel, "galleryExampleScript", gallery);
+        Set(panel, "preview", preview);
+        Set(panel, "container", container);
+        Set(panel, "viewportContent", content);
+        return panel;
+    }
+
+    #region PREFABS
+    /// <summary>
+    /// The widget of a brainstorm : name, date, hour, organisator, status, photo (and the mobile details)
+    /// </summary>
+    static GameObject BrainstormWidgetPrefab()
+    {
+        GameObject widget = Prefab("BrainstormWidget", typeof(RectTransform), typeof(Image), typeof(BrainstormInfo));
+        widget.GetComponent<RectTransform>().sizeDelta = new Vector2(900, 120);
+        BrainstormInfo info = widget.GetComponent<BrainstormInfo>();
+        Transform w = widget.transform;
+        info.brainstormImage = Ui<RawImage>("Image", w, -350, 0, 160, 100);
+        info.brainstormImage.gameObject.AddComponent<AspectRatioFitter>();
+        info.brainstormName = Text("Name", w, "", -100, 30);
+        info.dateText = Text("Date", w, "", -100, -20);
+        info.hourText = Text("Hour", w, "", 100, -20);
+        info.organisatorName = Text("Organisator", w, "", 100, 30);
+        info.wait = Ui("Wait", w, 400, 0, 40, 40, typeof(Image));
+        info.paused = Ui("Paused", w, 400, 0, 40, 40, typeof(Image));
+        info.started = Ui("Started", w, 400, 0, 40, 40, typeof(Image));
+        info.cancel = Ui("Cancel", w, 400, 0, 40, 40, typeof(Image));
+
+        // Mobile : the details open inside the widget
+        Transform details = Ui("Details", w, 0, -200, 900, 300).transform;
+        info.btnsObject = Inactive(Ui("InvitationButtons", details, 0, 120, 400, 40));
+        Button("AcceptButton", info.btnsObject.transform, -100, 0);
+        Button("DeclineButton", info.btnsObject.transform, 100, 0);
+        info.btnJoin = Button("JoinButton", details, 0, 120).gameObject;
+        info.participantParent = Ui("Participants", details, -250, 0, 400, 200, typeof(VerticalLayoutGroup)).transform;
+        info.commentParent = Ui("Comments", details, 250, 0, 400, 200, typeof(VerticalLayoutGroup), typeof(ScrollRectEx)).transform;
+        info.commentInputField = Input("CommentInputField", details, 250, -120);
+        return widget;
+    }
+
+    static GameObject ParticipantPrefab()
+    {
+        GameObject participant = Prefab("Participant", typeof(RectTransform), typeof(BrainstormParticipantObject));
+        BrainstormParticipantObject participantObject = participant.GetComponent<BrainstormParticipantObject>();
+        participantObject.participantImage = Ui<Image>("Image", participant.transform, -200, 0, 40, 40);
+        participantObject.participantName = Text("Name", participant.transform, "", 0, 0);
+        participantObject.participantInv = Text("Invitation", participant.transform, "", 200, 0);
+        participantObject.red = Color.red;
+        participantObject.green = Color.green;
+        participantObject.grey = Color.gray;
+        return participant;
+    }
+
+    /// <summary>
+    /// A comment : classic or answer, its reactions, hovered to open the comment menu
+    /// </summary>
+    static GameObject CommentPrefab()
+    {
+        GameObject comment = Prefab("Comment", typeof(RectTransform), typeof(Image), typeof(BrainstormCommentObject), typeof(EventTrigger), typeof(tools.TMPSizeFitter), typeof(tools.HoverPassTrough));
+        comment.GetComponent<RectTransform>().sizeDelta = new Vector2(540, 80);
+        comment.GetComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter });
+        BrainstormCommentObject commentObject = comment.GetComponent<BrainstormCommentObject>();
+        Transform c = comment.transform;
+        commentObject.classicComment = Ui("ClassicComment", c, 0, 0, 540, 80);
+        commentObject.classicName = Text("Name", commentObject.classicComment.transform, "", -150, 20);
+        commentObject.classicCommentText = Text("Text", commentObject.classicComment.transform, "", 0, -10);
+        commentObject.answerComment = Inactive(Ui("AnswerComment", c, 0, 0, 540, 80));
+        commentObject.textToAnswer = Text("TextToAnswer", commentObject.answerComment.transform, "", 0, 25);
+        commentObject.answerName = Text("Name", commentObject.answerComment.transform, "", -150, 0);
+        commentObject.answerCommentText = Text("Text", commentObject.answerComment.transform, "", 0, -25);
+        commentObject.menuAnchor = Ui("MenuAnchor", c, 250, 30).transform;
+
+        BrainstormCommentReaction reactions = Ui<BrainstormCommentReaction>("Reactions", c, 0, -45, 540, 30);
+        reactions.gameObject.AddComponent<HorizontalLayoutGroup>();
+        Set(reactions, "commentObject", commentObject);
+        commentObject.commentReaction = reactions;
+        GameObject reaction = Prefab("Reaction", typeof(RectTransform), typeof(Image), typeof(Button), typeof(CommentReactionUIObject));
+        reaction.GetComponent<CommentReactionUIObject>().reactionImage = Ui<Image>("ReactionImage", reaction.transform, -10, 0, 20, 20);
+        Text("Count", reaction.transform, "", 15, 0);
+        reactions.reactionPrefab = reaction;
+        return comment;
+    }
+
+    /// <summary>
+    /// A member to invite, with a role dropdown (participant, manager)
+    /// </summary>
+    static GameObject MemberPrefab()
+    {
+        GameObject member = Prefab("Member", typeof(RectTransform), typeof(MemberSelector));
+        MemberSelector selector = member.GetComponent<MemberSelector>();
+        selector.toggle = Ui<Toggle>("Toggle", member.transform, -60, 0, 160, 40);
+        Text("Label", selector.toggle.transform);
+        selector.dropdown = Dropdown("RoleDropdown", member.transform, 100, 0, "Participant", "Manager");
+        return member;
+    }
+    #endregion
+}
