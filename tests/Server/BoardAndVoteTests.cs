@@ -123,11 +123,13 @@ namespace UniNote.Tests
             using var server = new ServerRun();
             var (alice, bruno, _) = await Scenario.OnBoard(server);
             await OpenVote(alice, bruno, "ALL");
-            await alice.Send("newVote", Vote(1, 10, 0, 0, 1));
-            await alice.Send("newVote", Vote(1, 11, 1, 0, 0));
-            await bruno.Send("newVote", Vote(2, 10, 0, 0, 1));
-            Assert.Equal(new[] { "0", "1", "1" }, new[] { await alice.Next("noMoreVote"), await alice.Next("noMoreVote"), await alice.Next("noMoreVote") }
-                .Select(n => JsonNode.Parse(n)["nbVoted"].ToString()));
+            var counts = new System.Collections.Generic.List<string>();
+            foreach (var (ws, vote) in new[] { (alice, Vote(1, 10, 0, 0, 1)), (alice, Vote(1, 11, 1, 0, 0)), (bruno, Vote(2, 10, 0, 0, 1)) })
+            {
+                await ws.Send("newVote", vote);
+                counts.Add(JsonNode.Parse(await alice.Next("noMoreVote"))["nbVoted"].ToString());
+            }
+            Assert.Equal(new[] { "0", "1", "1" }, counts);
             await alice.None("changeVoteState");
             await bruno.Send("newVote", Vote(2, 11, 1, 0, 1));
             var end = await alice.NextJson("changeVoteState");
