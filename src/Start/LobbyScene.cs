@@ -9,7 +9,7 @@ using static SceneBuilder;
 /// The lobby (desktop and mobile) : the brainstorm widgets, the right panel (details, participants, comments),
 /// the create / edit panel with its members and gallery, the dialogs, and their prefabs
 /// </summary>
-public static class LobbyScene
+public static partial class LobbyScene
 {
     public static void Build()
     {
@@ -140,7 +140,12 @@ public static class LobbyScene
         optionsManager.lobbyManager = lobbyManager;
         invitationManager.deleteManager = deleteManager;
         invitationManager.lobbyManager = lobbyManager;
+
+        BuildLook(canvas);
     }
+
+    // The look of the lobby (light / dark mode, hover colours, cursors), built beside
+    static partial void BuildLook(Transform canvas);
 
     /// <summary>
     /// Create / edit a brainstorm : theme, date, hour, minute, background, members and their roles, photo

@@ -5,7 +5,7 @@ using static SceneBuilder;
 /// <summary>
 /// Scene 0 : the persistent app manager (session, REST, cursor, keyboard, emoji), the first client and the user log
 /// </summary>
-public static class StartScene
+public static partial class StartScene
 {
     public static void Build()
     {
@@ -38,11 +38,16 @@ public static class StartScene
         KeyboardManager keyboardManager = Add<KeyboardManager>("KeyboardManager", appManager.transform);
         Canvas keyboardCanvas = Canvas("Keyboard Canvas", 10);
         keyboardCanvas.transform.SetParent(appManager.transform, true);
-        Set(keyboardManager, "keyboard", Inactive(Ui("Keyboard", keyboardCanvas.transform, 0, -390, 1200, 300)));
+        GameObject keyboard = Inactive(Ui("Keyboard", keyboardCanvas.transform, 0, -390, 1200, 300));
+        Set(keyboardManager, "keyboard", keyboard);
         gameManager.keyboardManager = keyboardManager;
+        BuildKeyboard(keyboard.transform);
 
         EventSystem();
         Add<WS_Connection>("WS_Connection", null);
         Add<UserLogManager>("UserLogManager", null);
     }
+
+    // The keys of the on-screen keyboard, built beside
+    static partial void BuildKeyboard(Transform keyboard);
 }
