@@ -52,6 +52,7 @@ public static partial class LobbyScene
         Button("AcceptButton", invitationManager.btnsObject.transform, -100, 0).onClick.AddListener(invitationManager.AcceptInvitation);
         Button("DeclineButton", invitationManager.btnsObject.transform, 100, 0).onClick.AddListener(invitationManager.AskDeclineInvitation);
         join.onClick.AddListener(lobbyManager.JoinBrainstorm);
+        Button("OptionsButton", rightPanel, 250, 450, 40).onClick.AddListener(() => optionsManager.SetActiveOptions(true));
         GameObject participantsTab = Ui("ParticipantsTab", rightPanel, 0, 150, 560, 250, typeof(VerticalLayoutGroup));
         GameObject commentsTab = Ui("CommentsTab", rightPanel, 0, -150, 560, 300);
         Set(lobbyManager, "participantsTab", participantsTab);
@@ -60,14 +61,21 @@ public static partial class LobbyScene
         TMP_InputField commentInput = Input("CommentInputField", commentsTab.transform, -50, -130, 460);
         Button("SendCommentButton", commentsTab.transform, 240, -130, 60).onClick.AddListener(commentsManager.CommentInteraction);
         Set(lobbyManager, "commentInputField", commentInput);
+        // Tabs of the selected brainstorm (the right panel's, or the mobile widget's details)
+        Button("ParticipantsButton", canvas, 860, 480).onClick.AddListener(lobbyManager.GetParticipant);
+        Button("CommentsButton", canvas, 860, 430).onClick.AddListener(lobbyManager.GetComment);
 
         WidgetSelectFeedBack feedBack = Inactive(Ui("WidgetSelectFeedBack", canvas, 0, 0, 0, 0, typeof(WidgetSelectFeedBack))).GetComponent<WidgetSelectFeedBack>();
 
         // Comment menu : modify, answer, react, delete one's comment
         SetCommentMenu commentMenu = Ui<SetCommentMenu>("CommentMenu", canvas, 0, 0, 200, 40);
         commentMenu.commentManager = commentsManager;
-        commentMenu.modifyBtn = Button("ModifyButton", commentMenu.transform, -60, 0, 40).gameObject;
-        commentMenu.answerBtn = Button("AnswerButton", commentMenu.transform, -60, 0, 40).gameObject;
+        Button modifyButton = Button("ModifyButton", commentMenu.transform, -60, 0, 40), answerButton = Button("AnswerButton", commentMenu.transform, -60, 0, 40);
+        modifyButton.onClick.AddListener(commentMenu.CommentMenuModificationInteraction);
+        answerButton.onClick.AddListener(commentMenu.CommentMenuAnswerInteraction);
+        commentMenu.modifyBtn = modifyButton.gameObject;
+        commentMenu.answerBtn = answerButton.gameObject;
+        Button("ReactButton", commentMenu.transform, 0, 0, 40).onClick.AddListener(commentMenu.ChangeReactionPanelState);
         commentMenu.reactPanel = Inactive(Ui("ReactPanel", commentMenu.transform, 0, 50, 250, 40, typeof(HorizontalLayoutGroup)));
         List<Sprite> reactionSprites = AppStart.Sprites("Like", "Love", "Laugh", "Wow", "Idea");
         foreach (Sprite sprite in reactionSprites)
@@ -98,12 +106,15 @@ public static partial class LobbyScene
         waitingRoomManager.wsClient = client;
         waitingRoomManager.waitingRoom = Inactive(Ui("WaitingRoom", canvas, 0, 0, 600, 400, typeof(Image)));
         Text("Message", waitingRoomManager.waitingRoom.transform, "The brainstorm has not started yet", 0, 50);
-        Button("LeaveButton", waitingRoomManager.waitingRoom.transform, 0, -100).onClick.AddListener(waitingRoomManager.LeaveWaitingRoom);
+        Button leaveWaitingRoom = Button("LeaveButton", waitingRoomManager.waitingRoom.transform, 0, -100);
+        leaveWaitingRoom.onClick.AddListener(waitingRoomManager.LeaveWaitingRoom);
+        leaveWaitingRoom.onClick.AddListener(() => waitingRoomManager.waitingRoom.SetActive(false));
 
         CreateBrainstormPanel createPanel = BuildCreatePanel(canvas, lobbyManager);
         Button("CreateButton", canvas, -200, 480).onClick.AddListener(() => { createPanel.ResetPanel(); createPanel.SetModeCreation(true); createPanel.ShowPanel(); });
         Button("EditButton", option.transform, 0, 20).onClick.AddListener(() => { optionsManager.SetBrainstormInfo(); createPanel.SetModeCreation(false); createPanel.ShowPanel(); });
         Button("DeleteButton", option.transform, 0, -20).onClick.AddListener(optionsManager.AskDeleteBrainstorm);
+        Button("LeaveLobbyButton", canvas, -860, 480).onClick.AddListener(lobbyManager.LeaveLobby);
 
         // Managers' references, as the inspector sets them
         Set(lobbyManager, "galleryExampleScript", createPanel.GetComponentInChildren<GalleryExampleScript>(true));
@@ -114,6 +125,7 @@ public static partial class LobbyScene
         lobbyManager.brainstormGrid = grid;
         lobbyManager.brainstormRoles = AppStart.Roles();
         lobbyManager.brainstormPrefab = BrainstormWidgetPrefab();
+        lobbyManager.brainstormPrefab.GetComponent<BrainstormInfo>().commentAction = commentMenu;
         lobbyManager.widgetSelectFeedBack = feedBack;
         lobbyManager.brainstormParticipantsManager = participantsManager;
         lobbyManager.brainstormCommentsManager = commentsManager;

@@ -344,7 +344,7 @@ public class LobbyManager : MonoBehaviour
                         brainstorm.properties.idBrainstormStatus = item.Value.ToObject<int>();
                         break;
                     case "idBrainstormBackground":
-                        brainstorm.properties.idBrainstormBackground = item.Value.ToObject<int>() + 1; // +1 because the BDD start at 1
+                        brainstorm.properties.idBrainstormBackground = item.Value.ToObject<int>();
                         break;
                     case "imageID":
                         brainstorm.properties.imageID = item.Value.ToString();
@@ -454,6 +454,7 @@ public class LobbyManager : MonoBehaviour
         paused.SetActive(brainstorm.paused.activeSelf);
         started.SetActive(brainstorm.started.activeSelf);
         cancel.SetActive(brainstorm.cancel.activeSelf);
+        brainstormInvitationManager.SetStateBtn(actualBrainstormProperties.idInvState == 1);
 
         if (participantsTab.activeSelf)
         {
@@ -470,7 +471,7 @@ public class LobbyManager : MonoBehaviour
     {
         actualBrainstormProperties = brainstorm.properties;
         brainstormParticipantsManager.participantsParent = brainstorm.participantParent;
-        brainstormCommentsManager.actualBrainstormCode = lobbyBrainstormCode;
+        brainstormCommentsManager.actualBrainstormCode = brainstorm.properties.code;
         brainstormCommentsManager.commentParent = brainstorm.commentParent.gameObject;
         brainstormCommentsManager.actualBrainstorm = brainstorm.gameObject;
         brainstormCommentsManager.scrollRect = brainstorm.commentParent.GetComponent<ScrollRectEx>();

@@ -441,6 +441,7 @@ public class BrainstormCommentsManager : MonoBehaviour
             {
                 if (actualBrainstormCode == updateComment.brainstormCode)
                 {
+                    actualComment = commentParent.GetComponentsInChildren<BrainstormCommentObject>().First(c => c.properties.idComment == updateComment.idComment).gameObject;
                     actualCommentProperties = updateComment;
                     ModifyComment(true);
                 }
