@@ -137,7 +137,7 @@ namespace UniNote.Tests
         }
 
         [Fact]
-        public void J6_a_created_brainstorm_appears_here_and_for_the_invited_member()
+        public void J6_a_created_brainstorm_appears_here_and_for_the_invited_member_with_his_role()
         {
             using var app = new App();
             var bruno = Bruno(app);
@@ -146,12 +146,13 @@ namespace UniNote.Tests
             app.Do("type Canvas/CreateBrainstormPanel/ThemeField Product ideas");
             app.Do("type Canvas/CreateBrainstormPanel/DateField 20-06-2030");
             app.Do("click Canvas/MemberList/Member(Clone)/Toggle");
+            Player.Find("Canvas/MemberList/Member(Clone)/RoleDropdown").GetComponent<TMPro.TMP_Dropdown>().value = 1;
             app.Do("click Canvas/CreateBrainstormPanel/Backgrounds/SWOT");
             app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
             Assert.True(App.Until(() => App.Find<LobbyManager>().brainstormGrid.transform.childCount == 1));
             Assert.Equal(("Product ideas", "20-06-2030", 1), (Widget(0).brainstormName.text, Widget(0).dateText.text, Widget(0).properties.idBrainstormRole));
             var widget = JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "create brainstorm widget")));
-            Assert.Equal(("Product ideas", 2, 1, 3, " "), ((string)widget["name"], (int)widget["idBrainstormBackground"], (int)widget["idInvState"], (int)widget["idBrainstormRole"], (string)widget["imageID"]));
+            Assert.Equal(("Product ideas", 2, 1, 2, " "), ((string)widget["name"], (int)widget["idBrainstormBackground"], (int)widget["idInvState"], (int)widget["idBrainstormRole"], (string)widget["imageID"]));
         }
 
         [Fact]
