@@ -583,6 +583,8 @@ public class SectionManager : MonoBehaviour
                 }
 
                 instance = sectionTarget.gameObject;
+                ActiveSectionVariable();
+                UpdateChildrenWhenSectionDestroy(true);
 
                 Destroy(instance);
                 break;
@@ -667,7 +669,7 @@ public class SectionManager : MonoBehaviour
         }
     }
 
-    void UpdateChildrenWhenSectionDestroy()
+    void UpdateChildrenWhenSectionDestroy(bool receiveSection = false)
     {
         for (int i = sectionObject.notesParentInSection.childCount - 1; i >= 0; i--)
         {
@@ -688,7 +690,7 @@ public class SectionManager : MonoBehaviour
                 ["parentId"] = string.Empty,
             };
 
-            newNoteSystemManager.SendNote("update note", data.ToString());
+            if (!receiveSection) newNoteSystemManager.SendNote(sectionObject.sectionProperties.childrenInformation.iDList[i].Contains("Section") ? "update section" : "update note", data.ToString());
 
             sectionObject.notesParentInSection.GetChild(i).SetParent(sectionObject.sectionProperties.childrenInformation.iDList[i].Contains("Section") ? sectionParent.transform : newNoteSystemManager.notesParent.transform);
         }
