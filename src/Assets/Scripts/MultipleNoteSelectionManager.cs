@@ -132,6 +132,10 @@ public class MultipleNoteSelectionManager : MonoBehaviour
 
                 areaCollider.size = new Vector2(Mathf.Abs(areaSpriteRenderer.transform.localScale.x), Mathf.Abs(areaSpriteRenderer.transform.localScale.y));
                 areaCollider.offset = areaSpriteRenderer.transform.localPosition;
+
+                notesToAddToSelections.Clear();
+                foreach (Collider2D note in Physics2D.OverlapBoxAll(areaCollider.bounds.center, areaCollider.size, 0, LayerMask.GetMask("Note")))
+                    if (note.GetComponent<NoteGestion>().note.id.Split("#")[0] == gameManager.idMember || ws.gameManager.userRole.selections) notesToAddToSelections.Add(note.gameObject);
                 
             }
         }
