@@ -135,7 +135,7 @@ public class MultipleNoteSelectionManager : MonoBehaviour
 
                 notesToAddToSelections.Clear();
                 foreach (Collider2D note in Physics2D.OverlapBoxAll(areaCollider.bounds.center, areaCollider.size, 0, LayerMask.GetMask("Note")))
-                    if (note.GetComponent<NoteGestion>().note.id.Split("#")[0] == gameManager.idMember || ws.gameManager.userRole.selections) notesToAddToSelections.Add(note.gameObject);
+                    if (areaCollider.enabled && (note.GetComponent<NoteGestion>().note.id.Split("#")[0] == gameManager.idMember || ws.gameManager.userRole.selections)) notesToAddToSelections.Add(note.gameObject);
                 
             }
         }
