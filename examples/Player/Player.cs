@@ -140,6 +140,7 @@ public class Player
     void Show(Transform root)
     {
         output.AppendLine("scene " + SceneManager.GetActiveScene().name);
+        if (Cursor.current != null) output.AppendLine("cursor " + Cursor.current.name);
         IEnumerable<Transform> roots = root != null ? new[] { root } : Engine.Roots().Select(g => g.transform);
         foreach (Transform t in roots) Show(t, 0);
     }
@@ -164,6 +165,7 @@ public class Player
         Image i => $" [image{(i.sprite != null ? " " + i.sprite.name : "")}{Colour(i.color)}]",
         SpriteRenderer s => $" [sprite{(s.sprite != null ? " " + s.sprite.name : "")}{Colour(s.color)} at {s.transform.position}]",
         Camera cam => $" [camera at {cam.transform.position} size {cam.orthographicSize:0.##}]",
+        CanvasGroup g => $" [alpha {g.alpha:0.##}]",
         MonoBehaviour m when m.GetType().Assembly == typeof(GameManager).Assembly => Fields(m),
         _ => "",
     };
