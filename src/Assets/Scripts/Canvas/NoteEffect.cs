@@ -59,8 +59,8 @@ public class NoteEffect : MonoBehaviour
     public void PlayVisualSign()
     {
         points[3].GetComponent<DragPoint>().isSignPoint = true;
-        points[3].GetComponent<DragPoint>().InitPoint(true);
         isInteractable = true;
+        points[3].GetComponent<DragPoint>().InitPoint(true);
         mask.gameObject.SetActive(true);
         noteBack.SetActive(true);
     }
