@@ -7,8 +7,8 @@ using UnityEngine.Networking;
 
 public class AutoUpdater : MonoBehaviour
 {
-    private string versionUrl = "https://updates.example/WinOrb/main/version.txt";
-    private string installerUrl = "https://updates.example/WinOrb/releases/latest/download/OrbProject_Setup.exe";
+    [SerializeField] private string versionUrl;
+    [SerializeField] private string installerUrl;
     private string currentVersion;
 
     public TextMeshProUGUI currentActionText;
