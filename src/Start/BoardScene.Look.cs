@@ -8,7 +8,7 @@ using static SceneBuilder;
 
 /// <summary>
 /// The look of the board : light / dark mode, the settings panel (mode, text tools), the note composer
-/// (colours, shapes, peel-to-send), cursors, copy and paste, the calendar
+/// (colours, shapes, peel-to-send), cursors, pasting in the composer, the calendar
 /// </summary>
 public static partial class BoardScene
 {
@@ -43,11 +43,7 @@ public static partial class BoardScene
         Button("EncryptButton", s, -90, 90).onClick.AddListener(() => cryptField.text = crypt.EncryptString(cryptField.text));
         Button("DecryptButton", s, 90, 90).onClick.AddListener(() => cryptField.text = crypt.DecryptString(cryptField.text));
 
-        // Copy the brainstorm's name (pasted in the composer)
-        ClipboardManager clipboard = Add<ClipboardManager>("ClipboardManager", canvas);
-        Button("CopyButton", canvas, 200, 500, 80).onClick.AddListener(() => clipboard.CopyToClipboard(viewManager.roomCode.text));
-
-        BuildComposer(closeUI, clipboard);
+        BuildComposer(closeUI, Add<ClipboardManager>("ClipboardManager", canvas));
         Add<CallCalendar>("Calendar", null);
     }
 

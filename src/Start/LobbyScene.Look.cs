@@ -5,7 +5,8 @@ using UnityEngine.UI;
 using static SceneBuilder;
 
 /// <summary>
-/// The look of the lobby : light / dark mode (background, widgets), hover colours (create button, comment options), cursors
+/// The look of the lobby : light / dark mode (background, widgets), hover colours (create button, comment options), cursors,
+/// copying a comment
 /// </summary>
 public static partial class LobbyScene
 {
@@ -31,8 +32,8 @@ public static partial class LobbyScene
         // Hover colours of the create button and its label
         Transform create = canvas.Find("CreateButton");
         HoverManager hover = create.gameObject.AddComponent<HoverManager>();
-        hover.hoverProperties.Add(Hover(LightDark(create.GetComponent<Image>(), LightDarkObject.Type.Image, light, dark)));
-        hover.hoverProperties.Add(Hover(LightDark(Text("Label", create, "New brainstorm"), LightDarkObject.Type.Text, dark, light)));
+        hover.hoverProperties.Add(Hover(LightDark(create.GetComponent<Image>(), LightDarkObject.Type.Image, light, dark), hoverLight, hoverDark));
+        hover.hoverProperties.Add(Hover(LightDark(Text("Label", create, "New brainstorm"), LightDarkObject.Type.Text, dark, light), Color.black, Color.white));
         Trigger(create.gameObject, EventTriggerType.PointerEnter, () => hover.ApplyHoverEffect(true));
         Trigger(create.gameObject, EventTriggerType.PointerExit, () => hover.ApplyHoverEffect(false));
 
@@ -56,6 +57,11 @@ public static partial class LobbyScene
             Trigger(option.gameObject, EventTriggerType.PointerExit, color.ChangeColorOnExit);
         }
 
+        // Copy a comment : the click of the comment menu's copy option
+        ClipboardManager clipboard = Add<ClipboardManager>("ClipboardManager", canvas);
+        BrainstormCommentsManager comments = Object.FindFirstObjectByType<BrainstormCommentsManager>();
+        Trigger(canvas.Find("CommentMenu/MoreOptions/CopyOption").gameObject, EventTriggerType.PointerClick, () => clipboard.CopyToClipboard(comments.actualCommentProperties.comment));
+
         // Cursors : a hand over the create button, a text cursor over the search field
         create.gameObject.AddComponent<CursorObject>().cursorType = CursorType.Pointer;
         canvas.Find("Search/SearchField").gameObject.AddComponent<CursorObject>().cursorType = CursorType.Text;
@@ -73,12 +79,12 @@ public static partial class LobbyScene
         return Set(lightDark, "darkColor", darkColor);
     }
 
-    static HoverProperties Hover(LightDarkObject lightDark)
+    static HoverProperties Hover(LightDarkObject lightDark, Color lightColor, Color darkColor)
     {
         HoverProperties properties = lightDark.gameObject.AddComponent<HoverProperties>();
         properties.lightDarkObject = lightDark;
-        properties.hoverLightColor = hoverLight;
-        properties.hoverDarkColor = hoverDark;
+        properties.hoverLightColor = lightColor;
+        properties.hoverDarkColor = darkColor;
         return properties;
     }
 
