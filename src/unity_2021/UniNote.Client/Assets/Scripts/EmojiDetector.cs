@@ -48,8 +48,8 @@ public class EmojiDetector : MonoBehaviour
         else
         {
             inputField = inputField != newInputField ? newInputField: inputField;
-            validText = inputField.text;
         }
+        validText = inputField.text;
 
         caretPosition = inputField.caretPosition;
 
@@ -135,8 +135,10 @@ public class EmojiDetector : MonoBehaviour
         else
         {
             inputField = inputField != newInputField ? newInputField : inputField;
-            validText = inputField.text;
         }
+        validText = inputField.text;
+        caretPosition = inputField.caretPosition;
+        if (caretPosition == 0) return;
 
         int newValidPos = CheckNewTextWithEmojiAllreadyInString();
         bool isEmoji = false;
@@ -165,6 +167,7 @@ public class EmojiDetector : MonoBehaviour
         }
 
         caretPosition -= 1;
+        inputField.text = validText;
 
         replaceCaret(caretPosition);
     }
