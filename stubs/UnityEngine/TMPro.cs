@@ -1,5 +1,5 @@
 // Stand-in for TextMesh Pro (not TextMesh Pro): texts with their values and an estimated size, the input field
-// (text, caret and selection, select/change/end-edit events) and the dropdown (options, value, change event).
+// (text, its label ending in a zero-width space as in TMP, caret and selection, select/change/end-edit events) and the dropdown (options, value, change event).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -82,12 +82,12 @@ namespace TMPro
                 if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
                 if (m_Text == value) return;
                 m_Text = value;
-                if (textComponent != null) textComponent.text = value;
+                if (textComponent != null) textComponent.text = value + "\u200B";
                 caret = anchor = focus = Math.Min(caret, value.Length);
                 onValueChanged.Invoke(m_Text);
             }
         }
-        public void SetTextWithoutNotify(string value) { m_Text = value ?? ""; if (textComponent != null) textComponent.text = m_Text; }
+        public void SetTextWithoutNotify(string value) { m_Text = value ?? ""; if (textComponent != null) textComponent.text = m_Text + "\u200B"; }
 
         public int caretPosition { get => caret; set => caret = anchor = focus = Math.Clamp(value, 0, m_Text.Length); }
         public int stringPosition { get => caretPosition; set => caretPosition = value; }
