@@ -1,12 +1,22 @@
 // Stand-ins for two UI packages (not the packages), plain components with the members the project reads:
-// Modern UI Pack's SwitchManager (isOn) and True Shadow's TrueShadow (Color, Inset).
+// Modern UI Pack's SwitchManager (isOn, its button switches it) and True Shadow's TrueShadow (Color, Inset).
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Michsky.UI.ModernUIPack
 {
     public class SwitchManager : MonoBehaviour
     {
         public bool isOn = true;
+        public Button switchButton;
+
+        void Start()
+        {
+            if (switchButton == null) switchButton = GetComponent<Button>();
+            if (switchButton != null) switchButton.onClick.AddListener(AnimateSwitch);
+        }
+
+        public void AnimateSwitch() => isOn = !isOn;
     }
 }
 
