@@ -21,8 +21,8 @@ public class OrganisatorManager : MonoBehaviour
 
     void GetCanvasObject()
     {
-        canvasImage = confirmAnonymousCanvas.GetComponentInChildren<VerticalLayoutGroup>().GetComponentInChildren<Image>();
-        canvasText = canvasImage.GetComponentInChildren<TextMeshProUGUI>();
+        canvasImage = confirmAnonymousCanvas.GetComponentInChildren<VerticalLayoutGroup>(true).GetComponentInChildren<Image>(true);
+        canvasText = canvasImage.GetComponentInChildren<TextMeshProUGUI>(true);
     }
 
     public void SetAnonymousCanvas(NewNoteProperties noteProperties)
