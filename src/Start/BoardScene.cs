@@ -271,7 +271,7 @@ public static partial class BoardScene
         viewManager.brainstormRoles = AppStart.Roles();
         viewManager.roomCode = Text("RoomName", canvas, "", 0, 500);
         viewManager.backgrounds = new List<GameObject> { Inactive(Obj("Background SWOT", null, typeof(SpriteRenderer))), Inactive(Obj("Background Kanban", null, typeof(SpriteRenderer))) };
-        foreach (string field in new[] { "createNoteInputField", "modifyNoteInputField", "voteInputField", "commentVoteInputField", "askCommentVoteInputField", "modifySectionInputField" })
+        foreach (string field in new[] { "voteInputField", "commentVoteInputField", "askCommentVoteInputField", "modifySectionInputField" })
             Set(viewManager, field, Input(field, null, 0, 0));
 
         // The organisator accepts or refuses the anonymous notes
