@@ -202,6 +202,7 @@ public class WS_ViewBrainstorm : WS_Client
                     break;
 
                 case "get full json":
+                    admin.SaveBrainstormInfo(data.properties);
                     break;
 
                 case "change note parent":
