@@ -491,6 +491,12 @@ public class NewNoteSystemManager : MonoBehaviour
                 receivedNoteProperties.isAnonymous = value7.ToObject<bool>();
                 noteGestion.note.isAnonymous = receivedNoteProperties.isAnonymous;
             }
+
+            if (jsonObject.TryGetValue("shapeIndex", out var value8))
+            {
+                noteGestion.note.shapeIndex = value8.ToObject<int>();
+                ChangeNoteShape(receivedNoteToUpdate, noteGestion.note.shapeIndex);
+            }
             noteViewManager.UpdateNoteInList(noteGestion.note);
             noteViewManager.UpdateNoteInViewOpen(noteGestion.note);
         }
