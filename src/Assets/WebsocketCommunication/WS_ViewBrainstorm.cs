@@ -131,7 +131,7 @@ public class WS_ViewBrainstorm : WS_Client
                     var reactionsJson = reactionsJObject["reactionListWrapper"]?.ToString();
                     ReactionWrapper reactions = JsonConvert.DeserializeObject<ReactionWrapper>(reactionsJson ?? "{}");
                     var noteGestions = FindObjectsOfType<NoteGestion>();
-                    var noteGestion = noteGestions.FirstOrDefault(noteGestion => noteGestion.note.id == reactionsJObject["id"]?.ToString());
+                    var noteGestion = noteGestions.FirstOrDefault(noteGestion => noteGestion.note.id == reactionsJObject["id"]?.ToString() && noteGestion.GetComponent<NoteMovement>());
                     var noteReaction = noteGestion?.GetComponentInChildren<NoteReaction>();
 
                     if (noteGestion?.note.reactionListWrapper.reactionList.Count > reactions.reactionList.Count)
