@@ -88,7 +88,7 @@ public class NoteViewOptions : MonoBehaviour
     {
         var noteView = noteViewManager.noteViewNotesList.Find(note => note.id == actualUiNotes.baseNoteId);
 
-        if (noteView.parentId != "")
+        if (!string.IsNullOrEmpty(noteView.parentId))
         {
             if (noteSystemManager.notesDictionary.TryGetValue(noteView.id, out GameObject noteGameObject))
             {
