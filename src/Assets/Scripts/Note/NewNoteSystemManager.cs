@@ -104,6 +104,7 @@ public class NewNoteSystemManager : MonoBehaviour
                 }
                 break;
             case "update":
+                FindFirstObjectByType<Undo_Redo>().SetUndoList(new UndoRedoProperties { action = "update note", gameObject = localNoteToUpdate, noteProperties = GetNewNoteProperties(localNoteToUpdate.GetComponent<NoteGestion>().note) });
                 string updateNoteProperties = UpdateNote();
                 SendNote("update note", updateNoteProperties);
                 break;
@@ -163,6 +164,7 @@ public class NewNoteSystemManager : MonoBehaviour
         if (!receiveNote)
         {
             notesDictionary[localNoteProperties.id] = instance;
+            FindFirstObjectByType<Undo_Redo>().SetUndoList(new UndoRedoProperties { action = "destroy note", gameObject = instance });
         }
         else
         {

@@ -44,6 +44,7 @@ public class SettingsObject : MonoBehaviour
 
             case "Delete":
                 newNoteSystemManager.SetUpdateNote(noteMovement.gameObject, note.GetComponent<NoteGestion>());
+                FindFirstObjectByType<Undo_Redo>().SetUndoList(new UndoRedoProperties { action = "create note", gameObject = note, noteProperties = note.GetComponent<NoteGestion>().note });
                 newNoteSystemManager.HideNote(false);
 
                 this.gameObject.SetActive(false);
