@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class Undo_Redo : MonoBehaviour
@@ -64,6 +65,9 @@ public class Undo_Redo : MonoBehaviour
 
                             noteSystemManager.SetNewNoteProperties(actualList[actualList.Count - 1].noteProperties, true);
                             noteSystemManager.CreateNote(true);
+                            GameObject createdNote = noteSystemManager.notesDictionary[actualList[actualList.Count - 1].noteProperties.id];
+                            undoList.Concat(redoList).Where(undoRedo => ReferenceEquals(undoRedo.gameObject, actualList[actualList.Count - 1].gameObject)).ToList().ForEach(undoRedo => undoRedo.gameObject = createdNote);
+                            tempNoteGestion = createdNote.GetComponent<NoteGestion>();
                             noteSystemManager.SendNote("create note", JsonUtility.ToJson(actualList[actualList.Count - 1].noteProperties));
                             break;
                         case "update note":
