@@ -424,6 +424,12 @@ public class NewNoteSystemManager : MonoBehaviour
                 noteGestion.note.isAnonymous = localNoteProperties.isAnonymous;
             }
 
+            if (jsonObject.TryGetValue("shapeIndex", out var value9))
+            {
+                noteGestion.note.shapeIndex = localNoteProperties.shapeIndex = value9.ToObject<int>();
+                ChangeNoteShape(localNoteToUpdate, localNoteProperties.shapeIndex);
+            }
+
             if (jsonObject.TryGetValue("reactionListWrapper", out var value8))
             {
                 localNoteProperties.reactionListWrapper = JsonUtility.FromJson<ReactionWrapper>(value8.ToString());
