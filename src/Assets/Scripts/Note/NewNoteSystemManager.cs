@@ -338,6 +338,7 @@ public class NewNoteSystemManager : MonoBehaviour
             UserLogManager.Instance.AddLog("Hide note " + localNoteProperties.id);
             SendNote("hide note", updateObject.ToString());
             Destroy(localNoteToUpdate);
+            ResetNote(false);
         }
         else
         {
