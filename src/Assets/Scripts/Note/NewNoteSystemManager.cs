@@ -104,6 +104,7 @@ public class NewNoteSystemManager : MonoBehaviour
                 }
                 break;
             case "update":
+                FindFirstObjectByType<Undo_Redo>().SetUndoList(new UndoRedoProperties { action = "update note", gameObject = localNoteToUpdate, noteProperties = GetNewNoteProperties(localNoteToUpdate.GetComponent<NoteGestion>().note) });
                 string updateNoteProperties = UpdateNote();
                 SendNote("update note", updateNoteProperties);
                 break;
@@ -163,6 +164,7 @@ public class NewNoteSystemManager : MonoBehaviour
         if (!receiveNote)
         {
             notesDictionary[localNoteProperties.id] = instance;
+            FindFirstObjectByType<Undo_Redo>().SetUndoList(new UndoRedoProperties { action = "destroy note", gameObject = instance });
         }
         else
         {
@@ -336,6 +338,7 @@ public class NewNoteSystemManager : MonoBehaviour
             UserLogManager.Instance.AddLog("Hide note " + localNoteProperties.id);
             SendNote("hide note", updateObject.ToString());
             Destroy(localNoteToUpdate);
+            ResetNote(false);
         }
         else
         {
@@ -422,6 +425,12 @@ public class NewNoteSystemManager : MonoBehaviour
                 noteGestion.note.isAnonymous = localNoteProperties.isAnonymous;
             }
 
+            if (jsonObject.TryGetValue("shapeIndex", out var value9))
+            {
+                noteGestion.note.shapeIndex = localNoteProperties.shapeIndex = value9.ToObject<int>();
+                ChangeNoteShape(localNoteToUpdate, localNoteProperties.shapeIndex);
+            }
+
             if (jsonObject.TryGetValue("reactionListWrapper", out var value8))
             {
                 localNoteProperties.reactionListWrapper = JsonUtility.FromJson<ReactionWrapper>(value8.ToString());
@@ -490,6 +499,12 @@ public class NewNoteSystemManager : MonoBehaviour
             {
                 receivedNoteProperties.isAnonymous = value7.ToObject<bool>();
                 noteGestion.note.isAnonymous = receivedNoteProperties.isAnonymous;
+            }
+
+            if (jsonObject.TryGetValue("shapeIndex", out var value8))
+            {
+                noteGestion.note.shapeIndex = value8.ToObject<int>();
+                ChangeNoteShape(receivedNoteToUpdate, noteGestion.note.shapeIndex);
             }
             noteViewManager.UpdateNoteInList(noteGestion.note);
             noteViewManager.UpdateNoteInViewOpen(noteGestion.note);
