@@ -43,8 +43,8 @@ namespace UnityEngine.EventSystems
         public RaycastResult pointerCurrentRaycast, pointerPressRaycast;
         public GameObject pointerEnter, pointerPress, pointerDrag, rawPointerPress;
         public List<GameObject> hovered = new List<GameObject>();
-        public Camera enterEventCamera => null;
-        public Camera pressEventCamera => null;
+        public Camera enterEventCamera => pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : null;
+        public Camera pressEventCamera => pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : null;
     }
 
     public struct RaycastResult
@@ -65,6 +65,7 @@ namespace UnityEngine.EventSystems
 
     public abstract class BaseRaycaster : UIBehaviour
     {
+        public virtual Camera eventCamera => null;
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
     }
 

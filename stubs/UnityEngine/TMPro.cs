@@ -171,6 +171,23 @@ namespace TMPro
         public void AddOptions(List<Sprite> o) { m_Options.AddRange(o.Select(s => new OptionData(null, s))); RefreshShownValue(); }
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null) captionText.text = m_Value < m_Options.Count ? m_Options[m_Value].text : ""; }
-        public virtual void OnPointerClick(PointerEventData eventData) { }
+        /// <summary>As Unity's: a click opens "Dropdown List", a toggle per option named "Item i: text"; a click on one picks it.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) Show(); }
+        public void Show()
+        {
+            if (transform.Find("Dropdown List") != null) return;
+            var list = new GameObject("Dropdown List", typeof(RectTransform));
+            list.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                int index = i;
+                var item = new GameObject("Item " + i + ": " + m_Options[i].text, typeof(RectTransform));
+                item.transform.SetParent(list.transform, false);
+                var toggle = item.AddComponent<Toggle>();
+                toggle.SetIsOnWithoutNotify(i == m_Value);
+                toggle.onValueChanged.AddListener(_ => { value = index; Hide(); });
+            }
+        }
+        public void Hide() { if (transform.Find("Dropdown List") is Transform list) Destroy(list.gameObject); }
     }
 }

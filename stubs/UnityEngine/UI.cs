@@ -27,13 +27,14 @@ namespace UnityEngine
 
     public static class RectTransformUtility
     {
+        /// <summary>With a camera (world space canvas), the screen point is taken on the rect's plane through that camera.</summary>
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
-            localPoint = rect.InverseTransformPoint(screenPoint);
+            localPoint = rect.InverseTransformPoint(cam != null ? cam.ScreenToWorldPoint(screenPoint) : (Vector3)screenPoint);
             return true;
         }
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null) =>
-            rect.rect.Contains((Vector2)rect.InverseTransformPoint(screenPoint));
+            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 local) && rect.rect.Contains(local);
     }
 }
 
@@ -233,17 +234,27 @@ namespace UnityEngine.UI
     {
         public bool ignoreReversedGraphics = true;
 
+        /// <summary>None for a screen space overlay canvas; a world space canvas is seen through its camera (else the main one).</summary>
+        public override Camera eventCamera
+        {
+            get
+            {
+                Canvas canvas = GetComponent<Canvas>();
+                return canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera != null ? canvas.worldCamera : Camera.main;
+            }
+        }
+
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             Canvas canvas = GetComponent<Canvas>();
-            if (canvas != null && canvas.renderMode == RenderMode.WorldSpace) return;
+            Camera cam = eventCamera;
             int depth = 0;
             foreach (Graphic g in GetComponentsInChildren<Graphic>())
             {
                 depth++;
                 if (!g.raycastTarget || !g.isActiveAndEnabled || g.rectTransform == null) continue;
                 if (!Blocks(g)) continue;
-                if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position)) continue;
+                if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position, cam)) continue;
                 resultAppendList.Add(new RaycastResult
                 {
                     gameObject = g.gameObject, module = this, depth = depth, sortingOrder = canvas != null ? canvas.sortingOrder : 0,
