@@ -84,10 +84,21 @@ public class Player
         return words.ToArray();
     }
 
-    /// <summary>An object of the scene by its path (names from a root, '/' between), active or not.</summary>
+    /// <summary>An object of the scene by its path (names from a root, '/' between; name[i] is the i-th of the siblings
+    /// so named, from 0), active or not.</summary>
     public static GameObject Find(string path)
     {
         GameObject found = GameObject.Find(path) ?? Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject).FirstOrDefault(g => PathOf(g.transform) == path.Trim('/'));
+        Transform at = null;
+        if (found == null)
+            foreach (string part in path.Trim('/').Split('/'))
+            {
+                int open = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+                int index = open > 0 ? int.Parse(part.Substring(open + 1, part.Length - open - 2)) : 0;
+                IEnumerable<Transform> level = at == null ? Engine.Roots().Select(g => g.transform) : at.Cast<Transform>();
+                if ((at = level.Where(t => t.name == (open > 0 ? part.Substring(0, open) : part)).ElementAtOrDefault(index)) == null) break;
+            }
+        found ??= at != null ? at.gameObject : null;
         return found ?? throw new ArgumentException("no object " + path);
     }
 
