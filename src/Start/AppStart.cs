@@ -37,8 +37,8 @@ public static class AppStart
         {
             BrainstormActions role = ScriptableObject.CreateInstance<BrainstormActions>();
             role.name = name;
-            role.vote = role.createSection = true;
-            role.selections = role.move = role.modification = role.delete = role.sectionInteraction = name != "Participant";
+            role.createSection = true;
+            role.vote = role.selections = role.move = role.modification = role.delete = role.sectionInteraction = name != "Participant";
             roles.Add(role);
         }
         return roles;

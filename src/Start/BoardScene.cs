@@ -230,7 +230,8 @@ public static partial class BoardScene
         voteManager.cameraController = cameraController;
 
         Transform voteCanvas = Ui("Vote", canvas, 0, 0, 1920, 1080).transform;
-        voteManager.animationControllerBackground = Ui<FlexibleAnimationController>("Background", voteCanvas, 0, 0, 1920, 1080);
+        voteManager.animationControllerBackground = Slide(Ui("Background", voteCanvas, 0, 0, 1920, 1080, typeof(Image)), 0, 0, -1080, 0);
+        Transform background = voteManager.animationControllerBackground.transform;
 
         VoteTool voteTool = Ui<VoteTool>("VoteTool", voteCanvas, 860, -400, 200, 200);
         voteTool.voteManager = voteManager;
@@ -246,19 +247,27 @@ public static partial class BoardScene
         voteManager.voteTool = voteTool;
         voteManager.votePhase.openVoteToolBtn = voteTool.openVoteToolBtn;
 
+        // The notes chosen as subjects get a border; the validate button comes with the selection border
         SubjectSelector subjectSelector = Ui<SubjectSelector>("SubjectSelector", voteCanvas, 0, 0, 0, 0);
         subjectSelector.voteManagerData = voteManager.voteManagerData;
-        subjectSelector.selectSubjectBorder = Ui("SelectSubjectBorder", subjectSelector.transform, 0, 0, 1920, 1080, typeof(FlexibleAnimationController));
-        subjectSelector.validateBtn = Button("ValidateSubjectsButton", subjectSelector.transform, 0, -450);
+        subjectSelector.selectSubjectBorder = Slide(Ui("SelectSubjectBorder", subjectSelector.transform, 0, 0, 1920, 1080), 0, 0, -1080, 0).gameObject;
+        subjectSelector.validateBtn = Button("ValidateSubjectsButton", subjectSelector.selectSubjectBorder.transform, 0, -450);
         voteManager.subjectSelector = subjectSelector;
 
-        voteManager.modelPicker = Inactive(Ui("ModelPicker", voteCanvas, 0, 0, 900, 700, typeof(Image), typeof(ModelPicker))).GetComponent<ModelPicker>();
-        voteManager.waitingRoom = Inactive(Ui("WaitingRoom", voteCanvas, 0, 0, 600, 500, typeof(Image), typeof(WaitingRoom))).GetComponent<WaitingRoom>();
-        voteManager.votePanel = Inactive(Ui("VotePanel", voteCanvas, 0, 0, 1400, 900, typeof(Image), typeof(VotePanel))).GetComponent<VotePanel>();
+        // The vote's panels on the background, one after the other
+        voteManager.modelPicker = Ui("ModelPicker", background, 0, 0, 900, 700, typeof(Image), typeof(ModelPicker)).GetComponent<ModelPicker>();
+        voteManager.waitingRoom = Ui("WaitingRoom", background, 0, 0, 600, 500, typeof(Image), typeof(WaitingRoom)).GetComponent<WaitingRoom>();
+        voteManager.votePanel = Ui("VotePanel", background, 0, 0, 1400, 900, typeof(Image), typeof(VotePanel)).GetComponent<VotePanel>();
         voteManager.voteViewerCollector = Add<VoteViewerCollector>("VoteViewerCollector", voteCanvas);
         voteManager.voteViewerCollector.voteManager = voteManager;
         voteManager.voteViewerCollector.wsClient = client;
-        voteManager.voteViewerCollector.parentVoteViewer = Ui("VoteViewers", canvas, 0, 0, 0, 0).transform;
+
+        // The vote boards lie on the map : a world space canvas in map units
+        Canvas boards = Ui("VoteViewers", null, 0, 0, 60, 40, typeof(Canvas), typeof(GraphicRaycaster)).GetComponent<Canvas>();
+        boards.renderMode = RenderMode.WorldSpace;
+        boards.worldCamera = mainCamera;
+        boards.sortingOrder = -1;
+        voteManager.voteViewerCollector.parentVoteViewer = boards.transform;
     }
 
     /// <summary>
