@@ -93,13 +93,15 @@ public class FlexibleAnimationController : MonoBehaviour
 
     private IEnumerator Play()
     {
+        // At least one frame : the first step runs inside StartCoroutine, before the coroutine is kept
         float target = state ? 1 : 0;
-        while (!Mathf.Approximately(progress, target))
+        do
         {
             progress = Mathf.MoveTowards(progress, target, Time.deltaTime / duration);
             Apply();
             yield return null;
         }
+        while (!Mathf.Approximately(progress, target));
         EndAnimation();
     }
 
