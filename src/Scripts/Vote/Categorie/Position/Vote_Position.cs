@@ -243,6 +243,7 @@ public class VotePosition : MonoBehaviour, IPointerClickHandler
         }
 
         voteToken = null;
+        if (voteAverage) Destroy(voteAverage);
         voteAverage = null;
         highLightToken = null;
 

@@ -86,6 +86,8 @@ public class VotePanel: MonoBehaviour
             Destroy(voteMultipleChoice.gameObject);
         if (voteBool) 
             Destroy(voteBool.gameObject);
+        hasVoted = false;
+        StopTimer();
 
         if (voteManager.votePhase)
         {

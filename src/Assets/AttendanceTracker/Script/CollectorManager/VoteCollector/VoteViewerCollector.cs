@@ -91,6 +91,7 @@ public class VoteViewerCollector : MonoBehaviour
                     ProcessVotes<MultipleVote>(voteViewerData, formattedJsonData);
                     break;
                 case VoteModelType.POID_TOP:
+                    ProcessVotes<SingleVote>(voteViewerData, formattedJsonData);
                     break;
                 case VoteModelType.YN:
                     ProcessVotes<BoolVote>(voteViewerData, formattedJsonData);
@@ -152,6 +153,7 @@ public class VoteViewerCollector : MonoBehaviour
                 ProcessVotes<MultipleVote>(voteViewerData, jsonData);
                 break;
             case VoteModelType.POID_TOP:
+                ProcessVotes<SingleVote>(voteViewerData, jsonData);
                 break;
             case VoteModelType.YN:
                 ProcessVotes<BoolVote>(voteViewerData, jsonData);

@@ -78,6 +78,7 @@ public class VoteMultipleChoice : VoteOneChoice
     {
         if (voteManager && voteManager.voteTime != VoteTime.VOTING)
             return;
+        if (votePanel.hasVoted) return;
 
         VoteChoice choice = objClicked.GetComponent<VoteChoice>();
 

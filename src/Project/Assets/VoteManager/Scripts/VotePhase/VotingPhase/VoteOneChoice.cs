@@ -155,6 +155,7 @@ public class VoteOneChoice : MonoBehaviour
     {
         if (voteManager && voteManager.voteTime != VoteTime.VOTING)
             return;
+        if (votePanel.hasVoted) return;
 
         VoteChoice choice = objClicked.GetComponent<VoteChoice>();
 
