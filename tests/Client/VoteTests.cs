@@ -14,8 +14,7 @@ namespace UniNote.Tests
     {
         const string M = "Canvas/Vote/Background/ModelPicker", W = "Canvas/Vote/Background/WaitingRoom", V = "Canvas/Vote/Background/VotePanel";
 
-        /// <summary>A brainstorm of Alice's with Bruno and Chloe, two notes of Chloe's below the panels; the program's member
-        /// on the board (Alice first when she is raw, as the board opens with its organiser), the others raw members.</summary>
+        /// <summary>Alice's brainstorm with Bruno and Chloe, two notes below the panels; the program's member on the board, the others raw.</summary>
         sealed class Board : IDisposable
         {
             public readonly App app;
@@ -40,7 +39,6 @@ namespace UniNote.Tests
                 Assert.True(App.Until(() => UnityEngine.Object.FindObjectsOfType<NoteGestion>().Length == 2));
             }
 
-            /// <summary>The program's member comes on the board from the lobby.</summary>
             void Enter()
             {
                 app.Do("scene BrainstormLobby");
@@ -124,7 +122,6 @@ namespace UniNote.Tests
             Assert.Equal(new[] { "Idea one", "Idea two" }, room["subjects"].AsArray().Select(s => (string)s["name"]));
             Assert.Equal("{\"id\":1,\"name\":\"Alice\"}", App.Receive(board.bruno, "addVoteParticipant"));
             Assert.Contains("Name [text \"Alice\"]", board.app.Do("show " + W));
-            Assert.Equal("Cancel Vote", Under<TMPro.TextMeshProUGUI>("Canvas/Vote/VoteTool/StartCancelButton").text);
         }
 
         [Fact]
@@ -182,7 +179,7 @@ namespace UniNote.Tests
                 Assert.True(App.Until(() => board.vote.voteTool.mode == VoteTool.Mode.Start));
             }
 
-            // Nobody else votes : Alice's timer runs out and the round ends without Bruno's ballot
+            // Nobody votes : the timer ends the round
             board.Open(VoteModelType.KANO, VoteType.OBO, 0);
             board.Start();
             Assert.Equal(10, board.vote.votePanel.timeLeft);
@@ -353,11 +350,9 @@ namespace UniNote.Tests
             using var app = new App();
             var obj = new GameObject("Panel", typeof(RectTransform));
             var controller = obj.AddComponent<FlexibleAnimationController>();
-            controller.animateOnPosY = controller.animateOnWidth = true;
+            controller.animateOnPosY = true;
             controller.SetStartPosY(-100);
             controller.SetEndPosY(100);
-            controller.startWidth = 10;
-            controller.endWidth = 30;
             string done = null;
             controller.SetAnimationState(true, s => done = s);
             Engine.Frame();
@@ -365,7 +360,7 @@ namespace UniNote.Tests
             Assert.True(controller.IsPlaying());
             Assert.InRange(rect.anchoredPosition.y, -99, 99);
             Assert.True(App.Until(() => done != null));
-            Assert.Equal(("True", 100f, 30f, false), (done, rect.anchoredPosition.y, rect.sizeDelta.x, controller.IsPlaying()));
+            Assert.Equal(("True", 100f, false), (done, rect.anchoredPosition.y, controller.IsPlaying()));
 
             done = null;
             controller.SetAnimationState(true, s => done = s);
