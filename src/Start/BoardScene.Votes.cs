@@ -4,6 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneBuilder;
+using static LobbyScene;
 
 /// <summary>
 /// The vote's views : subject selection, model picker, waiting room, the join notification, the vote panel with its
@@ -126,23 +127,6 @@ public static partial class BoardScene
         controller.SetEndPosY(endY);
         controller.SetProgress(0);
         return controller;
-    }
-
-    /// <summary>
-    /// The light and dark mode colours of an image or a text (and its selected colour)
-    /// </summary>
-    static T LightDark<T>(GameObject obj, LightDarkObject.Type type, Color light, Color dark, Color? selected = null) where T : LightDarkObject
-    {
-        T colours = obj.AddComponent<T>();
-        Set(colours, "objectType", type);
-        Set(colours, "LightColor", light);
-        Set(colours, "darkColor", dark);
-        if (selected is Color second)
-        {
-            Set(colours, "secondLightColor", second);
-            Set(colours, "secondDarkColor", second);
-        }
-        return colours;
     }
 
     /// <summary>

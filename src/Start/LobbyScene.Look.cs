@@ -73,10 +73,24 @@ public static partial class LobbyScene
     /// </summary>
     public static LightDarkObject LightDark(Component target, LightDarkObject.Type type, Color lightColor, Color darkColor)
     {
-        LightDarkObject lightDark = target.gameObject.AddComponent<LightDarkObject>();
+        return LightDark<LightDarkObject>(target.gameObject, type, lightColor, darkColor);
+    }
+
+    /// <summary>
+    /// The light and dark mode colours of an image or a text (and its selected colour)
+    /// </summary>
+    public static T LightDark<T>(GameObject obj, LightDarkObject.Type type, Color lightColor, Color darkColor, Color? selected = null) where T : LightDarkObject
+    {
+        T lightDark = obj.AddComponent<T>();
         Set(lightDark, "objectType", type);
         Set(lightDark, "LightColor", lightColor);
-        return Set(lightDark, "darkColor", darkColor);
+        Set(lightDark, "darkColor", darkColor);
+        if (selected is Color second)
+        {
+            Set(lightDark, "secondLightColor", second);
+            Set(lightDark, "secondDarkColor", second);
+        }
+        return lightDark;
     }
 
     static HoverProperties Hover(LightDarkObject lightDark, Color lightColor, Color darkColor)
