@@ -140,10 +140,7 @@ public class Player
 
     static void Key(string name)
     {
-        if (Enum.TryParse(name, true, out KeyCode code)) Input.SetKey(code, true);
         InputAction.Trigger("<Keyboard>/" + name.ToLowerInvariant(), InputActionPhase.Performed, 1f);
-        Engine.Frame();
-        if (code != KeyCode.None) Input.SetKey(code, false);
     }
     #endregion
 

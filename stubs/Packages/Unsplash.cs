@@ -15,8 +15,6 @@ namespace UnsplashExplorerForUnity
     public class UnsplashPhoto
     {
         public string id;
-        public string description;
-        public int width, height;
     }
 
     public static class UnsplashExplorer

@@ -17,11 +17,8 @@ namespace UnityEngine
     {
         Color32[] pixels;
         public Texture2D(int width, int height) { w = width; h = height; pixels = new Color32[width * height]; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
         public void SetPixels32(Color32[] colors) { if (colors.Length != w * h) throw new ArgumentException("Texture2D.SetPixels32: size of data to be filled was larger than the size of data available in the texture"); pixels = (Color32[])colors.Clone(); }
         public Color32[] GetPixels32() => (Color32[])pixels.Clone();
-        public Color GetPixel(int x, int y) => pixels[y * w + x];
-        public void SetPixel(int x, int y, Color c) => pixels[y * w + x] = c;
         public void Apply() { }
         public FilterMode filterMode;
         /// <summary>Reads from RenderTexture.active, which holds nothing drawn: the pixels become blank.</summary>
@@ -51,8 +48,6 @@ namespace UnityEngine
     {
         public static void Blit(Texture source, RenderTexture dest) { }
     }
-
-    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5, RGB24 = 3 }
 
     public class Sprite : Object
     {
@@ -108,8 +103,6 @@ namespace UnityEngine
         public int GetInt(string name) => properties.TryGetValue(Shader.PropertyToID(name), out var v) ? (int)v : 0;
         public void SetFloat(string name, float v) => properties[Shader.PropertyToID(name)] = v;
         public void EnableKeyword(string k) => keywords.Add(k);
-        public void DisableKeyword(string k) => keywords.Remove(k);
-        public bool IsKeywordEnabled(string k) => keywords.Contains(k);
     }
 
     public class Renderer : Component
@@ -117,15 +110,12 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
         [SerializeField] Material m_Material;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
         /// <summary>The object's own material instance, made on first use as Unity does.</summary>
         public Material material
         {
             get => m_Material ??= new Material((Shader)null) { name = "Default (Instance)" };
             set => m_Material = value;
         }
-        public Material sharedMaterial { get => material; set => material = value; }
         public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
@@ -138,7 +128,6 @@ namespace UnityEngine
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] Vector2 m_Size = Vector2.one;
         public SpriteDrawMode drawMode;
-        public bool flipX, flipY;
         public Sprite sprite { get => m_Sprite; set { m_Sprite = value; if (value != null && drawMode == SpriteDrawMode.Simple) m_Size = value.bounds.size; } }
         public Color color { get => m_Color; set => m_Color = value; }
         /// <summary>The size when drawn sliced or tiled (Unity's SpriteRenderer.size).</summary>
@@ -161,7 +150,6 @@ namespace UnityEngine
         Vector3[] points = new Vector3[0];
         public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
         public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < points.Length; i++) points[i] = positions[i]; }
-        public Vector3 GetPosition(int index) => points[index];
     }
 
     [Serializable]
@@ -179,7 +167,6 @@ namespace UnityEngine
         public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
         public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => Linear(t0, v0, t1, v1);
         public float Evaluate(float t)
         {
             if (keys == null || keys.Length == 0) return 0;
@@ -191,14 +178,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchScreenKeyboardType { Default }
-    public class TouchScreenKeyboard
-    {
-        public string text = "";
-        public bool active;
-        public static bool isSupported => false;
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type = TouchScreenKeyboardType.Default) => new TouchScreenKeyboard { text = text, active = true };
-    }
+    public class TouchScreenKeyboard { }
 }
 
 namespace UnityEngine.Rendering

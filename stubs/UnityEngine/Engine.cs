@@ -80,7 +80,7 @@ namespace UnityEngine
 
         #region Frame loop
         public static float deltaTime = 0.02f;
-        internal static float time, realStart = Environment.TickCount64 / 1000f;
+        internal static float time;
         internal static int frameCount;
         internal static bool transformsMoved, inFrame;
         internal static readonly List<Object> destroyQueue = new List<Object>();
@@ -291,16 +291,6 @@ namespace UnityEngine
                 if (b.isActiveAndEnabled && !b.destroyed) Call(b, name, args);
         }
 
-        internal static void SendMessage(GameObject go, string name, object value)
-        {
-            foreach (Behaviour b in go.components.OfType<Behaviour>().ToArray())
-            {
-                MethodInfo m = Method(b.GetType(), name);
-                if (m == null) continue;
-                Guard(() => m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { value }));
-            }
-        }
-
         static bool Awakens(GameObject go) => go.scene.handle != assetScene.handle && buildingScene == 0 && !go.destroyed;
 
         internal static void ComponentAdded(Component c)
@@ -441,7 +431,7 @@ namespace UnityEngine
 
         static bool Serialized(FieldInfo f) =>
             !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !typeof(Delegate).IsAssignableFrom(f.FieldType)
-            && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference)));
+            && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
 
         internal static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
@@ -598,7 +588,7 @@ namespace UnityEngine
                 catch (Exception e) { Debug.LogException(e); StopCoroutine(co); return; }
                 if (!more) { co.stack.Pop(); continue; }
                 object y = top.Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { co.stack.Push(nested); continue; }
+                if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.waitFor = y;
                 co.waitStart = time;
                 return;
@@ -610,39 +600,11 @@ namespace UnityEngine
     }
 
     public class YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
@@ -655,7 +617,6 @@ namespace UnityEngine
         internal bool Ready() => waitFor switch
         {
             WaitForSeconds w => Engine.time - waitStart >= w.seconds - 1e-4f,
-            CustomYieldInstruction c => !c.keepWaiting,
             Coroutine c => c.done,
             AsyncOperation a => a.isDone,
             _ => true,
@@ -665,9 +626,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation = true;
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; completed?.Invoke(this); }
+        internal void Complete() { isDone = true; }
     }
 }

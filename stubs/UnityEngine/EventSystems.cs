@@ -29,7 +29,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem) { system = eventSystem; }
         public bool used { get; private set; }
         public void Use() => used = true;
-        public GameObject selectedObject { get => system?.currentSelectedGameObject; set => system?.SetSelectedGameObject(value); }
     }
 
     public class PointerEventData : BaseEventData
@@ -43,7 +42,6 @@ namespace UnityEngine.EventSystems
         public RaycastResult pointerCurrentRaycast, pointerPressRaycast;
         public GameObject pointerEnter, pointerPress, pointerDrag, rawPointerPress;
         public List<GameObject> hovered = new List<GameObject>();
-        public Camera enterEventCamera => pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : null;
         public Camera pressEventCamera => pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : null;
     }
 
@@ -55,7 +53,6 @@ namespace UnityEngine.EventSystems
         public int depth, sortingOrder;
         public Vector2 screenPosition;
         public Vector3 worldPosition;
-        public bool isValid => gameObject != null;
     }
 
     public abstract class UIBehaviour : MonoBehaviour
@@ -129,7 +126,6 @@ namespace UnityEngine.EventSystems
         PointerEventData pointer;
         GameObject mouseDownObject;
 
-        public GameObject currentSelectedGameObject => selected;
         public bool alreadySelecting { get; private set; }
 
         protected virtual void OnEnable() { if (current == null || !current.isActiveAndEnabled) current = this; }
@@ -250,6 +246,4 @@ namespace UnityEngine.EventSystems
         }
         #endregion
     }
-
-    public class StandaloneInputModule : UIBehaviour { }
 }

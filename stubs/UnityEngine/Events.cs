@@ -9,10 +9,7 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    public abstract class UnityEventBase
-    {
-        public int GetPersistentEventCount() => 0;
-    }
+    public abstract class UnityEventBase { }
 
     [Serializable]
     public class UnityEvent : UnityEventBase

@@ -26,8 +26,6 @@ namespace UnityEngine.InputSystem
             this.name = name; this.type = type;
             if (binding != null) bindings.Add(binding);
         }
-        public InputAction AddBinding(string path) { bindings.Add(path); return this; }
-        public IReadOnlyList<string> bindingPaths => bindings;
 
         public void Enable() { if (enabled) return; enabled = true; phase = InputActionPhase.Waiting; enabledActions.Add(this); }
         public void Disable() { if (!enabled) return; enabled = false; phase = InputActionPhase.Disabled; enabledActions.Remove(this); }
@@ -62,7 +60,6 @@ namespace UnityEngine.InputSystem
             public bool performed => phase == InputActionPhase.Performed;
             public bool canceled => phase == InputActionPhase.Canceled;
             public TValue ReadValue<TValue>() where TValue : struct => a != null ? a.ReadValue<TValue>() : default;
-            public bool ReadValueAsButton() => a != null && (a.value is float f ? f > 0.5f : a.value is bool b && b);
         }
     }
 

@@ -18,16 +18,12 @@ namespace UnityEngine.Networking
         public void Dispose() { }
     }
 
-    public class DownloadHandlerBuffer : DownloadHandler { }
-
     public class DownloadHandlerFile : DownloadHandler
     {
         readonly string path;
         public DownloadHandlerFile(string path) { this.path = path; }
         internal override void Receive(byte[] bytes) { Directory.CreateDirectory(Path.GetDirectoryName(path)); File.WriteAllBytes(path, bytes); }
     }
-
-    public class UploadHandler : IDisposable { public void Dispose() { } }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
@@ -40,8 +36,7 @@ namespace UnityEngine.Networking
         static readonly HttpClient client = new HttpClient();
 
         public string url, method;
-        public DownloadHandler downloadHandler = new DownloadHandlerBuffer();
-        public int timeout;
+        public DownloadHandler downloadHandler = new DownloadHandler();
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         Dictionary<string, string> form;
         public Result result { get; private set; } = Result.InProgress;
@@ -53,7 +48,6 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET");
         public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields) => new UnityWebRequest(uri, "POST") { form = formFields };
-        public static UnityWebRequest Post(string uri, WWWForm formData) => new UnityWebRequest(uri, "POST") { form = formData.fields };
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
 
@@ -90,9 +84,4 @@ namespace UnityEngine.Networking
         public void Dispose() { }
     }
 
-    public class WWWForm
-    {
-        internal readonly Dictionary<string, string> fields = new Dictionary<string, string>();
-        public void AddField(string fieldName, string value) => fields[fieldName] = value ?? "";
-    }
 }

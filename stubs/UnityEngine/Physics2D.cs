@@ -44,18 +44,10 @@ namespace UnityEngine
         }
     }
 
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-        internal override Vector2 LocalSize => new Vector2(radius * 2, radius * 2);
-    }
-
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
     public class Rigidbody2D : Component
     {
         public RigidbodyType2D bodyType;
-        public float gravityScale = 1f;
-        public bool isKinematic;
     }
 
     public struct RaycastHit2D
@@ -73,7 +65,6 @@ namespace UnityEngine
         public int value;
         public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
         public static int NameToLayer(string name) => System.Array.IndexOf(layerNames, name);
-        public static string LayerToName(int layer) => layerNames[layer];
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }

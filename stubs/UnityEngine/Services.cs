@@ -14,9 +14,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get; }
         internal int handle;
         internal Scene(string name, int buildIndex, int handle) { this.name = name; this.buildIndex = buildIndex; this.handle = handle; }
-        public bool IsValid() => handle != 0;
-        public bool isLoaded => handle == Engine.activeScene.handle;
-        public GameObject[] GetRootGameObjects() => Engine.RootsArray(this);
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object o) => o is Scene s && s.handle == handle;
@@ -28,18 +25,9 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCountInBuildSettings => Engine.BuildScenes.Count;
         public static Scene GetActiveScene() => Engine.activeScene;
         public static void LoadScene(string sceneName) => Engine.RequestLoad(sceneName, -1);
         public static void LoadScene(int sceneBuildIndex) => Engine.RequestLoad(null, sceneBuildIndex);
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            LoadScene(sceneName);
-            var op = new AsyncOperation();
-            sceneLoaded += Done;
-            void Done(Scene s, LoadSceneMode m) { sceneLoaded -= Done; op.Complete(); }
-            return op;
-        }
         internal static void RaiseLoaded(Scene s) => sceneLoaded?.Invoke(s, LoadSceneMode.Single);
         internal static void Clear() => sceneLoaded = null;
     }
@@ -64,12 +52,8 @@ namespace UnityEngine
             set { dataPath = value; Directory.CreateDirectory(value); PlayerPrefs.Load(); }
         }
         public static string temporaryCachePath { get { string p = Path.Combine(persistentDataPath, "Cache"); Directory.CreateDirectory(p); return p; } }
-        public static string dataPathRoot => AppContext.BaseDirectory;
         public static string version = "1.0.0";
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform = false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static int targetFrameRate = -1;
         /// <summary>Set by Quit; the host stops its loop.</summary>
         public static bool quitRequested;
         public static void Quit()
@@ -102,26 +86,19 @@ namespace UnityEngine
             if (printLogs || true) Console.Error.WriteLine("Exception: " + e);
             Application.Log(e.GetType().Name + ": " + e.Message, e.StackTrace, LogType.Exception);
         }
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c) { }
     }
 
     public static class Time
     {
         public static float time => Engine.time;
         public static float deltaTime => Engine.deltaTime * timeScale;
-        public static float unscaledDeltaTime => Engine.deltaTime;
-        public static float unscaledTime => Engine.time;
         public static float timeScale = 1f;
         public static int frameCount => Engine.frameCount;
-        public static float realtimeSinceStartup => Environment.TickCount64 / 1000f - Engine.realStart;
     }
 
     public static class Screen
     {
         public static int width = 1920, height = 1080;
-        public static float dpi = 96;
     }
 
     /// <summary>PlayerPrefs kept in a JSON file under Application.persistentDataPath.</summary>
@@ -139,56 +116,37 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) { _ = Application.persistentDataPath; return values.TryGetValue(key, out var v) && v is long l ? (int)l : values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { _ = Application.persistentDataPath; return values.TryGetValue(key, out var v) && (v is double || v is float || v is long) ? Convert.ToSingle(v) : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { _ = Application.persistentDataPath; return values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { _ = Application.persistentDataPath; return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); Save(); }
-        public static void DeleteAll() { values.Clear(); Save(); }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
         public Vector2 position;
-        public TouchPhase phase;
-        public int fingerId;
     }
 
-    public enum KeyCode { None, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Delete = 127, LeftControl = 306, RightControl = 305, LeftShift = 304, RightShift = 303, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325 }
-
-    /// <summary>The legacy input state; the host feeds it (mouse, touches, keys) before each frame.</summary>
+    /// <summary>The legacy input state; the host feeds it (mouse, touches) before each frame.</summary>
     public static class Input
     {
         public static Vector3 mousePosition;
         public static Vector2 mouseScrollDelta;
         static readonly bool[] held = new bool[3], down = new bool[3], up = new bool[3];
-        static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
         public static readonly List<Touch> touches = new List<Touch>();
         public static int touchCount => touches.Count;
         public static Touch GetTouch(int index) => touches[index];
         public static bool GetMouseButton(int b) => held[b];
         public static bool GetMouseButtonDown(int b) => down[b];
         public static bool GetMouseButtonUp(int b) => up[b];
-        public static bool GetKey(KeyCode k) => keysHeld.Contains(k);
-        public static bool GetKeyDown(KeyCode k) => keysDown.Contains(k);
-        public static bool GetKeyUp(KeyCode k) => keysUp.Contains(k);
-        public static bool anyKey => keysHeld.Count > 0 || held.Any(h => h);
-        public static string inputString = "";
 
         /// <summary>Host: a mouse button goes down or up at the current mousePosition.</summary>
         public static void SetMouseButton(int b, bool pressed) { if (pressed && !held[b]) down[b] = true; if (!pressed && held[b]) up[b] = true; held[b] = pressed; }
-        /// <summary>Host: a key goes down or up.</summary>
-        public static void SetKey(KeyCode k, bool pressed) { if (pressed) { keysHeld.Add(k); keysDown.Add(k); } else if (keysHeld.Remove(k)) keysUp.Add(k); }
-        internal static void EndFrame() { Array.Clear(down); Array.Clear(up); keysDown.Clear(); keysUp.Clear(); mouseScrollDelta = Vector2.zero; inputString = ""; }
-        internal static void Reset() { EndFrame(); Array.Clear(held); keysHeld.Clear(); touches.Clear(); }
+        internal static void EndFrame() { Array.Clear(down); Array.Clear(up); mouseScrollDelta = Vector2.zero; }
+        internal static void Reset() { EndFrame(); Array.Clear(held); touches.Clear(); }
     }
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
         public Color backgroundColor;
         public float aspect => (float)Screen.width / Screen.height;
         public static Camera main => Engine.Find(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera")
@@ -208,13 +166,11 @@ namespace UnityEngine
     }
 
     public enum CursorMode { Auto, ForceSoftware }
-    public enum CursorLockMode { None, Locked, Confined }
     public static class Cursor
     {
         /// <summary>The texture last set (the shape shown), for the host to print.</summary>
         public static Texture2D current;
         public static bool visible = true;
-        public static CursorLockMode lockState;
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode mode) => current = texture;
     }
 
