@@ -636,7 +636,7 @@ public class SectionManager : MonoBehaviour
 
     public void newName(TextMeshProUGUI text)
     {
-        sectionObject.sectionProperties.name = text.text;
+        sectionObject.sectionProperties.name = text.text.Remove(text.text.Length - 1);
     }
 
     public void SetNewValue()
