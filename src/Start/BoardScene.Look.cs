@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Michsky.UI.ModernUIPack;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using static LobbyScene;
 using static SceneBuilder;
@@ -49,7 +50,7 @@ public static partial class BoardScene
 
     /// <summary>
     /// The note composer (CreateNotePanel) : preview with its text, colour picker, recent and classic colours, shapes,
-    /// the confirm button and the peel-to-send effect on the preview's corners
+    /// the anonymous switch, paste, the confirm button and the peel-to-send effect on the preview's corners
     /// </summary>
     static void BuildComposer(BoxCollider2D closeUI, ClipboardManager clipboard)
     {
@@ -104,22 +105,13 @@ public static partial class BoardScene
         }
         Set(effect, "C", effect.points[3].transform);
 
-        // Confirm : enabled by a text, sends the note (the peel ends on it too)
+        // Confirm : enabled by a text, sends the note (the peel ends on it too); the note's text is pasted
         Button confirm = Button("ConfirmButton", p, 0, -250);
-        ConfirmBtnManager confirmManager = confirm.gameObject.AddComponent<ConfirmBtnManager>();
-        Set(confirmManager, "confirmTextBtn", Text("Label", confirm.transform, "Send"));
-        Set(confirmManager, "confirmBtn", confirm);
-        Set(confirmManager, "confirmInputField", text);
-        Set(confirmManager, "enabledDarkColor", dark);
-        Set(confirmManager, "enabledLightColor", light);
-        Set(confirmManager, "disabledDarkColor", Color.gray);
-        Set(confirmManager, "disabledLightColor", Color.gray);
-        Set(confirmManager, "noteSystemManager", noteSystem);
-        Set(confirmManager, "noteEffect", effect);
-        text.onValueChanged.AddListener(_ => confirmManager.checkInputField());
+        Set(ConfirmManager(text, confirm, "Send"), "noteEffect", effect);
         confirm.onClick.AddListener(creator.Confirm);
         effect.sendButton = confirm;
         Button("PasteButton", p, 150, -180, 100).onClick.AddListener(() => text.text = clipboard.PasteFromClipboard());
+        Set(viewManager, "createNoteInputField", text);
 
         // Preview text colour : black or white after the note's colour (on mobile the field opens the keyboard)
         InputFieldPreviewTextColor previewText = text.gameObject.AddComponent<InputFieldPreviewTextColor>();
@@ -127,18 +119,18 @@ public static partial class BoardScene
         Set(previewText, "colorConverter", colorConverter);
         Set(previewText, "CreateImage", preview);
         Set(previewText, "UpdateImage", canvas.Find("ModifyNotePanel/ModifierCouleurNoteInfo").GetComponent<Image>());
+        UnityAction textColor = () => previewText.UpdatePreviewTextColor(0);
 
         // Colour picker (its hex field), recent colours, classic colours
         ColorPickerExampleScript picker = Ui<ColorPickerExampleScript>("ColorPicker", p, -280, 100, 200, 200);
         TMP_InputField hex = Input("Hex", picker.transform, 0, 60, 180);
         hex.onEndEdit.AddListener(value => ColorUtility.TryParseHtmlString(value, out picker.color));
-        Button("ChooseColorButton", picker.transform, 0, 0).onClick.AddListener(() => { picker.ChooseColorButtonClick(false); previewText.UpdatePreviewTextColor(0); });
+        Button("ChooseColorButton", picker.transform, 0, 0).onClick.AddListener(() => { picker.ChooseColorButtonClick(false); textColor(); });
         ColorPickerSave recent = Ui<ColorPickerSave>("RecentColors", p, -280, -60, 250, 40);
-        recent.colorButtons = ColorButtons(recent.transform, preview, previewText, Color.white, Color.white, Color.white, Color.white, Color.white);
+        recent.colorButtons = ColorButtons(recent.transform, preview, textColor, Color.white, Color.white, Color.white, Color.white, Color.white);
         Set(picker, "notePreview", preview);
         Set(picker, "colorPickerSave", recent);
-        ColorButtons(Ui("ClassicColors", p, -280, -120, 250, 40).transform, preview, previewText,
-            new Color(1, 0.88f, 0.4f), new Color(1, 0.56f, 0.67f), new Color(0.56f, 0.77f, 1), new Color(0.6f, 0.91f, 0.6f), new Color(0.2f, 0.2f, 0.2f));
+        ColorButtons(Ui("ClassicColors", p, -280, -120, 250, 40).transform, preview, textColor, classicColors);
 
         // Shapes : the preview's shape, the note's shape, the peel hint's point
         ChangeShape shapes = Ui<ChangeShape>("Shapes", p, 280, 100, 250, 40);
@@ -146,18 +138,13 @@ public static partial class BoardScene
         shapes.noteBack = back;
         shapes.noteBackMask = mask;
         shapes.noteInputField = text.gameObject;
-        for (int i = 0; i < noteSystem.noteShapes.Count; i++)
-        {
-            int index = i;
-            Button shape = Button("Shape" + i, shapes.transform, -100 + 50 * i, 0, 40);
-            shape.GetComponent<Image>().sprite = noteSystem.noteShapes[i];
-            shape.onClick.AddListener(() => { shapes.ChangeShapeOfNote(index); noteSystem.NewShape(index); effect.changheSignPointPosition(index); });
-        }
+        ShapeButtons(shapes.transform, index => { shapes.ChangeShapeOfNote(index); noteSystem.NewShape(index); effect.changheSignPointPosition(index); });
 
         creator.confirmBtn = confirm;
         creator.newNoteSystemManager = noteSystem;
-        creator.switchAnonym = Ui("AnonymousSwitch", p, 280, -180, 80, 40, typeof(Image), typeof(SwitchManager));
+        creator.switchAnonym = Ui("AnonymousSwitch", p, 280, -180, 80, 40, typeof(Image), typeof(Button), typeof(SwitchManager));
         creator.switchAnonym.GetComponent<SwitchManager>().isOn = false;
+        Text("Label", creator.switchAnonym.transform, "Anonymous", -120, 0);
         creator.colorPicker = picker;
         creator.noteEffect = effect;
         creator.cameraController = cameraController;
@@ -165,23 +152,5 @@ public static partial class BoardScene
         creator.notePreviewBack = back;
         creator.notePreviewBackMask = mask;
         creator.noteText = text;
-    }
-
-    /// <summary>
-    /// A row of colour buttons : a click colours the preview
-    /// </summary>
-    static List<Image> ColorButtons(Transform row, Image preview, InputFieldPreviewTextColor previewText, params Color[] colors)
-    {
-        List<Image> images = new List<Image>();
-        for (int i = 0; i < colors.Length; i++)
-        {
-            Button button = Button("Color" + i, row, -100 + 50 * i, 0, 40);
-            SelectClassicColor select = button.gameObject.AddComponent<SelectClassicColor>();
-            select.color = button.image.color = colors[i];
-            select.notePreview = preview;
-            button.onClick.AddListener(() => { select.SetColor(); previewText.UpdatePreviewTextColor(0); });
-            images.Add(button.image);
-        }
-        return images;
     }
 }

@@ -1,27 +1,23 @@
 using System.Collections.Generic;
-using Michsky.UI.ModernUIPack;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static LobbyScene;
 using static SceneBuilder;
 
 /// <summary>
-/// The note views : the note composer, the modify panel, the note settings, the list of all notes, the anonymous notes'
+/// The note views : the modify panel, the note settings, the list of all notes, the anonymous notes'
 /// notification, undo / redo, and the board's tools (leave, save, QR code, name, background)
 /// </summary>
 public static partial class BoardScene
 {
-    static readonly string[] colorNames = { "Yellow", "Pink", "Blue", "Green", "Orange" };
     static readonly Color[] classicColors = { new Color(1, 0.92f, 0.4f), new Color(1, 0.6f, 0.8f), new Color(0.5f, 0.8f, 1), new Color(0.6f, 0.9f, 0.5f), new Color(1, 0.7f, 0.3f) };
 
     static partial void BuildNoteViews()
     {
-        PanelInformation panels = canvas.GetComponentInChildren<PanelInformation>(true);
-        CreatorNote creator = BuildComposer(panels.panelCreerNote);
-        Button("NewNoteButton", canvas, 860, 300, 80, 80).onClick.AddListener(creator.OpenPanel);
-        Set(viewManager, "createNoteInputField", creator.noteText);
-        BuildModifyPanel(panels.panelModifierNote);
+        BuildModifyPanel(canvas.GetComponentInChildren<PanelInformation>(true).panelModifierNote);
         BuildNoteSettings();
         BuildNoteList();
         BuildAnonymousNotification();
@@ -38,100 +34,6 @@ public static partial class BoardScene
     }
 
     /// <summary>
-    /// The note composer : preview (text on the note, back and mask of the peel effect), colours, shapes, anonymous switch, confirm
-    /// </summary>
-    static CreatorNote BuildComposer(GameObject panel)
-    {
-        Transform p = panel.transform;
-        CreatorNote creator = panel.AddComponent<CreatorNote>();
-        creator.newNoteSystemManager = noteSystem;
-        creator.cameraController = cameraController;
-        creator.notePreview = Ui<Image>("NotePreview", p, 0, 100, 300, 300);
-        creator.notePreviewBack = Inactive(Ui("NoteBack", creator.notePreview.transform, 0, 0, 300, 300, typeof(Image))).GetComponent<Image>();
-        creator.notePreviewBackMask = Inactive(Ui("NoteBackMask", creator.notePreview.transform, 0, 0, 300, 300, typeof(Image))).GetComponent<Image>();
-        creator.noteText = Input("NoteText", creator.notePreview.transform, 0, 0, 150, 148);
-
-        creator.confirmBtn = Button("ConfirmButton", p, 0, -250);
-        creator.confirmBtn.interactable = false;
-        creator.confirmBtn.onClick.AddListener(creator.Confirm);
-        creator.noteEffect = NoteEffect(creator);
-        ConfirmBtnManager confirmManager = ConfirmManager(creator.noteText, creator.confirmBtn, "Publish");
-        Set(confirmManager, "noteEffect", creator.noteEffect);
-        Button close = Button("CloseButton", p, 380, 280, 40);
-        close.onClick.AddListener(creator.ClosePanel);
-        close.onClick.AddListener(() => cameraController.SetCanInteract(true));
-
-        // Colours : the classic ones, the recent ones, the picker's
-        ColorPickerSave recent = Ui<ColorPickerSave>("RecentColors", p, -300, 0, 80, 200);
-        recent.colorButtons = new List<Image>();
-        for (int i = 0; i < 4; i++) recent.colorButtons.Add(ColorButton("Recent" + i, recent.transform, 0, 75 - 50 * i, Color.white, creator.notePreview).GetComponent<Image>());
-        ColorPickerExampleScript picker = Add<ColorPickerExampleScript>("ColorPicker", p);
-        Set(picker, "notePreview", creator.notePreview);
-        Set(picker, "colorPickerSave", recent);
-        creator.colorPicker = picker;
-        for (int i = 0; i < colorNames.Length; i++) ColorButton(colorNames[i], p, -200 + 100 * i, -150, classicColors[i], creator.notePreview);
-
-        // Shapes
-        ChangeShape shapes = Ui<ChangeShape>("Shapes", p, 300, 100, 80, 300);
-        shapes.noteImage = creator.notePreview;
-        shapes.noteBack = creator.notePreviewBack;
-        shapes.noteBackMask = creator.notePreviewBackMask;
-        shapes.noteInputField = creator.noteText.gameObject;
-        for (int i = 0; i < noteSystem.noteShapes.Count; i++)
-        {
-            int index = i;
-            Button shape = ShapeButton(shapes.transform, 0, index);
-            shape.onClick.AddListener(() => shapes.ChangeShapeOfNote(index));
-            shape.onClick.AddListener(() => noteSystem.NewShape(index));
-            shape.onClick.AddListener(() => creator.noteEffect.changheSignPointPosition(index));
-        }
-
-        SwitchManager anonymous = Ui("AnonymousSwitch", p, 250, -250, 80, 40, typeof(Image), typeof(Button), typeof(SwitchManager)).GetComponent<SwitchManager>();
-        anonymous.isOn = false;
-        Text("Label", anonymous.transform, "Anonymous", -120, 0);
-        creator.switchAnonym = anonymous.gameObject;
-        return creator;
-    }
-
-    /// <summary>
-    /// The peel effect of the composer's preview : four corners to drag, their pivots, the corner constraints
-    /// </summary>
-    static NoteEffect NoteEffect(CreatorNote creator)
-    {
-        NoteEffect effect = Ui<NoteEffect>("NoteEffect", creator.notePreview.transform, 0, 0, 300, 300);
-        effect.enabled = false;
-        effect.noteBack = creator.notePreviewBack.gameObject;
-        effect.mask = creator.notePreviewBackMask.transform;
-        effect.sendButton = creator.confirmBtn;
-        effect.signPoint = Ui("SignPoint", effect.transform, 140, -140).transform;
-        Transform pivots = Ui("Pivots", effect.transform).transform;
-        Transform sb = Ui("SB", effect.transform, -150, -150).transform, eb = Ui("EB", effect.transform, 150, -150).transform, st = Ui("ST", effect.transform, 150, 150).transform;
-        string[] corners = { "TopLeft", "TopRight", "BottomLeft", "BottomRight" };
-        List<GameObject> pivotList = new List<GameObject>();
-        for (int i = 0; i < corners.Length; i++) pivotList.Add(Ui(corners[i], pivots, i % 2 == 0 ? -150 : 150, i < 2 ? 150 : -150));
-        for (int i = 0; i < corners.Length; i++)
-        {
-            DragPoint point = Ui(corners[i], effect.transform, i % 2 == 0 ? -150 : 150, i < 2 ? 150 : -150, 40, 40, typeof(Image), typeof(DragPoint)).GetComponent<DragPoint>();
-            point.noteEffect = effect;
-            point.points = pivotList;
-            point.back = effect.noteBack;
-            point.mask = effect.mask.gameObject;
-            point.parent = pivots.gameObject;
-            point.SB = sb;
-            point.EB = eb;
-            point.ST = st;
-            point.originOfPoint = point.transform.localPosition;
-            effect.points.Add(point.GetComponent<Image>());
-        }
-        Set(effect, "C", effect.points[3].transform);
-        Set(effect, "SB", sb);
-        Set(effect, "EB", eb);
-        Set(effect, "ST", st);
-        effect.noteBackPivot = pivotList[3].transform;
-        return effect;
-    }
-
-    /// <summary>
     /// The modify panel of a note : its text, colour and shape, confirm
     /// </summary>
     static void BuildModifyPanel(GameObject panel)
@@ -144,13 +46,8 @@ public static partial class BoardScene
         ConfirmManager(text, confirm, "Modify");
         confirm.onClick.AddListener(() => { noteSystem.ConfirmNote("update"); panel.SetActive(false); });
         Button("CloseButton", p, 380, 280, 40).onClick.AddListener(() => panel.SetActive(false));
-        for (int i = 0; i < colorNames.Length; i++)
-            ColorButton(colorNames[i], p, -200 + 100 * i, -150, classicColors[i], color).onClick.AddListener(() => noteSystem.NewColor(color));
-        for (int i = 0; i < noteSystem.noteShapes.Count; i++)
-        {
-            int index = i;
-            ShapeButton(p, 300, index).onClick.AddListener(() => noteSystem.NewShape(index));
-        }
+        ColorButtons(Ui("ClassicColors", p, -280, -120, 250, 40).transform, color, () => noteSystem.NewColor(color), classicColors);
+        ShapeButtons(Ui("Shapes", p, 280, 100, 250, 40).transform, noteSystem.NewShape);
     }
 
     /// <summary>
@@ -265,6 +162,9 @@ public static partial class BoardScene
     #endregion
 
     #region PARTS
+    /// <summary>
+    /// The confirm button's manager on a field : the button is enabled by a text, its label takes the mode's colour
+    /// </summary>
     static ConfirmBtnManager ConfirmManager(TMP_InputField field, Button confirm, string label)
     {
         ConfirmBtnManager manager = field.gameObject.AddComponent<ConfirmBtnManager>();
@@ -272,30 +172,45 @@ public static partial class BoardScene
         Set(manager, "confirmBtn", confirm);
         Set(manager, "confirmInputField", field);
         Set(manager, "noteSystemManager", noteSystem);
-        Set(manager, "enabledDarkColor", Color.white);
-        Set(manager, "enabledLightColor", Color.black);
+        Set(manager, "enabledDarkColor", dark);
+        Set(manager, "enabledLightColor", light);
         Set(manager, "disabledDarkColor", Color.gray);
         Set(manager, "disabledLightColor", Color.gray);
         field.onValueChanged.AddListener(_ => manager.checkInputField());
         return manager;
     }
 
-    static Button ColorButton(string name, Transform parent, float x, float y, Color color, Image target)
+    /// <summary>
+    /// A row of colour buttons : a click colours the note's image, then does what follows
+    /// </summary>
+    static List<Image> ColorButtons(Transform row, Image target, UnityAction then, params Color[] colors)
     {
-        Button button = Button(name, parent, x, y, 40, 40);
-        button.GetComponent<Image>().color = color;
-        SelectClassicColor select = button.gameObject.AddComponent<SelectClassicColor>();
-        select.color = color;
-        select.notePreview = target;
-        button.onClick.AddListener(select.SetColor);
-        return button;
+        List<Image> images = new List<Image>();
+        for (int i = 0; i < colors.Length; i++)
+        {
+            Button button = Button("Color" + i, row, -100 + 50 * i, 0, 40);
+            SelectClassicColor select = button.gameObject.AddComponent<SelectClassicColor>();
+            select.color = button.image.color = colors[i];
+            select.notePreview = target;
+            button.onClick.AddListener(select.SetColor);
+            button.onClick.AddListener(then);
+            images.Add(button.image);
+        }
+        return images;
     }
 
-    static Button ShapeButton(Transform parent, float x, int index)
+    /// <summary>
+    /// A row of the note shapes' buttons, named after their sprites : a click gives the shape's index
+    /// </summary>
+    static void ShapeButtons(Transform row, UnityAction<int> select)
     {
-        Button button = Button(noteSystem.noteShapes[index].name, parent, x, 100 - 50 * index, 40, 40);
-        button.GetComponent<Image>().sprite = noteSystem.noteShapes[index];
-        return button;
+        for (int i = 0; i < noteSystem.noteShapes.Count; i++)
+        {
+            int index = i;
+            Button shape = Button(noteSystem.noteShapes[i].name, row, -100 + 50 * i, 0, 40);
+            shape.image.sprite = noteSystem.noteShapes[i];
+            shape.onClick.AddListener(() => select(index));
+        }
     }
     #endregion
 }

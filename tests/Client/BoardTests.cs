@@ -61,8 +61,8 @@ namespace UniNote.Tests
         /// <summary>The member's note through the composer; the note of the board at the screen centre.</summary>
         static void Compose(App app, string text, params string[] clicks)
         {
-            app.Do("click Canvas/NewNoteButton");
-            app.Do("type Canvas/CreateNotePanel/NotePreview/NoteText " + text);
+            app.Do("click Canvas/CreateNoteButton");
+            app.Do("type Canvas/CreateNotePanel/Note/NoteText " + text);
             foreach (string click in clicks) app.Do("click Canvas/CreateNotePanel/" + click);
             app.Do("click Canvas/CreateNotePanel/ConfirmButton");
         }
@@ -97,11 +97,11 @@ namespace UniNote.Tests
             var (app, alice) = OnBoard("token-2");
             using var _app = app;
             Assert.Null(App.Find<OrganisatorManager>());
-            app.Do("click Canvas/NewNoteButton");
+            app.Do("click Canvas/CreateNoteButton");
             app.Do("click Canvas/CreateNotePanel/ConfirmButton");
             Assert.Empty(Notes());
             app.Do("click Canvas/CreateNotePanel/CloseButton");
-            Compose(app, "My idea", "Pink", "Shapes/Postit");
+            Compose(app, "My idea", "ClassicColors/Color1", "Shapes/Postit");
             var note = Receive(alice, "new note");
             Assert.Equal(("2#1", "My idea", "#FF99CCFF", 1, "Alice"), ((string)note["id"], (string)note["text"], (string)note["color"], (int)note["shapeIndex"], (string)note["creatorName"]));
             Assert.Equal("Postit", Shown("2#1").GetComponent<SpriteRenderer>().sprite.name);
@@ -151,8 +151,8 @@ namespace UniNote.Tests
             app.Do("type Canvas/ModifyNotePanel/ModifierTextNote");
             Assert.False(Player.Find("Canvas/ModifyNotePanel/ConfirmButton").GetComponent<Button>().interactable);
             app.Do("type Canvas/ModifyNotePanel/ModifierTextNote Better");
-            app.Do("click Canvas/ModifyNotePanel/Green");
-            app.Do("click Canvas/ModifyNotePanel/Cloud");
+            app.Do("click Canvas/ModifyNotePanel/ClassicColors/Color3");
+            app.Do("click Canvas/ModifyNotePanel/Shapes/Cloud");
             app.Do("click Canvas/ModifyNotePanel/ConfirmButton");
             var update = Receive(bruno, "update note");
             Assert.Equal(("Better", "#99E680FF", 3), ((string)update["text"], (string)update["color"], (int)update["shapeIndex"]));
@@ -282,7 +282,7 @@ namespace UniNote.Tests
             Receive(bruno, "new note");
             ClickNote(app, setting: "Modify");
             app.Do("type Canvas/ModifyNotePanel/ModifierTextNote One edited");
-            app.Do("click Canvas/ModifyNotePanel/Cloud");
+            app.Do("click Canvas/ModifyNotePanel/Shapes/Cloud");
             app.Do("click Canvas/ModifyNotePanel/ConfirmButton");
             Receive(bruno, "update note");
             ClickNote(app, setting: "Delete");

@@ -117,7 +117,7 @@ namespace UniNote.Tests
                 app.Do("type " + Composer + "Note/NoteText First");
                 app.Do("type " + Composer + "ColorPicker/Hex #203040");
                 app.Do("click " + Composer + "ColorPicker/ChooseColorButton");
-                app.Do("click " + Composer + "Shapes/Shape1");
+                app.Do("click " + Composer + "Shapes/Postit");
                 Assert.Equal((Color.white, "Postit"), (ColorOf(Composer + "Note/NoteText/Text"), Player.Find(Composer + "Note/NotePreview").GetComponent<Image>().sprite.name));
                 app.Do("click " + Composer + "ConfirmButton");
                 JsonNode note = JsonNode.Parse(App.Receive(bruno, "new note"));
