@@ -83,7 +83,7 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write(message, LogType.Error);
         public static void LogException(Exception e)
         {
-            if (printLogs || true) Console.Error.WriteLine("Exception: " + e);
+            Console.Error.WriteLine("Exception: " + e);
             Application.Log(e.GetType().Name + ": " + e.Message, e.StackTrace, LogType.Exception);
         }
     }
