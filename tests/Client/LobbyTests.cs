@@ -24,6 +24,16 @@ namespace UniNote.Tests
             return App.Find<LobbyManager>();
         }
 
+        /// <summary>Opens the create panel once the member list the lobby asked for at its start has come (the panel lists it when it
+        /// first opens).</summary>
+        static void OpenCreate(App app)
+        {
+            CreateBrainstormPanel panel = Player.Find("Canvas/CreateBrainstormPanel").GetComponent<CreateBrainstormPanel>();
+            var members = typeof(CreateBrainstormPanel).GetField("jsonMembers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.True(App.Until(() => members.GetValue(panel) != null), "no member list");
+            app.Do("click Canvas/CreateButton");
+        }
+
         static BrainstormInfo Widget(int i) => App.Find<LobbyManager>().brainstormGrid.transform.GetChild(i).GetComponent<BrainstormInfo>();
 
         static BrainstormCommentObject[] Comments() => Player.Find("Canvas/RightPanel/CommentsTab/Comments").GetComponentsInChildren<BrainstormCommentObject>();
@@ -142,7 +152,7 @@ namespace UniNote.Tests
             using var app = new App();
             var bruno = Bruno(app);
             Lobby(app, 0);
-            app.Do("click Canvas/CreateButton");
+            OpenCreate(app);
             app.Do("type Canvas/CreateBrainstormPanel/ThemeField Product ideas");
             app.Do("type Canvas/CreateBrainstormPanel/DateField 20-06-2030");
             app.Do("click Canvas/MemberList/Member(Clone)/Toggle");
@@ -358,7 +368,7 @@ namespace UniNote.Tests
             using var app = new App();
             var bruno = Bruno(app);
             Lobby(app, 0);
-            app.Do("click Canvas/CreateButton");
+            OpenCreate(app);
             app.Do("click Canvas/CreateBrainstormPanel/PhotoButton");
             Transform gallery = Player.Find("Canvas/CreateBrainstormPanel/Gallery/Viewport Content").transform;
             Assert.True(App.Until(() => gallery.childCount == 13 && !gallery.GetChild(0).gameObject.activeSelf));
