@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not Unity): the runtime a host drives. Scenes and their roots, messages
-// (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy...), the frame loop, coroutines, timers,
+// (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy...), the frame loop with its layout pass, coroutines, timers,
 // Destroy at frame end, Instantiate's deep copy, Find*, and a main-thread SynchronizationContext.
 // Engine is the host's entry point; the project names it only in its scene building (AddScene, NewPrefab).
 using System;
@@ -128,6 +128,7 @@ namespace UnityEngine
                 RunTimers();
                 RunStarts();
                 beforeUpdate?.Invoke();
+                Layout();
                 SendMouseEvents();
                 foreach (Behaviour b in Live<Behaviour>()) if (b.started && b.isActiveAndEnabled) Call(b, "Update");
                 StepCoroutines();
@@ -163,6 +164,12 @@ namespace UnityEngine
                 Frame(); Thread.Sleep(1);
             }
             return true;
+        }
+
+        /// <summary>The active layout groups place their children (each frame, before the pointer's raycast).</summary>
+        public static void Layout()
+        {
+            foreach (UI.LayoutGroup group in Live<UI.LayoutGroup>()) if (group.isActiveAndEnabled) group.SetLayout();
         }
 
         internal static void After(float seconds, Action action) => timers.Add((time + seconds, action));

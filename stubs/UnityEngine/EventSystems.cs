@@ -231,19 +231,6 @@ namespace UnityEngine.EventSystems
             pointer.pointerPress = null; pointer.pointerDrag = null; pointer.dragging = false;
         }
 
-        /// <summary>Host: a click on that object, as the pointer module sends it (down, up, click) wherever it is.</summary>
-        public static void Click(GameObject go)
-        {
-            EventSystem es = current;
-            var data = new PointerEventData(es) { position = Input.mousePosition, pressPosition = Input.mousePosition, clickCount = 1, eligibleForClick = true };
-            data.pointerCurrentRaycast = data.pointerPressRaycast = new RaycastResult { gameObject = go, screenPosition = data.position };
-            GameObject press = ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown((PointerEventData)d));
-            data.pointerPress = press ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-            GameObject selectable = ExecuteEvents.GetEventHandler<ISelectHandler>(go);
-            if (es != null && selectable != null) es.SetSelectedGameObject(selectable, data);
-            if (data.pointerPress != null) ExecuteEvents.Execute<IPointerUpHandler>(data.pointerPress, data, (h, d) => h.OnPointerUp((PointerEventData)d));
-            ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick((PointerEventData)d));
-        }
         #endregion
     }
 }

@@ -127,18 +127,28 @@ namespace TMPro
         public void AddOptions(List<string> o) { m_Options.AddRange(o.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null) captionText.text = m_Value < m_Options.Count ? m_Options[m_Value].text : ""; }
-        /// <summary>As Unity's: a click opens "Dropdown List", a toggle per option named "Item i: text"; a click on one picks it.</summary>
+        /// <summary>As Unity's: a click opens "Dropdown List", a toggle per option named "Item i: text"; a click on one picks it.
+        /// The list lies under the dropdown (moved up to stay on the screen), over the rest (its canvas sorted first); an item is the
+        /// dropdown's size.</summary>
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) Show(); }
         public void Show()
         {
             if (transform.Find("Dropdown List") != null) return;
-            var list = new GameObject("Dropdown List", typeof(RectTransform));
+            Vector2 size = ((RectTransform)transform).sizeDelta;
+            var list = new GameObject("Dropdown List", typeof(RectTransform), typeof(Canvas), typeof(VerticalLayoutGroup));
             list.transform.SetParent(transform, false);
+            list.GetComponent<Canvas>().sortingOrder = 30000;
+            var area = (RectTransform)list.transform;
+            area.sizeDelta = new Vector2(size.x, size.y * m_Options.Count);
+            area.anchoredPosition = new Vector2(0, -(size.y + area.sizeDelta.y) / 2);
+            float bottom = area.TransformPoint(area.rect.min).y;
+            if (GetComponentInParent<Canvas>().renderMode == RenderMode.ScreenSpaceOverlay && bottom < 0) area.anchoredPosition -= new Vector2(0, bottom / area.lossyScale.y);
             for (int i = 0; i < m_Options.Count; i++)
             {
                 int index = i;
-                var item = new GameObject("Item " + i + ": " + m_Options[i].text, typeof(RectTransform));
+                var item = new GameObject("Item " + i + ": " + m_Options[i].text, typeof(RectTransform), typeof(Image));
                 item.transform.SetParent(list.transform, false);
+                ((RectTransform)item.transform).sizeDelta = size;
                 var toggle = item.AddComponent<Toggle>();
                 toggle.SetIsOnWithoutNotify(i == m_Value);
                 toggle.onValueChanged.AddListener(_ => { value = index; Hide(); });

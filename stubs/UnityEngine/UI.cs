@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (not Unity): uGUI components as plain values and events. Graphics are hit by
-// their RectTransform's rect in screen space (Screen Space - Overlay canvases); nothing is drawn or laid out.
+// their RectTransform's rect in screen space (Screen Space - Overlay canvases); nothing is drawn; layout groups place
+// their children.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +16,12 @@ namespace UnityEngine
         public RenderMode renderMode;
         public Camera worldCamera;
         public int sortingOrder;
+    }
+
+    [Serializable]
+    public class RectOffset
+    {
+        public int left, right, top, bottom;
     }
 
     public class CanvasGroup : Behaviour
@@ -121,17 +128,73 @@ namespace UnityEngine.UI
         public Color effectColor = new Color(0, 0, 0, 0.5f);
     }
 
-    public abstract class LayoutGroup : UIBehaviour { }
-    public class HorizontalLayoutGroup : LayoutGroup { }
-    public class VerticalLayoutGroup : LayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { }
+    /// <summary>Places its active children from its upper left corner, inside the padding, each at its own size (Unity's
+    /// upper left alignment, no child control or expand); the engine lays out the active groups each frame.</summary>
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        public RectOffset padding = new RectOffset();
+
+        internal abstract void SetLayout();
+
+        protected List<RectTransform> Children() => transform.children.OfType<RectTransform>().Where(c => c.gameObject.activeSelf).ToList();
+
+        /// <summary>The child's upper left corner at (x, y) from the group's, inside the padding (y downwards).</summary>
+        protected void Place(RectTransform child, float x, float y)
+        {
+            Rect area = ((RectTransform)transform).rect;
+            Vector2 at = new Vector2(area.xMin + padding.left + x + child.pivot.x * child.sizeDelta.x, area.yMax - padding.top - y - (1 - child.pivot.y) * child.sizeDelta.y);
+            if (child.anchoredPosition != at) child.anchoredPosition = at;
+        }
+    }
+
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        public float spacing;
+    }
+
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+        internal override void SetLayout()
+        {
+            float x = 0;
+            foreach (RectTransform child in Children()) { Place(child, x, 0); x += child.sizeDelta.x + spacing; }
+        }
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+        internal override void SetLayout()
+        {
+            float y = 0;
+            foreach (RectTransform child in Children()) { Place(child, 0, y); y += child.sizeDelta.y + spacing; }
+        }
+    }
+
+    /// <summary>Rows of cells of cellSize (the children take that size), as many columns as the width holds.</summary>
+    public class GridLayoutGroup : LayoutGroup
+    {
+        public Vector2 cellSize = new Vector2(100, 100), spacing;
+
+        internal override void SetLayout()
+        {
+            List<RectTransform> children = Children();
+            float width = ((RectTransform)transform).rect.width - padding.left - padding.right;
+            int columns = Math.Max(1, (int)((width + spacing.x) / (cellSize.x + spacing.x)));
+            for (int i = 0; i < children.Count; i++)
+            {
+                if (children[i].sizeDelta != cellSize) children[i].sizeDelta = cellSize;
+                Place(children[i], i % columns * (cellSize.x + spacing.x), i / columns * (cellSize.y + spacing.y));
+            }
+        }
+    }
 
     public class AspectRatioFitter : UIBehaviour
     {
         public float aspectRatio = 1f;
     }
 
-    /// <summary>Hits the active Graphics with raycastTarget under its canvas whose screen rect holds the point.</summary>
+    /// <summary>Hits the active Graphics with raycastTarget under its canvas whose screen rect holds the point, sorted by the
+    /// order of their nearest canvas (a dropdown's list has its own).</summary>
     public class GraphicRaycaster : BaseRaycaster
     {
         /// <summary>None for a screen space overlay canvas; a world space canvas is seen through its camera (else the main one).</summary>
@@ -146,7 +209,6 @@ namespace UnityEngine.UI
 
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
-            Canvas canvas = GetComponent<Canvas>();
             Camera cam = eventCamera;
             int depth = 0;
             foreach (Graphic g in GetComponentsInChildren<Graphic>())
@@ -157,7 +219,7 @@ namespace UnityEngine.UI
                 if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position, cam)) continue;
                 resultAppendList.Add(new RaycastResult
                 {
-                    gameObject = g.gameObject, module = this, depth = depth, sortingOrder = canvas != null ? canvas.sortingOrder : 0,
+                    gameObject = g.gameObject, module = this, depth = depth, sortingOrder = g.canvas.sortingOrder,
                     screenPosition = eventData.position, worldPosition = eventData.position
                 });
             }
