@@ -45,7 +45,7 @@ public class Player
                     else SceneManager.LoadScene(string.Join(" ", words.Skip(1)));
                     break;
                 case "call": Call(words[1], words.Skip(2).ToArray()); break;
-                case "click": EventSystem.Click(Find(words[1])); break;
+                case "click": Click(words[1]); break;
                 case "type": Find(words[1]).GetComponent<TMP_InputField>().Type(words.Length > 2 ? string.Join(" ", words.Skip(2)) : ""); break;
                 case "mouse": Mouse(words[1], Num(words[2]), Num(words[3]), words.Length > 4 ? words[4] : "left"); break;
                 case "key": Key(words[1]); break;
@@ -127,6 +127,47 @@ public class Player
         if (type == typeof(InputAction.CallbackContext)) return new InputAction.CallbackContext(null, InputActionPhase.Performed);
         if (type.IsEnum) return Enum.Parse(type, arg);
         return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>A left click at the object's centre on the screen, as the mouse there; refused when something else is hit there
+    /// (covered, hidden or off the screen).</summary>
+    static void Click(string path)
+    {
+        GameObject target = Find(path);
+        Engine.Layout();
+        Vector2 point = ScreenCentre(target);
+        GameObject hit = HitAt(point);
+        bool onScreen = point.x >= 0 && point.x < Screen.width && point.y >= 0 && point.y < Screen.height;
+        if (!onScreen || hit == null || !hit.transform.IsChildOf(target.transform))
+            throw new ArgumentException(path + " is not under the pointer (hit: " + (!onScreen ? "off screen" : hit != null ? PathOf(hit.transform) : "nothing") + ")");
+        Mouse("down", point.x, point.y, "left");
+        Engine.Frame();
+        Mouse("up", point.x, point.y, "left");
+    }
+
+    /// <summary>A UI object's rect centre through its root canvas (a world space one through its camera); else the centre of the
+    /// object's 2-D collider, or its position, through the main camera.</summary>
+    static Vector2 ScreenCentre(GameObject go)
+    {
+        Canvas canvas = null;
+        for (Transform t = go.transform; t != null; t = t.parent) canvas = t.GetComponent<Canvas>() ?? canvas;
+        if (go.transform is RectTransform rect && canvas != null)
+        {
+            Vector3 centre = rect.TransformPoint(rect.rect.center);
+            return canvas.renderMode == RenderMode.ScreenSpaceOverlay ? centre : (canvas.worldCamera ?? Camera.main).WorldToScreenPoint(centre);
+        }
+        Collider2D collider = go.GetComponentInChildren<Collider2D>();
+        return Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position);
+    }
+
+    /// <summary>What the mouse hits at that point: the topmost UI, else the 2-D collider that gets OnMouseDown.</summary>
+    static GameObject HitAt(Vector2 point)
+    {
+        var results = new List<RaycastResult>();
+        EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = point }, results);
+        if (results.Count > 0) return results[0].gameObject;
+        Collider2D collider = Camera.main != null ? Physics2D.Raycast(Camera.main.ScreenToWorldPoint(point), Vector2.zero).collider : null;
+        return collider != null ? collider.gameObject : null;
     }
 
     static void Mouse(string action, float x, float y, string button)
