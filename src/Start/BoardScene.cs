@@ -152,9 +152,11 @@ public static partial class BoardScene
         Set(notePanel, "reactionBackground", reactionBackground);
         notePanel.reactionPanel = Inactive(Ui("ReactionPanel", notePanel.transform, 0, 120, 300, 200, typeof(Image)));
         notePanel.reactionUserList = Ui<ReactionUserList>("Users", notePanel.reactionPanel.transform, 0, 0, 300, 160);
+        notePanel.reactionUserList.gameObject.AddComponent<VerticalLayoutGroup>();
         Set(notePanel.reactionUserList, "emojiText", Text("Emoji", notePanel.reactionPanel.transform, "", 0, 90));
         Set(notePanel.reactionUserList, "emojiSprite", Add<SpriteRenderer>("EmojiSprite", notePanel.reactionPanel.transform));
         GameObject user = Prefab("User", typeof(RectTransform), typeof(HorizontalLayoutGroup));
+        user.GetComponent<RectTransform>().sizeDelta = new Vector2(300, 40);
         Text("Name", user.transform);
         Set(notePanel.reactionUserList, "userPrefab", user);
 
@@ -182,7 +184,9 @@ public static partial class BoardScene
         noteViewManager = Ui<NoteViewManager>("NoteView", canvas, -760, 0, 400, 900);
         Set(noteViewManager, "flexibleAnimationController", noteViewManager.gameObject.AddComponent<FlexibleAnimationController>());
         Set(noteViewManager, "colorConverter", colorConverter);
-        Set(noteViewManager, "noteViewsParent", Ui("Notes", noteViewManager.transform, 0, 0, 400, 800, typeof(VerticalLayoutGroup)).transform);
+        Transform notes = Ui("Notes", noteViewManager.transform, 0, 0, 400, 800, typeof(VerticalLayoutGroup)).transform;
+        notes.GetComponent<VerticalLayoutGroup>().spacing = 10;
+        Set(noteViewManager, "noteViewsParent", notes);
 
         Set(cameraController, "notePanel", notePanel);
     }
@@ -251,7 +255,7 @@ public static partial class BoardScene
         SubjectSelector subjectSelector = Ui<SubjectSelector>("SubjectSelector", voteCanvas, 0, 0, 0, 0);
         subjectSelector.voteManagerData = voteManager.voteManagerData;
         subjectSelector.selectSubjectBorder = Slide(Ui("SelectSubjectBorder", subjectSelector.transform, 0, 0, 1920, 1080), 0, 0, -1080, 0).gameObject;
-        subjectSelector.validateBtn = Button("ValidateSubjectsButton", subjectSelector.selectSubjectBorder.transform, 0, -450);
+        subjectSelector.validateBtn = Button("ValidateSubjectsButton", subjectSelector.selectSubjectBorder.transform, 0, -380);
         voteManager.subjectSelector = subjectSelector;
 
         // The vote's panels on the background, one after the other
@@ -294,7 +298,7 @@ public static partial class BoardScene
         viewManager.organisatorPrefab = Prefab("OrganisatorWidget", typeof(OrganisatorManager));
 
         Administrator administrator = Add<Administrator>("Administrator", null);
-        administrator.saveBtn = Inactive(Button("SaveButton", canvas, 860, 500, 120).gameObject);
+        administrator.saveBtn = Inactive(Button("SaveButton", canvas, 720, 500, 120).gameObject);
         client.admin = administrator;
     }
 
@@ -312,13 +316,16 @@ public static partial class BoardScene
         Obj("NoteTMP", n, typeof(RectTransform), typeof(TextMeshPro));
         Add<SpriteRenderer>("Mask", n);
 
-        NoteReaction reactions = Add<NoteReaction>("Reactions", n);
+        // The reactions in a row under the note
+        NoteReaction reactions = Obj("Reactions", n, typeof(RectTransform), typeof(NoteReaction), typeof(HorizontalLayoutGroup)).GetComponent<NoteReaction>();
         reactions.transform.localPosition = new Vector3(0, -0.6f, -1);
+        reactions.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.2f);
+        reactions.GetComponent<HorizontalLayoutGroup>().spacing = 0.05f;
         reactions.noteGestion = note.GetComponent<NoteGestion>();
         reactions.showMoreReaction = Inactive(Obj("ShowMore", reactions.transform, typeof(ShowMoreReaction))).GetComponent<ShowMoreReaction>();
         reactions.hideMoreReaction = Inactive(Obj("HideMore", reactions.transform, typeof(HideMoreReaction))).GetComponent<HideMoreReaction>();
-        GameObject reaction = Prefab("Reaction", typeof(BoxCollider2D), typeof(ReactionObject));
-        reaction.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
+        GameObject reaction = Prefab("Reaction", typeof(RectTransform), typeof(BoxCollider2D), typeof(ReactionObject));
+        reaction.GetComponent<BoxCollider2D>().size = reaction.GetComponent<RectTransform>().sizeDelta = new Vector2(0.2f, 0.2f);
         Set(reaction.GetComponent<ReactionObject>(), "reactionSpriteRenderer", Add<SpriteRenderer>("Emoji", reaction.transform));
         Add<TextMeshPro>("Count", reaction.transform);
         reactions.reactionPrefab = reaction;

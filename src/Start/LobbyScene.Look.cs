@@ -22,7 +22,7 @@ public static partial class LobbyScene
         background.raycastTarget = false;
         background.transform.SetAsFirstSibling();
         LightDark(background, LightDarkObject.Type.Image, light, dark);
-        Button modeButton = Button("LightDarkButton", canvas, 860, 480, 80);
+        Button modeButton = Button("LightDarkButton", canvas, 700, 480, 80);
         modeButton.onClick.AddListener(modeManager.ChangeColor);
         LightDark(modeButton.GetComponent<Image>(), LightDarkObject.Type.Image, dark, light);
         GameObject widget = Object.FindFirstObjectByType<LobbyManager>().brainstormPrefab;

@@ -33,6 +33,10 @@ public static partial class LobbyScene
         search.inputField.onValueChanged.AddListener(_ => search.OnInputChanged());
         GameObject grid = Ui("BrainstormGrid", canvas, -400, 0, 1000, 800, typeof(VerticalLayoutGroup));
         search.brainstormGrid = grid;
+        // The widgets in the middle of the grid; on mobile the details of each widget open under it
+        VerticalLayoutGroup gridLayout = grid.GetComponent<VerticalLayoutGroup>();
+        gridLayout.padding = new RectOffset { left = 50, top = 20 };
+        gridLayout.spacing = AppStart.settings.plateforme == "Mobile" ? 350 : 10;
 
         // Right panel : details of the selected brainstorm
         Transform rightPanel = Inactive(Ui("RightPanel", canvas, 660, 0, 600, 1000, typeof(Image), typeof(RightPanelManager))).transform;
@@ -58,6 +62,7 @@ public static partial class LobbyScene
         Set(lobbyManager, "participantsTab", participantsTab);
         Set(lobbyManager, "commentsTab", commentsTab);
         GameObject comments = Ui("Comments", commentsTab.transform, 0, 30, 560, 240, typeof(VerticalLayoutGroup), typeof(ScrollRectEx));
+        comments.GetComponent<VerticalLayoutGroup>().spacing = 5;
         TMP_InputField commentInput = Input("CommentInputField", commentsTab.transform, -50, -130, 460);
         Button("SendCommentButton", commentsTab.transform, 240, -130, 60).onClick.AddListener(commentsManager.CommentInteraction);
         Set(lobbyManager, "commentInputField", commentInput);
@@ -84,7 +89,7 @@ public static partial class LobbyScene
             react.GetComponent<Image>().sprite = sprite;
             react.onClick.AddListener(() => commentMenu.CommentMenuReactionInteraction(react.gameObject));
         }
-        Transform moreOptions = Ui("MoreOptions", commentMenu.transform, 60, -60, 160, 160, typeof(VerticalLayoutGroup)).transform;
+        Transform moreOptions = Ui("MoreOptions", commentMenu.transform, -100, -100, 160, 160, typeof(VerticalLayoutGroup)).transform;
         Button modify = Button("ModifyOption", moreOptions, 0, 0), answer = Button("AnswerOption", moreOptions, 0, 0), delete = Button("DeleteOption", moreOptions, 0, 0);
         modify.onClick.AddListener(commentMenu.CommentMenuModificationInteraction);
         answer.onClick.AddListener(commentMenu.CommentMenuAnswerInteraction);
@@ -164,13 +169,14 @@ public static partial class LobbyScene
     /// </summary>
     static CreateBrainstormPanel BuildCreatePanel(Transform canvas, LobbyManager lobbyManager)
     {
-        // The member list starts with the scene (it clears its children then), the panel when it is opened
-        MemberSelectorManager members = Ui<MemberSelectorManager>("MemberList", canvas, 300, 0, 300, 600);
+        // The member list starts with the scene (it clears its children then), the panel when it is opened; the list lies over the panel
+        MemberSelectorManager members = Ui<MemberSelectorManager>("MemberList", canvas, 300, -150, 300, 600);
         members.gameObject.AddComponent<VerticalLayoutGroup>();
         members.prefabMember = MemberPrefab();
 
         GameObject panelObject = Inactive(Ui("CreateBrainstormPanel", canvas, 0, 0, 900, 900, typeof(Image), typeof(CreateBrainstormPanel)));
         CreateBrainstormPanel panel = panelObject.GetComponent<CreateBrainstormPanel>();
+        members.transform.SetAsLastSibling();
         Transform p = panelObject.transform;
         GameObject fond = Ui("Fond", p, 0, 0, 400, 900, typeof(Image), typeof(FlexibleAnimationController));
         Set(panel, "fondPanel", fond.GetComponent<FlexibleAnimationController>());
@@ -189,6 +195,7 @@ public static partial class LobbyScene
         panel.brainstormMinute = Dropdown("MinuteDropdown", p, 230, 180, minutes.ToArray());
 
         ChooseBrainstormBkgd backgrounds = Ui<ChooseBrainstormBkgd>("Backgrounds", p, 0, 100, 600, 60);
+        backgrounds.gameObject.AddComponent<HorizontalLayoutGroup>().spacing = 20;
         List<GameObject> marks = new List<GameObject>();
         string[] names = { "Empty", "SWOT", "Kanban" };
         for (int i = 0; i < names.Length; i++)
@@ -208,6 +215,8 @@ public static partial class LobbyScene
         // Gallery of photos
         GameObject container = Inactive(Ui("Gallery", p, 0, -200, 800, 300));
         GameObject content = Ui("Viewport Content", container.transform, 0, 0, 800, 300, typeof(GridLayoutGroup));
+        content.GetComponent<GridLayoutGroup>().cellSize = new Vector2(120, 80);
+        content.GetComponent<GridLayoutGroup>().spacing = new Vector2(10, 10);
         GameObject loading = Inactive(Ui("LoadingIndicator", content.transform, 0, 0, 40, 40, typeof(Image)));
         GameObject preview = Inactive(Ui("Preview", p, 300, 330, 200, 120, typeof(RawImage)));
         GalleryExampleScript gallery = container.AddComponent<GalleryExampleScript>();
@@ -245,21 +254,24 @@ public static partial class LobbyScene
         info.started = Ui("Started", w, 400, 0, 40, 40, typeof(Image));
         info.cancel = Ui("Cancel", w, 400, 0, 40, 40, typeof(Image));
 
-        // Mobile : the details open inside the widget
+        // Mobile : the details open under the widget
         Transform details = Ui("Details", w, 0, -200, 900, 300).transform;
+        details.gameObject.SetActive(AppStart.settings.plateforme == "Mobile");
         info.btnsObject = Inactive(Ui("InvitationButtons", details, 0, 120, 400, 40));
         Button("AcceptButton", info.btnsObject.transform, -100, 0);
         Button("DeclineButton", info.btnsObject.transform, 100, 0);
         info.btnJoin = Button("JoinButton", details, 0, 120).gameObject;
         info.participantParent = Ui("Participants", details, -250, 0, 400, 200, typeof(VerticalLayoutGroup)).transform;
         info.commentParent = Ui("Comments", details, 250, 0, 400, 200, typeof(VerticalLayoutGroup), typeof(ScrollRectEx)).transform;
-        info.commentInputField = Input("CommentInputField", details, 250, -120);
+        info.commentParent.GetComponent<VerticalLayoutGroup>().spacing = 5;
+        info.commentInputField = Input("CommentInputField", details, 250, -180);
         return widget;
     }
 
     static GameObject ParticipantPrefab()
     {
         GameObject participant = Prefab("Participant", typeof(RectTransform), typeof(BrainstormParticipantObject));
+        participant.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 40);
         BrainstormParticipantObject participantObject = participant.GetComponent<BrainstormParticipantObject>();
         participantObject.participantImage = Ui<Image>("Image", participant.transform, -200, 0, 40, 40);
         participantObject.participantName = Text("Name", participant.transform, "", 0, 0);
@@ -289,11 +301,12 @@ public static partial class LobbyScene
         commentObject.answerCommentText = Text("Text", commentObject.answerComment.transform, "", 0, -25);
         commentObject.menuAnchor = Ui("MenuAnchor", c, 250, 30).transform;
 
-        BrainstormCommentReaction reactions = Ui<BrainstormCommentReaction>("Reactions", c, 0, -45, 540, 30);
+        BrainstormCommentReaction reactions = Ui<BrainstormCommentReaction>("Reactions", c, 0, -25, 540, 30);
         reactions.gameObject.AddComponent<HorizontalLayoutGroup>();
         Set(reactions, "commentObject", commentObject);
         commentObject.commentReaction = reactions;
         GameObject reaction = Prefab("Reaction", typeof(RectTransform), typeof(Image), typeof(Button), typeof(CommentReactionUIObject));
+        reaction.GetComponent<RectTransform>().sizeDelta = new Vector2(60, 30);
         reaction.GetComponent<CommentReactionUIObject>().reactionImage = Ui<Image>("ReactionImage", reaction.transform, -10, 0, 20, 20);
         Text("Count", reaction.transform, "", 15, 0);
         reactions.reactionPrefab = reaction;
@@ -306,8 +319,9 @@ public static partial class LobbyScene
     static GameObject MemberPrefab()
     {
         GameObject member = Prefab("Member", typeof(RectTransform), typeof(MemberSelector));
+        member.GetComponent<RectTransform>().sizeDelta = new Vector2(300, 40);
         MemberSelector selector = member.GetComponent<MemberSelector>();
-        selector.toggle = Ui<Toggle>("Toggle", member.transform, -60, 0, 160, 40);
+        selector.toggle = Ui("Toggle", member.transform, -60, 0, 160, 40, typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
         Text("Label", selector.toggle.transform);
         selector.dropdown = Dropdown("RoleDropdown", member.transform, 100, 0, "Participant", "Manager");
         return member;

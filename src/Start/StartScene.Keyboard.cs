@@ -39,7 +39,7 @@ public static partial class StartScene
         backspace.name = "Backspace";
         backspace.GetComponent<Button>().onClick.RemoveAllListeners();
         backspace.GetComponent<Button>().onClick.AddListener(backspace.DeleteLetter);
-        Button("CloseKey", keyboard, 550, 110, 60, 60).onClick.AddListener(keyboardManager.CloseKeyboard);
+        Button("CloseKey", keyboard, 630, 110, 60, 60).onClick.AddListener(keyboardManager.CloseKeyboard);
 
         // Emoji panel : a container each category; the emoji keys are made on its first opening
         GameObject emojiPanel = Inactive(Ui("EmojiPanel", keyboard, 0, 20, 1200, 220, typeof(Image), typeof(EmojiKeyboardLoader)));
