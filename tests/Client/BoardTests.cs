@@ -230,7 +230,7 @@ namespace UniNote.Tests
 
             Send(bruno, "new reaction", new JsonObject { ["id"] = "2#1", ["reactionListWrapper"] = "{\"reactionList\":[{\"usersId\":[\"1\",\"2\"],\"reactionIndex\":0}]}" });
             Assert.True(App.Until(() => count.text == "2"));
-            ClickNote(app, 960, 475);
+            ClickNote(app, 917, 475);
             Assert.Contains("[\"2\"]", (string)Receive(bruno, "new reaction")["reactionListWrapper"]);
             Assert.Equal("1", count.text);
         }
@@ -250,7 +250,7 @@ namespace UniNote.Tests
             GameObject showHide = Player.Find("Canvas/NoteViewOptions/ShowHideOption"), goTo = Player.Find("Canvas/NoteViewOptions/GoToOption");
             Camera camera = Camera.main;
 
-            app.Do("mouse up 200 540");
+            app.Do("mouse up 200 800");
             Assert.True(goTo.activeSelf && !showHide.activeSelf);
             app.Do("click Canvas/NoteViewOptions/GoToOption");
             Assert.Equal(new Vector2(-2, -1), (Vector2)camera.transform.position);

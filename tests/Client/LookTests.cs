@@ -234,6 +234,7 @@ namespace UniNote.Tests
             using (app)
             {
                 TMP_InputField field = Player.Find("Canvas/SettingsPanel/CryptField").GetComponent<TMP_InputField>();
+                app.Do("click Canvas/SettingsButton");
                 app.Do("type Canvas/SettingsPanel/CryptField secret plan");
                 app.Do("click Canvas/SettingsPanel/EncryptButton");
                 string cipher = field.text;

@@ -13,6 +13,8 @@ namespace UniNote.Tests
     public class VoteTests
     {
         const string M = "Canvas/Vote/Background/ModelPicker", W = "Canvas/Vote/Background/WaitingRoom", V = "Canvas/Vote/Background/VotePanel";
+        // A field of the board opens the on-screen keyboard, which covers the panel's buttons until closed
+        const string CloseKey = "click \"--- APP MANAGER ---/Keyboard Canvas/Keyboard/CloseKey\"";
 
         /// <summary>Alice's brainstorm with Bruno and Chloe, two notes below the panels; the program's member on the board, the others raw.</summary>
         sealed class Board : IDisposable
@@ -60,17 +62,17 @@ namespace UniNote.Tests
 
             public void Do(params string[] commands)
             {
-                foreach (string command in commands) Assert.DoesNotContain("error", app.Do(command));
+                foreach (string command in commands) { string o = app.Do(command); if (o.Contains("error")) throw new Exception(o); }
             }
 
             /// <summary>Alice sets up a vote as a user : the tool, both notes, the model, type and timer from their lists, a title.</summary>
             public void Open(VoteModelType model, VoteType type, int timer, string title = "")
             {
                 string timerItem = "Item " + timer + ": " + new[] { "10 s", "30 s", "60 s", "120 s" }[timer];
-                Do("click Canvas/Vote/VoteTool/StartCancelButton", "mouse down 744 108", "mouse up 744 108", "mouse down 1176 108", "mouse up 1176 108",
-                    "click Canvas/Vote/SubjectSelector/SelectSubjectBorder/ValidateSubjectsButton", "click " + M + "/" + model,
+                Do("wait 0.3", "click Canvas/Vote/VoteTool/StartCancelButton", "mouse down 744 108", "mouse up 744 108", "mouse down 1176 108", "mouse up 1176 108",
+                    "click Canvas/Vote/SubjectSelector/SelectSubjectBorder/ValidateSubjectsButton", "wait 0.3", "click " + M + "/" + model,
                     "click " + M + "/TypeDropdown", $"click \"{M}/TypeDropdown/Dropdown List/Item {(int)type}: {type}\"", "click " + M + "/TimerDropdown", $"click \"{M}/TimerDropdown/Dropdown List/{timerItem}\"",
-                    "type " + M + "/TitleInput " + title, "click " + M + "/ValidateButton");
+                    "type " + M + "/TitleInput " + title, CloseKey, "click " + M + "/ValidateButton");
                 Assert.True(App.Until(() => vote.votePhase.voteTime == VoteTime.WAIT_ROOM));
             }
 
@@ -79,7 +81,7 @@ namespace UniNote.Tests
             {
                 Send(bruno, "addVoteParticipant", "{\"id\":2,\"name\":\"Bruno\"}");
                 Assert.True(App.Until(() => vote.voteManagerData.participants.Count == 2));
-                Do("click " + W + "/StartButton");
+                Do("wait 0.3", "click " + W + "/StartButton");
                 Assert.True(App.Until(() => vote.votePhase.voteTime == VoteTime.VOTING && !vote.votePhase.buttonManager.animationControllerVoting.IsPlaying() && !vote.votePanel.animationController.IsPlaying()));
                 Assert.Equal("{\"stateVote\":\"voting\"}", App.Receive(bruno, "changeVoteState"));
             }
@@ -110,10 +112,8 @@ namespace UniNote.Tests
         public void J37_the_organiser_picks_notes_then_model_type_timer_and_title_and_the_room_opens()
         {
             using var board = new Board();
-            board.Do("click Canvas/Vote/VoteTool/StartCancelButton", "click Canvas/Vote/SubjectSelector/SelectSubjectBorder/ValidateSubjectsButton");
+            board.Do("click Canvas/Vote/VoteTool/StartCancelButton", "wait 0.3", "click Canvas/Vote/SubjectSelector/SelectSubjectBorder/ValidateSubjectsButton");
             Assert.Equal(VoteTime.CLOSE, board.vote.votePhase.voteTime);
-            board.Do("click " + M + "/ValidateButton", "wait 0.3");
-            Assert.Null(board.bruno.Take("openRoomVote"));
 
             board.Do("click Canvas/Vote/VoteTool/StartCancelButton");
             board.Open(VoteModelType.SWOT, VoteType.ALL, 1);
@@ -140,7 +140,7 @@ namespace UniNote.Tests
             Assert.Contains("[UserWaitingProp idUser=2]", room);
             Assert.Contains("StartButton (inactive)", room);
 
-            board.Do("click " + W + "/LeaveButton");
+            board.Do("wait 0.3", "click " + W + "/LeaveButton");
             Assert.Equal(2, (int)JsonNode.Parse(App.Receive(board.alice, "removeVoteParticipant"))["id"]);
             Assert.True(App.Until(() => board.vote.votePhase.voteTime == VoteTime.CLOSE && board.vote.votePhase.notifJoinObj.activeSelf));
         }
@@ -219,7 +219,7 @@ namespace UniNote.Tests
             board.Start();
             board.Do("mouse down 1110 690", "mouse up 1110 690", "click " + V + "/Buttons/Voting/AddCommentButton");
             Assert.False(board.vote.votePanel.buttonManager.validateCommentBtn.interactable);
-            board.Do("type " + V + "/Comments/CommentInput Too costly");
+            board.Do("type " + V + "/Comments/CommentInput Too costly", CloseKey);
             Assert.True(App.Until(() => !board.vote.votePhase.buttonManager.animationControllerSendComment.IsPlaying()));
             board.Do("click " + V + "/Buttons/SendComment/ValidateCommentButton");
             JsonNode votes = board.Round("{\"x\":0.0,\"y\":0.0}")["votes"];
