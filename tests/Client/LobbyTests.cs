@@ -330,8 +330,12 @@ namespace UniNote.Tests
             var brainstorm = Create(app);
             string root = (string)Comment(app, "token-1", brainstorm, "Budget")["idComment"];
             string answer = (string)Comment(app, "token-2", brainstorm, "Agreed", root)["idComment"];
+            var later = Comment(app, "token-2", brainstorm, "Later");
             Comment(app, "token-1", brainstorm, "Timing");
-            Select(app, 3);
+            Select(app, 4);
+            var his = Sync(() => app.server.Rest("token-2", "brainstorms/comments/delete.php", ("idBrainstorm", brainstorm["idBrainstorm"].ToString()), ("idComment", later["idComment"].ToString())));
+            Sync(() => bruno.Send("delete brainstorm comment", new JsonObject { ["brainstormCode"] = (string)brainstorm["code"], ["comments"] = his.ToJsonString() }));
+            Assert.True(App.Until(() => Comments().Length == 3));
             Hover(Comments()[0]);
             app.Do("click Canvas/CommentMenu/MoreOptions/DeleteOption");
             var gone = JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "delete brainstorm comment"))["comments"]).AsArray();

@@ -538,6 +538,7 @@ public class BrainstormCommentsManager : MonoBehaviour
                                 .transform.GetChild(k + i)
                                 .gameObject;
 
+                            actualCommentProperties = brainstormInfo.commentsList[k];
                             brainstormInfo.commentsList.Remove(brainstormInfo.commentsList[k]);
                             break;
                         }
