@@ -364,6 +364,14 @@ namespace UniNote.Tests
             Sync(() => app.server.Rest("token-2", "brainstorms/comments/reaction/update.php", ("idReact", "1"), ("idComment", id)));
             Sync(() => bruno.Send("new comment reaction", new JsonObject { ["idComment"] = id, ["brainstormCode"] = (string)brainstorm["code"] }));
             Assert.True(App.Until(() => chips.GetChild(0).GetComponentInChildren<TMPro.TMP_Text>().text == "2"));
+            app.Do("click Canvas/RightPanel/CommentsTab/Comments/Comment(Clone)/Reactions/Reaction(Clone)");
+            Assert.True(App.Until(() => chips.childCount == 1 && chips.GetChild(0).GetComponentInChildren<TMPro.TMP_Text>().text == "1"));
+            Sync(() => app.server.Rest("token-2", "brainstorms/comments/reaction/update.php", ("idReact", "2"), ("idComment", id)));
+            Sync(() => bruno.Send("new comment reaction", new JsonObject { ["idComment"] = id, ["brainstormCode"] = (string)brainstorm["code"] }));
+            Assert.True(App.Until(() => chips.childCount == 2));
+            Assert.Equal("Love", chips.GetChild(1).GetComponent<CommentReactionUIObject>().reactionImage.sprite?.name);
+            app.Do("click Canvas/RightPanel/CommentsTab/Comments/Comment(Clone)/Reactions/Reaction(Clone)[1]");
+            Assert.True(App.Until(() => chips.GetChild(1).GetComponentInChildren<TMPro.TMP_Text>().text == "2"));
         }
 
         [Fact]

@@ -68,10 +68,11 @@ public class BrainstormCommentReaction : MonoBehaviour
                 commentObject.properties.reactionListWrapper.reactionList.Add(
                     reactionReceived.reactionList[i]
                 );
-                GameObject newReaction = Instantiate(reactionPrefab, transform);
-                newReaction.GetComponentInChildren<TextMeshProUGUI>().text = reactionReceived
-                    .reactionList[i]
-                    .usersId.Count.ToString();
+                NewReaction(
+                    brainstormCommentsManager.commentReactionSprites[reactionReceived.reactionList[i].reactionIndex],
+                    reactionReceived.reactionList[i].usersId,
+                    true
+                );
                 break;
             }
         }
@@ -115,6 +116,7 @@ public class BrainstormCommentReaction : MonoBehaviour
                     .GetChild(i)
                     .GetComponentInChildren<TextMeshProUGUI>()!
                     .text = reactionReceived.reactionList[i].usersId.Count.ToString();
+                commentObject.properties.reactionListWrapper.reactionList[i] = reactionReceived.reactionList[i];
                 break;
             }
     }
