@@ -243,6 +243,8 @@ namespace UniNote.Tests
             app.Do("click Canvas/RightPanel/InvitationButtons/AcceptButton");
             Assert.True(App.Until(() => Player.Find("Canvas/RightPanel/JoinButton").activeSelf));
             Assert.Equal(2, State(accepted));
+            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+            Assert.True(Player.Find("Canvas/RightPanel/JoinButton").activeSelf);
         }
 
         [Fact]

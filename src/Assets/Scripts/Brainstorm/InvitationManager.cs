@@ -49,6 +49,7 @@ public class InvitationManager : MonoBehaviour
     public void CallbackAccept(string message, SerializableDictionary<string, string> argument)
     {
         Debug.Log("Invitation accepted " + message);
+        lobbyManager.actualBrainstormProperties.idInvState = 2;
         btnJoin.SetActive(true);
     }
 
