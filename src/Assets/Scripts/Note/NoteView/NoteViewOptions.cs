@@ -27,9 +27,9 @@ public class NoteViewOptions : MonoBehaviour
             return;
         }
 
+        showHideOption.SetActive(uiNote.isMine);
         if (uiNote.isMine)
         {
-            showHideOption.SetActive(true);
             showHideTMP.text = uiNote.isVisible == true? "Hide note" : "Show note";
             showHideSprites[0].SetActive(uiNote.isVisible);
             showHideSprites[1].SetActive(!uiNote.isVisible);
