@@ -294,6 +294,7 @@ namespace UniNote.Tests
 
             app.Do("click Canvas/UndoButton");
             Assert.Equal("One edited", (string)Receive(bruno, "new note")["text"]);
+            Assert.True(Assert.Single(App.Find<NoteViewManager>().noteViewNotesList, note => note.id == "1#2").isVisible);
             app.Do("wait 0.4");
             app.Do("click Canvas/UndoButton");
             var undone = Receive(bruno, "update note");

@@ -64,6 +64,7 @@ public class Undo_Redo : MonoBehaviour
                             tempUndoRedoList.action = "destroy note";
 
                             noteSystemManager.SetNewNoteProperties(actualList[actualList.Count - 1].noteProperties, true);
+                            noteSystemManager.noteViewManager.RemoveNoteInList(noteSystemManager.noteViewManager.noteViewNotesList.Find(note => note.id == actualList[actualList.Count - 1].noteProperties.id));
                             noteSystemManager.CreateNote(true);
                             GameObject createdNote = noteSystemManager.notesDictionary[actualList[actualList.Count - 1].noteProperties.id];
                             undoList.Concat(redoList).Where(undoRedo => ReferenceEquals(undoRedo.gameObject, actualList[actualList.Count - 1].gameObject)).ToList().ForEach(undoRedo => undoRedo.gameObject = createdNote);
