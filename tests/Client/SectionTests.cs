@@ -179,6 +179,9 @@ namespace UniNote.Tests
             Assert.Equal(Board.Root("--- NOTES ---"), Board.Note("1#1").transform.parent);
             Assert.Equal(Board.Root("--- SECTIONS ---"), Board.Section("1#Section2").transform.parent);
             Near(-4.26f, 1.48f, Board.Note("1#1").transform.position);
+            Assert.False(Board.Section("1#Section2").inSection);
+            board.Drag(474, 735, 600, 595);
+            Assert.Equal(Board.Section("1#Section2").notesParentInSection, Board.Note("1#1").transform.parent);
         }
 
         [Fact]

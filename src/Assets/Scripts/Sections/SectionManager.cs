@@ -677,10 +677,13 @@ public class SectionManager : MonoBehaviour
             {
                 sectionObject.notesParentInSection.GetChild(i).GetComponent<SectionObject>().sectionProperties.parentId = string.Empty;
                 sectionObject.notesParentInSection.GetChild(i).GetComponent<SectionObject>().actualSectionParent = sectionParent.transform;
+                sectionObject.notesParentInSection.GetChild(i).GetComponent<SectionObject>().inSection = false;
             }
             else
             {
                 sectionObject.notesParentInSection.GetChild(i).GetComponent<NoteGestion>().note.parentId = string.Empty;
+                sectionObject.notesParentInSection.GetChild(i).GetComponent<NoteMovement>().noteInSection = false;
+                sectionObject.notesParentInSection.GetChild(i).GetComponent<NoteMovement>().actualSectionObject = null;
             }
 
 
