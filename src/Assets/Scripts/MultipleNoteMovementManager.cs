@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -57,12 +58,23 @@ public class MultipleNoteMovementManager : MonoBehaviour
     {
         cameraController.SetCanMove(true);
 
-        // Commit the position of each note on the board
+        // The selection goes back to the origin, its notes staying where they are let go (for the others too, below)
+        MultipleNoteParentProperties parentProperties = multipleNoteSelectionManager.multipleNoteGestion.parentProperties;
+        Vector3 moved = selectedNoteParent.transform.position;
+        selectedNoteParent.transform.position = parentProperties.parentPos = new Vector3(0, 0, moved.z);
+        parentProperties.notesId.Clear();
+
+        // Commit the position of each note on the board, stored and sent to the others as a single note's release
         foreach (GameObject note in multipleNoteSelectionManager.listOfSelectedNotes)
         {
+            note.transform.position += new Vector3(moved.x, moved.y, 0);
             NewNoteProperties noteProperties = note.GetComponent<NoteGestion>().note;
             noteProperties.position = multipleNoteSelectionManager.defaultNoteParent.transform.InverseTransformPoint(note.transform.position);
+            parentProperties.notesId.Add(noteProperties.id);
+            JObject position = new JObject { ["x"] = (float)System.Math.Round(noteProperties.position.x, 2), ["y"] = (float)System.Math.Round(noteProperties.position.y, 2), ["z"] = noteProperties.position.z };
+            ws.SendData(JsonUtility.ToJson(new DataEmit { action = "release note", properties = new JObject { ["id"] = noteProperties.id, ["position"] = position, ["isPicked"] = false }.ToString() }));
         }
+        ws.SendData(JsonUtility.ToJson(new DataEmit { action = "update parent pos", properties = JsonUtility.ToJson(parentProperties) }));
         multipleNoteSelectionManager.ResizeArea();
     }
 }
