@@ -295,11 +295,13 @@ namespace UniNote.Tests
                 Send(bruno, "addVoteParticipant", "{\"id\":2,\"name\":\"Bruno\"}");
                 for (int i = 0; i < 3; i++) App.Receive(b.alice, "addVoteParticipant");
                 Send(b.alice, "changeVoteState", "{\"stateVote\":\"voting\"}");
+                Send(b.alice, "newTimeElapsed", "{\"time\":50}");
                 Send(b.alice, "newVote", Ballot(1, 0, 0, 0, "1"));
                 App.Receive(b.alice, "noMoreVote");
             });
             Assert.True(App.Until(() => board.vote.votePhase.voteTime == VoteTime.VOTING));
             Assert.Equal("Idea one", board.vote.votePanel.subjectNameTxt.text);
+            Assert.InRange(int.Parse(board.vote.votePanel.timerTxt.GetComponent<TMPro.TMP_Text>().text), 45, 50);
             Assert.Equal(("Budget", 3), (board.vote.voteTool.titleVote.text, board.vote.votePanel.userBubbleManager.userBubbles.Count));
             Assert.True(App.Until(() => !board.vote.votePhase.buttonManager.animationControllerVoting.IsPlaying()));
             board.Do("click \"" + V + "/Categories/POID_TOP(Clone)/Choice 4\"", "click " + V + "/Buttons/Voting/ValidateVoteButton");

@@ -56,8 +56,7 @@ public class VotePhase : MonoBehaviour
                 voteManager.voteManagerData.SetTypeVote(data.voteType);
                 voteManager.voteManagerData.SetModelVote(data.modelType);
                 voteManager.voteManagerData.SetSubject(data.subjects);
-                voteManager.votePanel.timerDuration = data.timerMax;
-                voteManager.votePanel.timeLeft = data.timerAct;
+                voteManager.votePanel.timerDuration = data.timerAct; // the running round goes on from the server's time, the next ones from timerMax (below)
                 voteManager.voteManagerData.idVoteViewer = data.idVoteViewer;
 
                 voteManager.waitingRoom.SetParticipants(data.participants);
@@ -90,6 +89,7 @@ public class VotePhase : MonoBehaviour
                         EndPhase();
                         break;
                 }
+                voteManager.votePanel.timerDuration = data.timerMax;
             }
         }
 
