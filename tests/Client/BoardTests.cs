@@ -260,6 +260,9 @@ namespace UniNote.Tests
             Assert.Equal(new Vector2(2, 1), (Vector2)camera.transform.position);
             app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)");
             Assert.False(goTo.activeSelf);
+            app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)");
+            app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)[1]");
+            Assert.True(goTo.activeSelf && !showHide.activeSelf);
 
             Send(bruno, "update note", new JsonObject { ["id"] = "2#1", ["text"] = "His better" });
             Assert.True(App.Until(() => UnityEngine.Object.FindObjectsOfType<UiNotesObject>().Any(item => item.noteTMP.text == "His better")));
@@ -291,6 +294,7 @@ namespace UniNote.Tests
 
             app.Do("click Canvas/UndoButton");
             Assert.Equal("One edited", (string)Receive(bruno, "new note")["text"]);
+            Assert.True(Assert.Single(App.Find<NoteViewManager>().noteViewNotesList, note => note.id == "1#2").isVisible);
             app.Do("wait 0.4");
             app.Do("click Canvas/UndoButton");
             var undone = Receive(bruno, "update note");

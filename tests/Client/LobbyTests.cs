@@ -243,6 +243,8 @@ namespace UniNote.Tests
             app.Do("click Canvas/RightPanel/InvitationButtons/AcceptButton");
             Assert.True(App.Until(() => Player.Find("Canvas/RightPanel/JoinButton").activeSelf));
             Assert.Equal(2, State(accepted));
+            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+            Assert.True(Player.Find("Canvas/RightPanel/JoinButton").activeSelf);
         }
 
         [Fact]
@@ -330,8 +332,12 @@ namespace UniNote.Tests
             var brainstorm = Create(app);
             string root = (string)Comment(app, "token-1", brainstorm, "Budget")["idComment"];
             string answer = (string)Comment(app, "token-2", brainstorm, "Agreed", root)["idComment"];
+            var later = Comment(app, "token-2", brainstorm, "Later");
             Comment(app, "token-1", brainstorm, "Timing");
-            Select(app, 3);
+            Select(app, 4);
+            var his = Sync(() => app.server.Rest("token-2", "brainstorms/comments/delete.php", ("idBrainstorm", brainstorm["idBrainstorm"].ToString()), ("idComment", later["idComment"].ToString())));
+            Sync(() => bruno.Send("delete brainstorm comment", new JsonObject { ["brainstormCode"] = (string)brainstorm["code"], ["comments"] = his.ToJsonString() }));
+            Assert.True(App.Until(() => Comments().Length == 3));
             Hover(Comments()[0]);
             app.Do("click Canvas/CommentMenu/MoreOptions/DeleteOption");
             var gone = JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "delete brainstorm comment"))["comments"]).AsArray();
@@ -360,6 +366,14 @@ namespace UniNote.Tests
             Sync(() => app.server.Rest("token-2", "brainstorms/comments/reaction/update.php", ("idReact", "1"), ("idComment", id)));
             Sync(() => bruno.Send("new comment reaction", new JsonObject { ["idComment"] = id, ["brainstormCode"] = (string)brainstorm["code"] }));
             Assert.True(App.Until(() => chips.GetChild(0).GetComponentInChildren<TMPro.TMP_Text>().text == "2"));
+            app.Do("click Canvas/RightPanel/CommentsTab/Comments/Comment(Clone)/Reactions/Reaction(Clone)");
+            Assert.True(App.Until(() => chips.childCount == 1 && chips.GetChild(0).GetComponentInChildren<TMPro.TMP_Text>().text == "1"));
+            Sync(() => app.server.Rest("token-2", "brainstorms/comments/reaction/update.php", ("idReact", "2"), ("idComment", id)));
+            Sync(() => bruno.Send("new comment reaction", new JsonObject { ["idComment"] = id, ["brainstormCode"] = (string)brainstorm["code"] }));
+            Assert.True(App.Until(() => chips.childCount == 2));
+            Assert.Equal("Love", chips.GetChild(1).GetComponent<CommentReactionUIObject>().reactionImage.sprite?.name);
+            app.Do("click Canvas/RightPanel/CommentsTab/Comments/Comment(Clone)/Reactions/Reaction(Clone)[1]");
+            Assert.True(App.Until(() => chips.GetChild(1).GetComponentInChildren<TMPro.TMP_Text>().text == "2"));
         }
 
         [Fact]

@@ -179,6 +179,9 @@ namespace UniNote.Tests
             Assert.Equal(Board.Root("--- NOTES ---"), Board.Note("1#1").transform.parent);
             Assert.Equal(Board.Root("--- SECTIONS ---"), Board.Section("1#Section2").transform.parent);
             Near(-4.26f, 1.48f, Board.Note("1#1").transform.position);
+            Assert.False(Board.Section("1#Section2").inSection);
+            board.Drag(474, 735, 600, 595);
+            Assert.Equal(Board.Section("1#Section2").notesParentInSection, Board.Note("1#1").transform.parent);
         }
 
         [Fact]
@@ -202,6 +205,8 @@ namespace UniNote.Tests
             Assert.Equal(new[] { "1#1", "1#2", "1#3" }, moved["notesId"].AsArray().Select(n => (string)n).OrderBy(s => s));
             Near(-1.41f, -1, Board.Note("1#1").note.position);
             Near(1, -1, Board.Note("1#3").note.position);
+            Near(1, -1, board.Receive("release note", j => (string)j["id"] == "1#3")["position"]);
+            board.Receive("update parent pos", j => (float)j["parentPos"]["x"] == 0 && (float)j["parentPos"]["y"] == 0);
 
             board.Drag(1500, 900, 1100, 300);
             App.Receive(board.other, "selection end");
