@@ -479,7 +479,13 @@ namespace UnityEngine
         {
             if (v == null || v is string || declared.IsPrimitive || declared.IsEnum) return v;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
-            if (v is Events.UnityEventBase) return Activator.CreateInstance(v.GetType());
+            if (v is Events.UnityEventBase ev)
+            {
+                var copy = (Events.UnityEventBase)Activator.CreateInstance(v.GetType());
+                foreach (Events.UnityAction call in ev.persistentCalls)
+                    copy.persistentCalls.Add((Events.UnityAction)Delegate.CreateDelegate(typeof(Events.UnityAction), CopyValue(call.Target, typeof(Object), map), call.Method));
+                return copy;
+            }
             if (v is Array arr)
             {
                 var copy = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not Unity): UnityEvent and UnityAction. Listeners added by code; an Instantiate
-// copy starts with no listeners, as runtime listeners are not serialized in Unity.
+// copy keeps only the persistent listeners (the inspector's, UnityEventTools), as Unity serializes those alone.
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +9,12 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    public abstract class UnityEventBase { }
+    public abstract class UnityEventBase
+    {
+        // The inspector's listeners, called first: methods of Objects, which Instantiate points at the copies of their objects
+        internal readonly List<UnityAction> persistentCalls = new List<UnityAction>();
+        protected void InvokePersistent() { foreach (var c in persistentCalls.ToArray()) c(); }
+    }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
@@ -18,7 +23,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
-        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+        public void Invoke() { InvokePersistent(); foreach (var c in calls.ToArray()) c(); }
     }
 
     [Serializable]
@@ -28,7 +33,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(); foreach (var c in calls.ToArray()) c(arg0); }
     }
 
     [Serializable]
@@ -38,6 +43,15 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0, T1> call) => calls.Add(call);
         public void RemoveListener(UnityAction<T0, T1> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0, T1 arg1) { foreach (var c in calls.ToArray()) c(arg0, arg1); }
+        public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(); foreach (var c in calls.ToArray()) c(arg0, arg1); }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    /// <summary>The editor's way to set a listener in the inspector (a method of an Object, no argument), which the scene or prefab keeps.</summary>
+    public static class UnityEventTools
+    {
+        public static void AddVoidPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Events.UnityAction call) => unityEvent.persistentCalls.Add(call);
     }
 }
