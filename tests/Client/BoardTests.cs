@@ -27,7 +27,7 @@ namespace UniNote.Tests
             Scenario.Join(other, code).GetAwaiter().GetResult();
             App.Receive(other, "brainstorm joined");
             before?.Invoke(other);
-            app.Do("scene BrainstormLobby");
+            app.Do("click Canvas/LobbyButton");
             Assert.True(App.Until(() => App.Find<BrainstormInfo>() != null));
             app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
             app.Do("call LobbyManager.JoinBrainstorm");

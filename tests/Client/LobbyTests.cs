@@ -16,9 +16,9 @@ namespace UniNote.Tests
         static T Sync<T>(Func<Task<T>> f) => Task.Run(f).GetAwaiter().GetResult();
         static void Sync(Func<Task> f) => Task.Run(f).GetAwaiter().GetResult();
 
-        static LobbyManager Lobby(App app, int widgets, string scene = "BrainstormLobby")
+        static LobbyManager Lobby(App app, int widgets)
         {
-            app.Do("scene " + scene);
+            app.Do("click Canvas/LobbyButton");
             app.Do("wait 0.5");
             Assert.True(App.Until(() => App.Find<LobbyManager>() is LobbyManager l && l.brainstormGrid.transform.childCount == widgets));
             return App.Find<LobbyManager>();
@@ -76,7 +76,7 @@ namespace UniNote.Tests
             string file = Path.Combine(AppStart.settings.dataFolder, "LogFile.txt");
             Assert.True(App.Until(() => File.ReadAllText(file).Contains("delete.php failed")));
             Debug.LogWarning("only a warning");
-            UserLogManager.Instance.GetUserLogs();
+            app.Do("click Canvas/UserLogButton");
             string log = File.ReadAllText(file);
             Assert.False(called);
             Assert.Contains("| hello log", log);
@@ -134,7 +134,7 @@ namespace UniNote.Tests
                 var brainstorm = Create(app);
                 Create(app, "Kanban retrospective");
                 Comment(app, "token-1", brainstorm, "Hello from Alice");
-                Lobby(app, 2, "BrainstormLobby - Mobile");
+                Lobby(app, 2);
                 app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
                 app.Do("click Canvas/ParticipantsButton");
                 app.Do("click Canvas/CommentsButton");

@@ -19,7 +19,7 @@ namespace UniNote.Tests
         {
             var app = new App("token-1", plateforme);
             string code = (string)Off(() => Scenario.CreateBrainstorm(app.server))["code"];
-            app.Do(plateforme == "Desktop" ? "scene BrainstormLobby" : "scene BrainstormLobby - Mobile");
+            app.Do("click Canvas/LobbyButton");
             Assert.True(App.Until(() => App.Find<BrainstormInfo>() != null));
             app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
             inLobby?.Invoke(app);
@@ -47,7 +47,7 @@ namespace UniNote.Tests
         {
             using var app = new App();
             Off(() => Scenario.CreateBrainstorm(app.server));
-            app.Do("scene BrainstormLobby");
+            app.Do("click Canvas/LobbyButton");
             Assert.Equal(LobbyScene.light, ColorOf("Canvas/Background"));
             app.Do("click Canvas/LightDarkButton");
             Assert.Equal((1, LobbyScene.dark), (PlayerPrefs.GetInt("Mode"), ColorOf("Canvas/Background")));
@@ -64,7 +64,7 @@ namespace UniNote.Tests
         public void J46_hovered_buttons_and_comment_options_change_colour_and_come_back()
         {
             using var app = new App();
-            app.Do("scene BrainstormLobby");
+            app.Do("click Canvas/LobbyButton");
             app.Do("mouse drag 760 1020");
             Assert.Equal((LobbyScene.hoverLight, Color.black), (ColorOf("Canvas/CreateButton"), ColorOf("Canvas/CreateButton/Label")));
             app.Do("mouse drag 300 300");

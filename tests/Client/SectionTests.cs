@@ -28,7 +28,7 @@ namespace UniNote.Tests
                 return ws;
             }
             if (participant) other = Join("token-1", 1);
-            app.Do("scene BrainstormLobby");
+            app.Do("click Canvas/LobbyButton");
             Assert.True(App.Until(() => GameObject.Find("Canvas/BrainstormGrid/BrainstormWidget(Clone)") != null));
             app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
             app.Do("call LobbyManager.JoinBrainstorm");

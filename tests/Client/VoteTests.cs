@@ -41,7 +41,7 @@ namespace UniNote.Tests
 
             void Enter()
             {
-                app.Do("scene BrainstormLobby");
+                app.Do("click Canvas/LobbyButton");
                 Assert.True(App.Until(() => GameObject.Find("Canvas/BrainstormGrid/BrainstormWidget(Clone)") != null));
                 Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)", "call LobbyManager.JoinBrainstorm");
                 Assert.True(App.Until(() => SceneManager.GetActiveScene().name == "Brainstorm-View" && GameObject.Find("VoteManager")?.GetComponent<VoteManager>().gameManager != null));
