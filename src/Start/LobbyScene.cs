@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static SceneBuilder;
+using static UnityEditor.Events.UnityEventTools;
 
 /// <summary>
 /// The lobby (desktop and mobile) : the brainstorm widgets, the right panel (details, participants, comments),
@@ -124,7 +125,7 @@ public static partial class LobbyScene
         lobbyManager.rightPanel = rightPanel.gameObject;
         lobbyManager.brainstormGrid = grid;
         lobbyManager.brainstormRoles = AppStart.Roles();
-        lobbyManager.brainstormPrefab = BrainstormWidgetPrefab();
+        lobbyManager.brainstormPrefab = BrainstormWidgetPrefab(lobbyManager, invitationManager, commentsManager);
         lobbyManager.brainstormPrefab.GetComponent<BrainstormInfo>().commentAction = commentMenu;
         lobbyManager.widgetSelectFeedBack = feedBack;
         lobbyManager.brainstormParticipantsManager = participantsManager;
@@ -226,9 +227,9 @@ public static partial class LobbyScene
 
     #region PREFABS
     /// <summary>
-    /// The widget of a brainstorm : name, date, hour, organisator, status, photo (and the mobile details)
+    /// The widget of a brainstorm : name, date, hour, organisator, status, photo (and the mobile details, whose buttons call the managers)
     /// </summary>
-    static GameObject BrainstormWidgetPrefab()
+    static GameObject BrainstormWidgetPrefab(LobbyManager lobbyManager, InvitationManager invitationManager, BrainstormCommentsManager commentsManager)
     {
         GameObject widget = Prefab("BrainstormWidget", typeof(RectTransform), typeof(Image), typeof(BrainstormInfo));
         widget.GetComponent<RectTransform>().sizeDelta = new Vector2(900, 120);
@@ -248,12 +249,15 @@ public static partial class LobbyScene
         // Mobile : the details open inside the widget
         Transform details = Ui("Details", w, 0, -200, 900, 300).transform;
         info.btnsObject = Inactive(Ui("InvitationButtons", details, 0, 120, 400, 40));
-        Button("AcceptButton", info.btnsObject.transform, -100, 0);
-        Button("DeclineButton", info.btnsObject.transform, 100, 0);
-        info.btnJoin = Button("JoinButton", details, 0, 120).gameObject;
+        AddVoidPersistentListener(Button("AcceptButton", info.btnsObject.transform, -100, 0).onClick, invitationManager.AcceptInvitation);
+        AddVoidPersistentListener(Button("DeclineButton", info.btnsObject.transform, 100, 0).onClick, invitationManager.AskDeclineInvitation);
+        Button join = Button("JoinButton", details, 0, 120);
+        AddVoidPersistentListener(join.onClick, lobbyManager.JoinBrainstorm);
+        info.btnJoin = join.gameObject;
         info.participantParent = Ui("Participants", details, -250, 0, 400, 200, typeof(VerticalLayoutGroup)).transform;
         info.commentParent = Ui("Comments", details, 250, 0, 400, 200, typeof(VerticalLayoutGroup), typeof(ScrollRectEx)).transform;
         info.commentInputField = Input("CommentInputField", details, 250, -120);
+        AddVoidPersistentListener(Button("SendCommentButton", details, 440, -120, 60).onClick, commentsManager.CommentInteraction);
         return widget;
     }
 

@@ -141,7 +141,7 @@ namespace UniNote.Tests
                 Assert.True(App.Until(() => Widget(0).participantParent.childCount == 2 && Widget(0).commentParent.childCount == 1));
                 Assert.True(Widget(0).btnsObject.activeSelf);
                 app.Do("type Canvas/BrainstormGrid/BrainstormWidget(Clone)/Details/CommentInputField From my phone");
-                app.Do("call BrainstormCommentsManager.CommentInteraction");
+                app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)/Details/SendCommentButton");
                 Assert.True(App.Until(() => Widget(0).commentParent.childCount == 2), "the comment is shown on the selected widget");
             }
         }

@@ -23,7 +23,7 @@ namespace UniNote.Tests
             Assert.True(App.Until(() => App.Find<BrainstormInfo>() != null));
             app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
             inLobby?.Invoke(app);
-            app.Do("call LobbyManager.JoinBrainstorm");
+            app.Do(plateforme == "Desktop" ? "click Canvas/RightPanel/JoinButton" : "click Canvas/BrainstormGrid/BrainstormWidget(Clone)/Details/JoinButton");
             Assert.True(App.Until(() => App.Find<ViewManager>() != null));
             Ws bruno = Off(() => app.server.SignIn("token-2", 2));
             Off(async () => { await Scenario.Join(bruno, code); return 0; });
