@@ -113,7 +113,7 @@ public static partial class LobbyScene
 
         CreateBrainstormPanel createPanel = BuildCreatePanel(canvas, lobbyManager);
         Button("CreateButton", canvas, -200, 480).onClick.AddListener(() => { createPanel.ResetPanel(); createPanel.SetModeCreation(true); createPanel.ShowPanel(); });
-        Button("EditButton", option.transform, 0, 20).onClick.AddListener(() => { optionsManager.SetBrainstormInfo(); createPanel.SetModeCreation(false); createPanel.ShowPanel(); });
+        Button("EditButton", option.transform, 0, 20).onClick.AddListener(() => { createPanel.ResetPanel(); optionsManager.SetBrainstormInfo(); createPanel.SetModeCreation(false); createPanel.ShowPanel(); });
         Button("DeleteButton", option.transform, 0, -20).onClick.AddListener(optionsManager.AskDeleteBrainstorm);
         Button("LeaveLobbyButton", canvas, -860, 480).onClick.AddListener(lobbyManager.LeaveLobby);
 

@@ -192,9 +192,10 @@ namespace UniNote.Tests
             var update = JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "update brainstorm widget")));
             Assert.Equal(("Better ideas", 1), ((string)update["name"], (int)update["idBrainstormBackground"]));
             Assert.Equal("Better ideas", Widget(0).brainstormName.text);
+            app.Do("click Canvas/MemberList/Member(Clone)[1]/Toggle");
             app.Do("click Canvas/CreateBrainstormPanel/CloseButton");
             Edit();
-            Assert.Equal(0, create.chooseBrainstormBkgd.i);
+            Assert.Equal((0, false), (create.chooseBrainstormBkgd.i, Player.Find("Canvas/MemberList/Member(Clone)[1]/Toggle").GetComponent<UnityEngine.UI.Toggle>().isOn));
             app.Do("click Canvas/MemberList/Member(Clone)/Toggle");
             app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
             App.Receive(bruno, "delete brainstorm widget");
@@ -380,6 +381,12 @@ namespace UniNote.Tests
             Assert.Equal("photo-3", (string)JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "create brainstorm widget")))["imageID"]);
             Assert.True(App.Until(() => Widget(0).brainstormImage.texture != null));
             Assert.Equal("photo-3", Widget(0).brainstormImage.texture.name);
+            app.Do("click Canvas/CreateBrainstormPanel/CloseButton");
+            OpenCreate(app);
+            app.Do("type Canvas/CreateBrainstormPanel/ThemeField No picture");
+            app.Do("click Canvas/MemberList/Member(Clone)/Toggle");
+            app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
+            Assert.Equal(" ", (string)JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "create brainstorm widget")))["imageID"]);
         }
 
         [Fact]

@@ -161,6 +161,7 @@ public class CreateBrainstormPanel : MonoBehaviour
         brainstormTheme.text = "";
 
         if (preview.activeSelf) preview.SetActive(false);
+        galleryExampleScript.actualPhotoID = string.Empty;
 
         for (int i = viewportContent.transform.childCount - 1; i >= 0; i--)
         {
