@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static LobbyScene;
 using static SceneBuilder;
+using static UnityEditor.Events.UnityEventTools;
 
 /// <summary>
 /// The note views : the modify panel, the note settings, the list of all notes, the anonymous notes'
@@ -103,13 +104,14 @@ public static partial class BoardScene
     }
 
     /// <summary>
-    /// The anonymous notes' notification of the organisator (its prefab is shown by NotificationManager)
+    /// The anonymous notes' notification of the organisator (its prefab is shown by NotificationManager), clicked to see the notes
     /// </summary>
     static void BuildAnonymousNotification()
     {
         GameObject notification = Prefab("AnonymousNotification", typeof(RectTransform), typeof(NotificationObject));
         NotificationObject notificationObject = notification.GetComponent<NotificationObject>();
-        notificationObject.notifBkgd = Ui("Background", notification.transform, 0, 0, 100, 80, typeof(Image)).GetComponent<RectTransform>();
+        notificationObject.notifBkgd = Ui("Background", notification.transform, 0, 0, 100, 80, typeof(Image), typeof(Button)).GetComponent<RectTransform>();
+        AddVoidPersistentListener(notificationObject.notifBkgd.GetComponent<Button>().onClick, notificationObject.ShowAnonymousPanel);
         notificationObject.openCurve = AnimationCurve.Linear(0, 0, 1, 1);
         notificationObject.notifText = Text("Text", notificationObject.notifBkgd, "", 0, 0);
         notificationObject.notifNumber = Text("Number", Inactive(Ui("Badge", notification.transform, -50, 40, 30, 30, typeof(Image))).transform);
@@ -143,7 +145,7 @@ public static partial class BoardScene
 
     #region PREFABS
     /// <summary>
-    /// An item of the note list : shape, text, creator name, the pin its options go to
+    /// An item of the note list : shape, text, creator name, the pin its options go to; its click shows its options
     /// </summary>
     static GameObject NoteViewPrefab()
     {
@@ -157,6 +159,9 @@ public static partial class BoardScene
         ui.noteResize = item.GetComponent<ResizeUiNote>();
         ui.noteResize.noteTMP = ui.noteTMP;
         ui.noteResize.creatorNameTMP = ui.creatorNameTMP;
+        EventTrigger.Entry click = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
+        AddVoidPersistentListener(click.callback, item.GetComponent<NoteGestion>().ClickObject);
+        item.GetComponent<EventTrigger>().triggers.Add(click);
         return item;
     }
     #endregion

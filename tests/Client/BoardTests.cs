@@ -123,7 +123,7 @@ namespace UniNote.Tests
                 Send(bruno, "anonymous note", note);
             }
             Assert.True(App.Until(() => App.Find<NotificationObject>()?.waitingAnonymousNote.Count == 2));
-            app.Do("call NotificationObject.ShowAnonymousPanel");
+            app.Do("click Canvas/AnonymousNotification(Clone)/Background");
             TextMeshProUGUI shown = Player.Find("Canvas/AnonymousCanvas/Note/NoteImage/Text").GetComponent<TextMeshProUGUI>();
             Assert.Equal("Secret", shown.text);
 
@@ -202,7 +202,7 @@ namespace UniNote.Tests
             Assert.Null(App.Find<NoteMovement>());
 
             app.Do("click Canvas/NoteViewButton");
-            app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)");
+            app.Do("click Canvas/NoteView/Notes/NoteViewItem(Clone)");
             Assert.Equal("Show note", Player.Find("Canvas/NoteViewOptions/ShowHideOption/Label").GetComponent<TextMeshProUGUI>().text);
             app.Do("click Canvas/NoteViewOptions/ShowHideOption");
             Assert.True((bool)Receive(bruno, "show note")["isVisible"]);
@@ -254,11 +254,11 @@ namespace UniNote.Tests
             Assert.True(goTo.activeSelf && !showHide.activeSelf);
             app.Do("click Canvas/NoteViewOptions/GoToOption");
             Assert.Equal(new Vector2(-2, -1), (Vector2)camera.transform.position);
-            app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)");
+            app.Do("click Canvas/NoteView/Notes/NoteViewItem(Clone)");
             Assert.True(showHide.activeSelf);
             app.Do("click Canvas/NoteViewOptions/GoToOption");
             Assert.Equal(new Vector2(2, 1), (Vector2)camera.transform.position);
-            app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)");
+            app.Do("click Canvas/NoteView/Notes/NoteViewItem(Clone)");
             Assert.False(goTo.activeSelf);
 
             Send(bruno, "update note", new JsonObject { ["id"] = "2#1", ["text"] = "His better" });
