@@ -3,6 +3,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneBuilder;
+using static UnityEditor.Events.UnityEventTools;
 
 /// <summary>
 /// The board (desktop and mobile) : camera and map, notes and sections, the selection, the panels, the vote tool,
@@ -291,11 +292,16 @@ public static partial class BoardScene
         Button("AcceptButton", anonymousCanvas.transform, -100, -200).onClick.AddListener(anonymousCanvas.GetComponent<AnonymousManager>().AcceptAnonymousNote);
         Button("RefuseButton", anonymousCanvas.transform, 100, -200).onClick.AddListener(anonymousCanvas.GetComponent<AnonymousManager>().RefuseAnonymousNote);
         viewManager.anonymousCanvas = anonymousCanvas;
-        viewManager.organisatorPrefab = Prefab("OrganisatorWidget", typeof(OrganisatorManager));
 
         Administrator administrator = Add<Administrator>("Administrator", null);
-        administrator.saveBtn = Inactive(Button("SaveButton", canvas, 860, 500, 120).gameObject);
+        administrator.saveBtn = Inactive(Button("SaveButton", canvas, 740, 500, 120).gameObject);
         client.admin = administrator;
+
+        // The organisator's widget, a canvas of its own : the administrator's button shows the save button
+        GameObject organisator = Prefab("OrganisatorWidget", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(OrganisatorManager));
+        organisator.GetComponent<RectTransform>().anchoredPosition = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        AddVoidPersistentListener(Button("AdministratorButton", organisator.transform, 740, 440, 120).onClick, administrator.BeAdministrator);
+        viewManager.organisatorPrefab = organisator;
     }
 
     #region PREFABS

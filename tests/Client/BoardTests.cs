@@ -331,7 +331,7 @@ namespace UniNote.Tests
             app.Do("click Canvas/SaveButton");
             app.Do("wait 0.3");
             Assert.False(PlayerPrefs.HasKey("brainstorm QUADARIA"));
-            app.Do("call Administrator.BeAdministrator");
+            app.Do("click OrganisatorWidget(Clone)/AdministratorButton");
             app.Do("click Canvas/SaveButton");
             Assert.True(App.Until(() => PlayerPrefs.HasKey("brainstorm QUADARIA")));
             Assert.Equal("His", Administrator.FromJson<NewNoteProperties>(PlayerPrefs.GetString("brainstorm QUADARIA")).Single().text);
