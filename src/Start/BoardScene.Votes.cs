@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using static SceneBuilder;
 using static LobbyScene;
+using static UnityEditor.Events.UnityEventTools;
 
 /// <summary>
 /// The vote's views : subject selection, model picker, waiting room, the join notification, the vote panel with its
@@ -279,6 +280,7 @@ public static partial class BoardScene
         manager.voteViewerMovement.voteViewerManager = manager;
         manager.textTitle = Text("Title", obj.transform, "", 0, 0.5f);
         manager.deleteVoteViewer = Button("DeleteButton", obj.transform, 2.8f, 0.5f, 0.4f, 0.4f);
+        AddVoidPersistentListener(manager.deleteVoteViewer.onClick, manager.RemoveVoteViewer);
         manager.iconParent = Ui("Icons", obj.transform, 0, -0.25f, 6, 0.6f, typeof(HorizontalLayoutGroup)).transform;
         Ui("NewVote", manager.iconParent, 2.6f, 0, 0.6f, 0.6f, typeof(Image), typeof(VoteViewerNewVote));
         manager.prefabIconVoteViewer = Prefab("IconVoteViewer", typeof(RectTransform), typeof(Image), typeof(IconVoteViewer));
