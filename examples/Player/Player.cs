@@ -48,7 +48,7 @@ public class Player
                 case "click": EventSystem.Click(Find(words[1])); break;
                 case "type": Find(words[1]).GetComponent<TMP_InputField>().Type(words.Length > 2 ? string.Join(" ", words.Skip(2)) : ""); break;
                 case "mouse": Mouse(words[1], Num(words[2]), Num(words[3]), words.Length > 4 ? words[4] : "left"); break;
-                case "key": Key(words[1]); break;
+                case "key": Key(words[1], words.Length > 2 ? words[2] : ""); break;
                 case "scroll":
                     Input.mouseScrollDelta = new Vector2(0, Num(words[1]));
                     InputAction.Trigger("<Mouse>/scroll/y", InputActionPhase.Performed, Num(words[1]));
@@ -138,9 +138,11 @@ public class Player
         else if (action == "up") { Input.SetMouseButton(b, false); InputAction.Trigger(binding, InputActionPhase.Canceled, 0f); }
     }
 
-    static void Key(string name)
+    /// <summary>A key pressed and released, or only pressed (down) or released (up), as a modifier is held.</summary>
+    static void Key(string name, string state)
     {
-        InputAction.Trigger("<Keyboard>/" + name.ToLowerInvariant(), InputActionPhase.Performed, 1f);
+        InputActionPhase phase = state == "down" ? InputActionPhase.Started : state == "up" ? InputActionPhase.Canceled : InputActionPhase.Performed;
+        InputAction.Trigger("<Keyboard>/" + name.ToLowerInvariant(), phase, 1f);
     }
     #endregion
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using static SceneBuilder;
 using static UnityEditor.Events.UnityEventTools;
@@ -104,7 +105,7 @@ public static partial class BoardScene
     static partial void BuildLook();
 
     /// <summary>
-    /// The area under the camera (selection rectangle, camera clamp) and the selected notes' parent
+    /// The area under the camera (selection rectangle, camera clamp), the selected notes' parent, Ctrl + click
     /// </summary>
     static void BuildSelection(GameObject notesParent)
     {
@@ -119,6 +120,12 @@ public static partial class BoardScene
 
         selectionManager = selectionObject.GetComponent<MultipleNoteSelectionManager>();
         selectionManager.cameraController = cameraController;
+        // Ctrl held with a left click (the scene's input action) : the pointed note joins or leaves the selection, while the board is there
+        InputAction ctrlClick = new InputAction("SelectNoteWithCtrl", InputActionType.Button);
+        ctrlClick.AddCompositeBinding("OneModifier").With("Modifier", "<Keyboard>/ctrl").With("Binding", "<Mouse>/leftButton");
+        MultipleNoteSelectionManager manager = selectionManager;
+        ctrlClick.performed += context => { if (manager) manager.TrySelectNoteWithCtrl(context); else ctrlClick.Disable(); };
+        ctrlClick.Enable();
         selectionManager.defaultNoteParent = notesParent;
         Set(selectionManager, "selectedNoteParent", selectedParent);
         Set(selectionManager, "areaLineRenderer", line);

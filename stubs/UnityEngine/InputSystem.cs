@@ -1,5 +1,6 @@
 // Stand-in for Unity's Input System package (not the package): actions with a binding path whose started /
-// performed / canceled callbacks the host fires, and Mouse.current's position (Input.mousePosition).
+// performed / canceled callbacks the host fires (a one modifier composite performs when its button is pressed while its
+// modifier is held), and Mouse.current's position (Input.mousePosition).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +13,9 @@ namespace UnityEngine.InputSystem
     public class InputAction
     {
         static readonly List<InputAction> enabledActions = new List<InputAction>();
+        static readonly HashSet<string> held = new HashSet<string>();
         readonly List<string> bindings = new List<string>();
+        string modifier;
         public string name { get; }
         public InputActionType type { get; }
         public bool enabled { get; private set; }
@@ -30,6 +33,7 @@ namespace UnityEngine.InputSystem
         public void Enable() { if (enabled) return; enabled = true; phase = InputActionPhase.Waiting; enabledActions.Add(this); }
         public void Disable() { if (!enabled) return; enabled = false; phase = InputActionPhase.Disabled; enabledActions.Remove(this); }
         public TValue ReadValue<TValue>() where TValue : struct => value is TValue v ? v : default;
+        public CompositeSyntax AddCompositeBinding(string composite) => new CompositeSyntax(this);
 
         void Fire(InputActionPhase p, object v)
         {
@@ -43,11 +47,20 @@ namespace UnityEngine.InputSystem
         /// <summary>Host: the control at that binding path changes phase (started, performed, canceled) with a value.</summary>
         public static void Trigger(string bindingPath, InputActionPhase p, object v)
         {
-            foreach (InputAction a in enabledActions.Where(a => a.bindings.Contains(bindingPath)).ToArray())
+            if (p == InputActionPhase.Started) held.Add(bindingPath); else if (p == InputActionPhase.Canceled) held.Remove(bindingPath);
+            foreach (InputAction a in enabledActions.Where(a => a.bindings.Contains(bindingPath) && (a.modifier == null || held.Contains(a.modifier))).ToArray())
             {
-                try { a.Fire(p, v); }
+                try { a.Fire(a.modifier != null && p == InputActionPhase.Started ? InputActionPhase.Performed : p, v); }
                 catch (Exception e) { Debug.LogException(e); }
             }
+        }
+
+        /// <summary>A composite's parts : "Modifier" (held) and "Binding" (the button).</summary>
+        public readonly struct CompositeSyntax
+        {
+            readonly InputAction a;
+            internal CompositeSyntax(InputAction action) { a = action; }
+            public CompositeSyntax With(string name, string binding) { if (name == "Modifier") a.modifier = binding; else a.bindings.Add(binding); return this; }
         }
 
         public readonly struct CallbackContext

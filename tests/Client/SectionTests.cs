@@ -47,6 +47,13 @@ namespace UniNote.Tests
 
         public void Click(int x, int y) => Drag(x, y, x, y);
 
+        public void CtrlClick(int x, int y)
+        {
+            app.Do("key ctrl down");
+            Click(x, y);
+            app.Do("key ctrl up");
+        }
+
         public void Section(int x0, int y0, int x1, int y1)
         {
             app.Do("click Canvas/SectionModeButton");
@@ -192,8 +199,7 @@ namespace UniNote.Tests
             board.Drag(600, 800, 880, 450);
             MultipleNoteSelectionManager selection = App.Find<MultipleNoteSelectionManager>();
             Assert.Equal(new[] { "1#1", "1#2" }, selection.listOfSelectedNotes.Select(n => n.GetComponent<NoteGestion>().note.id).OrderBy(s => s));
-            board.app.Do("mouse drag 960 540");
-            board.app.Do("call MultipleNoteSelectionManager.TrySelectNoteWithCtrl performed");
+            board.CtrlClick(960, 540);
             Assert.Equal(3, selection.listOfSelectedNotes.Count);
 
             board.Drag(960, 540, 1068, 432);
@@ -280,8 +286,7 @@ namespace UniNote.Tests
 
             board.Drag(400, 600, 300, 500);
             board.Drag(1100, 700, 1300, 400);
-            board.app.Do("mouse drag 1176 540");
-            board.app.Do("call MultipleNoteSelectionManager.TrySelectNoteWithCtrl performed");
+            board.CtrlClick(1176, 540);
             Assert.Null(board.other.Take("section pickState update"));
             Near(-3.8f, 0, Board.Section("1#Section1").transform.position);
             Assert.False(Player.Find("Canvas/SectionPanel/SectionSettings").activeSelf);
