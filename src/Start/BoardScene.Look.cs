@@ -68,6 +68,9 @@ public static partial class BoardScene
         Button close = Button("CloseButton", p, 370, 270, 40);
         close.onClick.AddListener(creator.ClosePanel);
         close.onClick.AddListener(() => cameraController.SetCanInteract(true));
+        // The on-screen keyboard its field opened goes with it (else its keys, over the board's lower part, type into the closed composer)
+        UnityAction closeKeyboard = () => client.gameManager.keyboardManager.CloseKeyboard();
+        close.onClick.AddListener(closeKeyboard);
 
         // The preview : the note, its text, the back and the mask of the peel, the corners that peel it
         Transform note = Ui("Note", p, 0, 80, 100, 100).transform;
@@ -109,6 +112,7 @@ public static partial class BoardScene
         Button confirm = Button("ConfirmButton", p, 0, -250);
         Set(ConfirmManager(text, confirm, "Send"), "noteEffect", effect);
         confirm.onClick.AddListener(creator.Confirm);
+        confirm.onClick.AddListener(closeKeyboard);
         effect.sendButton = confirm;
         Button("PasteButton", p, 150, -180, 100).onClick.AddListener(() => text.text = clipboard.PasteFromClipboard());
         Set(viewManager, "createNoteInputField", text);

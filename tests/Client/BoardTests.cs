@@ -105,6 +105,7 @@ namespace UniNote.Tests
             var note = Receive(alice, "new note");
             Assert.Equal(("2#1", "My idea", "#FF99CCFF", 1, "Alice"), ((string)note["id"], (string)note["text"], (string)note["color"], (int)note["shapeIndex"], (string)note["creatorName"]));
             Assert.Equal("Postit", Shown("2#1").GetComponent<SpriteRenderer>().sprite.name);
+            Assert.False(Player.Find("--- APP MANAGER ---/Keyboard Canvas/Keyboard").activeSelf, "the keyboard the composer's field opened stays over the board");
 
             Compose(app, "Secret", "AnonymousSwitch");
             var anonymous = Receive(alice, "anonymous note");
