@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using static SceneBuilder;
+using static UnityEditor.Events.UnityEventTools;
 
 /// <summary>
 /// The board (desktop and mobile) : camera and map, notes and sections, the selection, the panels, the vote tool,
@@ -103,7 +105,7 @@ public static partial class BoardScene
     static partial void BuildLook();
 
     /// <summary>
-    /// The area under the camera (selection rectangle, camera clamp) and the selected notes' parent
+    /// The area under the camera (selection rectangle, camera clamp), the selected notes' parent, Ctrl + click
     /// </summary>
     static void BuildSelection(GameObject notesParent)
     {
@@ -118,6 +120,12 @@ public static partial class BoardScene
 
         selectionManager = selectionObject.GetComponent<MultipleNoteSelectionManager>();
         selectionManager.cameraController = cameraController;
+        // Ctrl held with a left click (the scene's input action) : the pointed note joins or leaves the selection, while the board is there
+        InputAction ctrlClick = new InputAction("SelectNoteWithCtrl", InputActionType.Button);
+        ctrlClick.AddCompositeBinding("OneModifier").With("Modifier", "<Keyboard>/ctrl").With("Binding", "<Mouse>/leftButton");
+        MultipleNoteSelectionManager manager = selectionManager;
+        ctrlClick.performed += context => { if (manager) manager.TrySelectNoteWithCtrl(context); else ctrlClick.Disable(); };
+        ctrlClick.Enable();
         selectionManager.defaultNoteParent = notesParent;
         Set(selectionManager, "selectedNoteParent", selectedParent);
         Set(selectionManager, "areaLineRenderer", line);
@@ -295,11 +303,16 @@ public static partial class BoardScene
         Button("AcceptButton", anonymousCanvas.transform, -100, -200).onClick.AddListener(anonymousCanvas.GetComponent<AnonymousManager>().AcceptAnonymousNote);
         Button("RefuseButton", anonymousCanvas.transform, 100, -200).onClick.AddListener(anonymousCanvas.GetComponent<AnonymousManager>().RefuseAnonymousNote);
         viewManager.anonymousCanvas = anonymousCanvas;
-        viewManager.organisatorPrefab = Prefab("OrganisatorWidget", typeof(OrganisatorManager));
 
         Administrator administrator = Add<Administrator>("Administrator", null);
-        administrator.saveBtn = Inactive(Button("SaveButton", canvas, 720, 500, 120).gameObject);
+        administrator.saveBtn = Inactive(Button("SaveButton", canvas, 740, 500, 120).gameObject);
         client.admin = administrator;
+
+        // The organisator's widget, a canvas of its own : the administrator's button shows the save button
+        GameObject organisator = Prefab("OrganisatorWidget", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(OrganisatorManager));
+        organisator.GetComponent<RectTransform>().anchoredPosition = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        AddVoidPersistentListener(Button("AdministratorButton", organisator.transform, 740, 440, 120).onClick, administrator.BeAdministrator);
+        viewManager.organisatorPrefab = organisator;
     }
 
     #region PREFABS

@@ -27,7 +27,7 @@ namespace UniNote.Tests
             Scenario.Join(other, code).GetAwaiter().GetResult();
             App.Receive(other, "brainstorm joined");
             before?.Invoke(other);
-            app.Do("scene BrainstormLobby");
+            app.Do("click Canvas/LobbyButton");
             Assert.True(App.Until(() => App.Find<BrainstormInfo>() != null));
             app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
             app.Do("call LobbyManager.JoinBrainstorm");
@@ -105,6 +105,7 @@ namespace UniNote.Tests
             var note = Receive(alice, "new note");
             Assert.Equal(("2#1", "My idea", "#FF99CCFF", 1, "Alice"), ((string)note["id"], (string)note["text"], (string)note["color"], (int)note["shapeIndex"], (string)note["creatorName"]));
             Assert.Equal("Postit", Shown("2#1").GetComponent<SpriteRenderer>().sprite.name);
+            Assert.False(Player.Find("--- APP MANAGER ---/Keyboard Canvas/Keyboard").activeSelf, "the keyboard the composer's field opened stays over the board");
 
             Compose(app, "Secret", "AnonymousSwitch");
             var anonymous = Receive(alice, "anonymous note");
@@ -123,7 +124,7 @@ namespace UniNote.Tests
                 Send(bruno, "anonymous note", note);
             }
             Assert.True(App.Until(() => App.Find<NotificationObject>()?.waitingAnonymousNote.Count == 2));
-            app.Do("call NotificationObject.ShowAnonymousPanel");
+            app.Do("click Canvas/AnonymousNotification(Clone)/Background");
             TextMeshProUGUI shown = Player.Find("Canvas/AnonymousCanvas/Note/NoteImage/Text").GetComponent<TextMeshProUGUI>();
             Assert.Equal("Secret", shown.text);
 
@@ -202,7 +203,7 @@ namespace UniNote.Tests
             Assert.Null(App.Find<NoteMovement>());
 
             app.Do("click Canvas/NoteViewButton");
-            app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)");
+            app.Do("click Canvas/NoteView/Notes/NoteViewItem(Clone)");
             Assert.Equal("Show note", Player.Find("Canvas/NoteViewOptions/ShowHideOption/Label").GetComponent<TextMeshProUGUI>().text);
             app.Do("click Canvas/NoteViewOptions/ShowHideOption");
             Assert.True((bool)Receive(bruno, "show note")["isVisible"]);
@@ -254,11 +255,11 @@ namespace UniNote.Tests
             Assert.True(goTo.activeSelf && !showHide.activeSelf);
             app.Do("click Canvas/NoteViewOptions/GoToOption");
             Assert.Equal(new Vector2(-2, -1), (Vector2)camera.transform.position);
-            app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)");
+            app.Do("click Canvas/NoteView/Notes/NoteViewItem(Clone)");
             Assert.True(showHide.activeSelf);
             app.Do("click Canvas/NoteViewOptions/GoToOption");
             Assert.Equal(new Vector2(2, 1), (Vector2)camera.transform.position);
-            app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)");
+            app.Do("click Canvas/NoteView/Notes/NoteViewItem(Clone)");
             Assert.False(goTo.activeSelf);
             app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)");
             app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)[1]");
@@ -335,7 +336,7 @@ namespace UniNote.Tests
             app.Do("click Canvas/SaveButton");
             app.Do("wait 0.3");
             Assert.False(PlayerPrefs.HasKey("brainstorm QUADARIA"));
-            app.Do("call Administrator.BeAdministrator");
+            app.Do("click OrganisatorWidget(Clone)/AdministratorButton");
             app.Do("click Canvas/SaveButton");
             Assert.True(App.Until(() => PlayerPrefs.HasKey("brainstorm QUADARIA")));
             Assert.Equal("His", Administrator.FromJson<NewNoteProperties>(PlayerPrefs.GetString("brainstorm QUADARIA")).Single().text);

@@ -16,9 +16,9 @@ namespace UniNote.Tests
         static T Sync<T>(Func<Task<T>> f) => Task.Run(f).GetAwaiter().GetResult();
         static void Sync(Func<Task> f) => Task.Run(f).GetAwaiter().GetResult();
 
-        static LobbyManager Lobby(App app, int widgets, string scene = "BrainstormLobby")
+        static LobbyManager Lobby(App app, int widgets)
         {
-            app.Do("scene " + scene);
+            app.Do("click Canvas/LobbyButton");
             app.Do("wait 0.5");
             Assert.True(App.Until(() => App.Find<LobbyManager>() is LobbyManager l && l.brainstormGrid.transform.childCount == widgets));
             return App.Find<LobbyManager>();
@@ -76,7 +76,7 @@ namespace UniNote.Tests
             string file = Path.Combine(AppStart.settings.dataFolder, "LogFile.txt");
             Assert.True(App.Until(() => File.ReadAllText(file).Contains("delete.php failed")));
             Debug.LogWarning("only a warning");
-            UserLogManager.Instance.GetUserLogs();
+            app.Do("click Canvas/UserLogButton");
             string log = File.ReadAllText(file);
             Assert.False(called);
             Assert.Contains("| hello log", log);
@@ -134,14 +134,14 @@ namespace UniNote.Tests
                 var brainstorm = Create(app);
                 Create(app, "Kanban retrospective");
                 Comment(app, "token-1", brainstorm, "Hello from Alice");
-                Lobby(app, 2, "BrainstormLobby - Mobile");
+                Lobby(app, 2);
                 app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
                 app.Do("click Canvas/ParticipantsButton");
                 app.Do("click Canvas/CommentsButton");
                 Assert.True(App.Until(() => Widget(0).participantParent.childCount == 2 && Widget(0).commentParent.childCount == 1));
                 Assert.True(Widget(0).btnsObject.activeSelf);
                 app.Do("type Canvas/BrainstormGrid/BrainstormWidget(Clone)/Details/CommentInputField From my phone");
-                app.Do("call BrainstormCommentsManager.CommentInteraction");
+                app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)/Details/SendCommentButton");
                 Assert.True(App.Until(() => Widget(0).commentParent.childCount == 2), "the comment is shown on the selected widget");
             }
         }
@@ -192,9 +192,10 @@ namespace UniNote.Tests
             var update = JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "update brainstorm widget")));
             Assert.Equal(("Better ideas", 1), ((string)update["name"], (int)update["idBrainstormBackground"]));
             Assert.Equal("Better ideas", Widget(0).brainstormName.text);
+            app.Do("click Canvas/MemberList/Member(Clone)[1]/Toggle");
             app.Do("click Canvas/CreateBrainstormPanel/CloseButton");
             Edit();
-            Assert.Equal(0, create.chooseBrainstormBkgd.i);
+            Assert.Equal((0, false), (create.chooseBrainstormBkgd.i, Player.Find("Canvas/MemberList/Member(Clone)[1]/Toggle").GetComponent<UnityEngine.UI.Toggle>().isOn));
             app.Do("click Canvas/MemberList/Member(Clone)/Toggle");
             app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
             App.Receive(bruno, "delete brainstorm widget");
@@ -394,6 +395,12 @@ namespace UniNote.Tests
             Assert.Equal("photo-3", (string)JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "create brainstorm widget")))["imageID"]);
             Assert.True(App.Until(() => Widget(0).brainstormImage.texture != null));
             Assert.Equal("photo-3", Widget(0).brainstormImage.texture.name);
+            app.Do("click Canvas/CreateBrainstormPanel/CloseButton");
+            OpenCreate(app);
+            app.Do("type Canvas/CreateBrainstormPanel/ThemeField No picture");
+            app.Do("click Canvas/MemberList/Member(Clone)/Toggle");
+            app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
+            Assert.Equal(" ", (string)JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "create brainstorm widget")))["imageID"]);
         }
 
         [Fact]
