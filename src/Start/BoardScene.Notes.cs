@@ -145,7 +145,7 @@ public static partial class BoardScene
 
     #region PREFABS
     /// <summary>
-    /// An item of the note list : shape, text, creator name, the pin its options go to; its click shows its options
+    /// An item of the note list : shape, text, creator name, the pin its options go to; its click shows its options on mobile
     /// </summary>
     static GameObject NoteViewPrefab()
     {
@@ -159,9 +159,13 @@ public static partial class BoardScene
         ui.noteResize = item.GetComponent<ResizeUiNote>();
         ui.noteResize.noteTMP = ui.noteTMP;
         ui.noteResize.creatorNameTMP = ui.creatorNameTMP;
-        EventTrigger.Entry click = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
-        AddVoidPersistentListener(click.callback, item.GetComponent<NoteGestion>().ClickObject);
-        item.GetComponent<EventTrigger>().triggers.Add(click);
+        // Its click, on mobile : on desktop NoteViewManager shows the options on hover
+        if (AppStart.settings.plateforme != "Desktop")
+        {
+            EventTrigger.Entry click = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
+            AddVoidPersistentListener(click.callback, item.GetComponent<NoteGestion>().ClickObject);
+            item.GetComponent<EventTrigger>().triggers.Add(click);
+        }
         return item;
     }
     #endregion

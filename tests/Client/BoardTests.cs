@@ -261,8 +261,8 @@ namespace UniNote.Tests
             Assert.Equal(new Vector2(2, 1), (Vector2)camera.transform.position);
             app.Do("click Canvas/NoteView/Notes/NoteViewItem(Clone)");
             Assert.False(goTo.activeSelf);
-            app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)");
-            app.Do("call NoteViewManager.ShowOptions Canvas/NoteView/Notes/NoteViewItem(Clone)[1]");
+            app.Do("click Canvas/NoteView/Notes/NoteViewItem(Clone)");
+            app.Do("click Canvas/NoteView/Notes/NoteViewItem(Clone)[1]");
             Assert.True(goTo.activeSelf && !showHide.activeSelf);
 
             Send(bruno, "update note", new JsonObject { ["id"] = "2#1", ["text"] = "His better" });

@@ -211,7 +211,7 @@ namespace UniNote.Tests
             Assert.Equal(new[] { "1#1", "1#2", "1#3" }, moved["notesId"].AsArray().Select(n => (string)n).OrderBy(s => s));
             Near(-1.41f, -1, Board.Note("1#1").note.position);
             Near(1, -1, Board.Note("1#3").note.position);
-            Near(1, -1, board.Receive("release note", j => (string)j["id"] == "1#3")["position"]);
+            Near(1, -1, board.Receive("release note", j => (string)j["id"] == "1#3" && (float)j["position"]["x"] > 0.9f)["position"]);
             board.Receive("update parent pos", j => (float)j["parentPos"]["x"] == 0 && (float)j["parentPos"]["y"] == 0);
 
             board.Drag(1500, 900, 1100, 300);
