@@ -62,7 +62,7 @@ namespace UniNote.Tests
 
             public void Do(params string[] commands)
             {
-                foreach (string command in commands) { string o = app.Do(command); if (o.Contains("error")) throw new Exception(o); }
+                foreach (string command in commands) { string output = app.Do(command); if (output.Contains("error")) Assert.Fail(output); }
             }
 
             /// <summary>Alice sets up a vote as a user : the tool, both notes, the model, type and timer from their lists, a title.</summary>
@@ -114,6 +114,7 @@ namespace UniNote.Tests
             using var board = new Board();
             board.Do("click Canvas/Vote/VoteTool/StartCancelButton", "wait 0.3", "click Canvas/Vote/SubjectSelector/SelectSubjectBorder/ValidateSubjectsButton");
             Assert.Equal(VoteTime.CLOSE, board.vote.votePhase.voteTime);
+            Assert.Null(board.bruno.Take("openRoomVote"));
 
             board.Do("click Canvas/Vote/VoteTool/StartCancelButton");
             board.Open(VoteModelType.SWOT, VoteType.ALL, 1);
