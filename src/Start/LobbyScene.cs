@@ -32,12 +32,16 @@ public static partial class LobbyScene
         SearchBrainstorm search = Add<SearchBrainstorm>("Search", canvas);
         search.inputField = Input("SearchField", search.transform, -560, 480);
         search.inputField.onValueChanged.AddListener(_ => search.OnInputChanged());
-        GameObject grid = Ui("BrainstormGrid", canvas, -400, 0, 1000, 800, typeof(VerticalLayoutGroup));
+        // The widgets scroll in their area (a scroll view); in the middle of the grid; on mobile the details of each widget open under it
+        GameObject viewport = Ui("Viewport", canvas, -400, 0, 1000, 800, typeof(Image), typeof(RectMask2D), typeof(ScrollRect));
+        viewport.GetComponent<Image>().color = new Color(0, 0, 0, 0);
+        GameObject grid = Ui("BrainstormGrid", viewport.transform, 0, 0, 1000, 800, typeof(VerticalLayoutGroup));
+        viewport.GetComponent<ScrollRect>().content = grid.GetComponent<RectTransform>();
         search.brainstormGrid = grid;
-        // The widgets in the middle of the grid; on mobile the details of each widget open under it
         VerticalLayoutGroup gridLayout = grid.GetComponent<VerticalLayoutGroup>();
-        gridLayout.padding = new RectOffset { left = 50, top = 20 };
-        gridLayout.spacing = AppStart.settings.plateforme == "Mobile" ? 350 : 10;
+        bool mobile = AppStart.settings.plateforme == "Mobile";
+        gridLayout.padding = new RectOffset { left = 50, top = 20, bottom = mobile ? 350 : 0 };
+        gridLayout.spacing = mobile ? 350 : 10;
 
         // Right panel : details of the selected brainstorm
         Transform rightPanel = Inactive(Ui("RightPanel", canvas, 660, 0, 600, 1000, typeof(Image), typeof(RightPanelManager))).transform;
@@ -62,8 +66,11 @@ public static partial class LobbyScene
         GameObject commentsTab = Ui("CommentsTab", rightPanel, 0, -150, 560, 300);
         Set(lobbyManager, "participantsTab", participantsTab);
         Set(lobbyManager, "commentsTab", commentsTab);
-        GameObject comments = Ui("Comments", commentsTab.transform, 0, 30, 560, 240, typeof(VerticalLayoutGroup), typeof(ScrollRectEx));
+        // The comments scroll in their area (ScrollRectEx on the list, in a viewport)
+        GameObject commentsViewport = Ui("Viewport", commentsTab.transform, 0, 30, 560, 240, typeof(RectMask2D));
+        GameObject comments = Ui("Comments", commentsViewport.transform, 0, 0, 560, 240, typeof(VerticalLayoutGroup), typeof(ScrollRectEx));
         comments.GetComponent<VerticalLayoutGroup>().spacing = 5;
+        comments.GetComponent<ScrollRectEx>().content = comments.GetComponent<RectTransform>();
         TMP_InputField commentInput = Input("CommentInputField", commentsTab.transform, -50, -130, 460);
         Button("SendCommentButton", commentsTab.transform, 240, -130, 60).onClick.AddListener(commentsManager.CommentInteraction);
         Set(lobbyManager, "commentInputField", commentInput);
@@ -265,8 +272,10 @@ public static partial class LobbyScene
         AddVoidPersistentListener(join.onClick, lobbyManager.JoinBrainstorm);
         info.btnJoin = join.gameObject;
         info.participantParent = Ui("Participants", details, -250, 0, 400, 200, typeof(VerticalLayoutGroup)).transform;
-        info.commentParent = Ui("Comments", details, 250, 0, 400, 200, typeof(VerticalLayoutGroup), typeof(ScrollRectEx)).transform;
+        Transform commentsViewport = Ui("Viewport", details, 250, 0, 400, 200, typeof(RectMask2D)).transform;
+        info.commentParent = Ui("Comments", commentsViewport, 0, 0, 400, 200, typeof(VerticalLayoutGroup), typeof(ScrollRectEx)).transform;
         info.commentParent.GetComponent<VerticalLayoutGroup>().spacing = 5;
+        info.commentParent.GetComponent<ScrollRectEx>().content = (RectTransform)info.commentParent;
         info.commentInputField = Input("CommentInputField", details, 250, -180);
         AddVoidPersistentListener(Button("SendCommentButton", details, 440, -180, 60).onClick, commentsManager.CommentInteraction);
         return widget;

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (not Unity): the EventSystem and its pointer input module. Each frame it raycasts
-// the UI under Input.mousePosition and sends enter/exit, down/up/click and begin/drag/end handlers up the
-// hierarchy, as Unity's StandaloneInputModule does. The legacy OnMouseDown/Drag/Up messages go to the 2-D
+// the UI under Input.mousePosition and sends enter/exit, down/up/click, begin/drag/end and scroll handlers up the
+// hierarchy, as Unity's StandaloneInputModule does (a drag starts once the pointer leaves the press
+// point; a drag of another object than the pressed one cancels its click). The legacy OnMouseDown/Drag/Up messages go to the 2-D
 // collider under the mouse (SendMouseEvents).
 using System;
 using System.Collections.Generic;
@@ -175,12 +176,23 @@ namespace UnityEngine.EventSystems
             pointer.pointerCurrentRaycast = top;
             HandleHover(top.gameObject);
 
+            if (Input.mouseScrollDelta != Vector2.zero)
+            {
+                pointer.scrollDelta = Input.mouseScrollDelta;
+                ExecuteEvents.ExecuteHierarchy<IScrollHandler>(top.gameObject, pointer, (h, d) => h.OnScroll((PointerEventData)d));
+            }
             if (Input.GetMouseButtonDown(0)) Press(top);
-            if (pointer.pointerDrag != null && Input.GetMouseButton(0) && pointer.delta != Vector2.zero)
+            if (pointer.pointerDrag != null && Input.GetMouseButton(0) && pointer.delta != Vector2.zero && (pointer.dragging || pointer.position != pointer.pressPosition))
             {
                 if (!pointer.dragging)
                 {
                     pointer.dragging = true;
+                    if (pointer.pointerPress != pointer.pointerDrag)
+                    {
+                        if (pointer.pointerPress != null) ExecuteEvents.Execute<IPointerUpHandler>(pointer.pointerPress, pointer, (h, d) => h.OnPointerUp((PointerEventData)d));
+                        pointer.eligibleForClick = false;
+                        pointer.pointerPress = null;
+                    }
                     ExecuteEvents.Execute<IBeginDragHandler>(pointer.pointerDrag, pointer, (h, d) => h.OnBeginDrag((PointerEventData)d));
                 }
                 ExecuteEvents.Execute<IDragHandler>(pointer.pointerDrag, pointer, (h, d) => h.OnDrag((PointerEventData)d));

@@ -113,15 +113,32 @@ namespace UnityEngine.UI
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
     }
 
+    /// <summary>Moves its content up and down by the wheel and the drag, kept within the content's parent (the viewport) as
+    /// an elastic ScrollRect settles: from its top at the viewport's top to its last active child's bottom (and its layout's bottom
+    /// padding) at the viewport's bottom.</summary>
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         public RectTransform content;
         public float scrollSensitivity = 1f;
         public virtual void OnBeginDrag(PointerEventData eventData) { }
-        public virtual void OnDrag(PointerEventData eventData) { }
+        public virtual void OnDrag(PointerEventData eventData) => Move(eventData.delta.y);
         public virtual void OnEndDrag(PointerEventData eventData) { }
-        public virtual void OnScroll(PointerEventData data) { if (content != null) content.anchoredPosition += new Vector2(0, -data.scrollDelta.y * scrollSensitivity); }
+        public virtual void OnScroll(PointerEventData data) => Move(-data.scrollDelta.y * scrollSensitivity);
+
+        void Move(float dy)
+        {
+            if (content == null || !(content.parent is RectTransform view)) return;
+            Rect area = content.rect;
+            float height = area.height, bottom = content.GetComponent<LayoutGroup>() is LayoutGroup group ? group.padding.bottom : 0;
+            foreach (RectTransform child in content.children.OfType<RectTransform>().Where(c => c.gameObject.activeSelf))
+                height = Math.Max(height, area.yMax - child.anchoredPosition.y - child.rect.yMin + bottom);
+            float top = view.rect.yMax - area.yMax, y = content.anchoredPosition.y + dy;
+            content.anchoredPosition = new Vector2(content.anchoredPosition.x, Math.Clamp(y, top, Math.Max(top, top + height - view.rect.height)));
+        }
     }
+
+    /// <summary>Clips its children to its rect: the raycaster hits none of their graphics outside it.</summary>
+    public class RectMask2D : UIBehaviour { }
 
     public class Outline : UIBehaviour
     {
@@ -193,7 +210,8 @@ namespace UnityEngine.UI
         public float aspectRatio = 1f;
     }
 
-    /// <summary>Hits the active Graphics with raycastTarget under its canvas whose screen rect holds the point, sorted by the
+    /// <summary>Hits the active Graphics with raycastTarget under its canvas whose screen rect holds the point (and the rect of
+    /// each RectMask2D above them), sorted by the
     /// order of their nearest canvas (a dropdown's list has its own).</summary>
     public class GraphicRaycaster : BaseRaycaster
     {
@@ -215,7 +233,7 @@ namespace UnityEngine.UI
             {
                 depth++;
                 if (!g.raycastTarget || !g.isActiveAndEnabled || g.rectTransform == null) continue;
-                if (!Blocks(g)) continue;
+                if (!Blocks(g, eventData.position, cam)) continue;
                 if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position, cam)) continue;
                 resultAppendList.Add(new RaycastResult
                 {
@@ -225,12 +243,14 @@ namespace UnityEngine.UI
             }
         }
 
-        static bool Blocks(Graphic g)
+        /// <summary>False under a CanvasGroup that blocks no raycasts, or a RectMask2D whose rect doesn't hold the point.</summary>
+        static bool Blocks(Graphic g, Vector2 point, Camera cam)
         {
             for (Transform t = g.transform; t != null; t = t.parent)
             {
                 var cg = t.GetComponent<CanvasGroup>();
                 if (cg != null && !cg.blocksRaycasts) return false;
+                if (t.GetComponent<RectMask2D>() != null && !RectTransformUtility.RectangleContainsScreenPoint((RectTransform)t, point, cam)) return false;
             }
             return true;
         }

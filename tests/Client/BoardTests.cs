@@ -29,7 +29,7 @@ namespace UniNote.Tests
             before?.Invoke(other);
             app.Do("click Canvas/LobbyButton");
             Assert.True(App.Until(() => App.Find<BrainstormInfo>() != null));
-            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+            app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
             app.Do("call LobbyManager.JoinBrainstorm");
             Assert.True(App.Until(() => App.Find<ViewManager>()?.roomCode.text == "Ideas"), "not on the board");
             return (app, other);

@@ -36,7 +36,7 @@ namespace UniNote.Tests
 
         static BrainstormInfo Widget(int i) => App.Find<LobbyManager>().brainstormGrid.transform.GetChild(i).GetComponent<BrainstormInfo>();
 
-        static BrainstormCommentObject[] Comments() => Player.Find("Canvas/RightPanel/CommentsTab/Comments").GetComponentsInChildren<BrainstormCommentObject>();
+        static BrainstormCommentObject[] Comments() => Player.Find("Canvas/RightPanel/CommentsTab/Viewport/Comments").GetComponentsInChildren<BrainstormCommentObject>();
 
         /// <summary>A brainstorm of Alice (1) with Bruno (2) invited as participant.</summary>
         static JsonNode Create(App app, string name = "Ideas", string image = " ") => Sync(() => app.server.Rest("token-1", "brainstorms/create.php",
@@ -59,7 +59,7 @@ namespace UniNote.Tests
         static void Select(App app, int comments)
         {
             Lobby(app, 1);
-            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+            app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
             Assert.True(App.Until(() => Comments().Length == comments));
         }
 
@@ -123,7 +123,7 @@ namespace UniNote.Tests
                 var brainstorm = Create(app);
                 Comment(app, "token-2", brainstorm, "Hello from Bruno");
                 Lobby(app, 1);
-                app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+                app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
                 Assert.True(App.Until(() => Comments().Length == 1));
                 Assert.Equal(("Ideas", "Bruno Petit"), (Player.Find("Canvas/RightPanel/BrainstormName").GetComponent<TMPro.TMP_Text>().text, Comments()[0].classicName.text));
                 var participants = Player.Find("Canvas/RightPanel/ParticipantsTab").GetComponentsInChildren<BrainstormParticipantObject>();
@@ -131,18 +131,23 @@ namespace UniNote.Tests
             }
             using (var app = new App("token-2", "Mobile"))
             {
-                var brainstorm = Create(app);
                 Create(app, "Kanban retrospective");
+                Create(app, "Roadmap");
+                var brainstorm = Create(app);
                 Comment(app, "token-1", brainstorm, "Hello from Alice");
-                Lobby(app, 2);
-                app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+                Lobby(app, 3);
+                const string third = "Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)[2]";
+                Assert.Contains("(hit: off screen)", app.Do("click " + third));
+                app.Do("mouse drag 560 860");
+                for (int i = 0; i < 6; i++) app.Do("scroll -120");
+                app.Do("click " + third);
                 app.Do("click Canvas/ParticipantsButton");
                 app.Do("click Canvas/CommentsButton");
-                Assert.True(App.Until(() => Widget(0).participantParent.childCount == 2 && Widget(0).commentParent.childCount == 1));
-                Assert.True(Widget(0).btnsObject.activeSelf);
-                app.Do("type Canvas/BrainstormGrid/BrainstormWidget(Clone)/Details/CommentInputField From my phone");
-                app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)/Details/SendCommentButton");
-                Assert.True(App.Until(() => Widget(0).commentParent.childCount == 2), "the comment is shown on the selected widget");
+                Assert.True(App.Until(() => Widget(2).participantParent.childCount == 2 && Widget(2).commentParent.childCount == 1));
+                Assert.True(Widget(2).btnsObject.activeSelf);
+                app.Do("type " + third + "/Details/CommentInputField From my phone");
+                app.Do("click " + third + "/Details/SendCommentButton");
+                Assert.True(App.Until(() => Widget(2).commentParent.childCount == 2), "the comment is shown on the selected widget");
             }
         }
 
@@ -175,7 +180,7 @@ namespace UniNote.Tests
             CreateBrainstormPanel create = Player.Find("Canvas/CreateBrainstormPanel").GetComponent<CreateBrainstormPanel>();
             void Edit()
             {
-                app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+                app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
                 app.Do("click Canvas/RightPanel/OptionsButton");
                 app.Do("click Canvas/BrainstormOptions/EditButton");
                 Assert.True(App.Until(() => App.Find<MemberSelector>() is MemberSelector m && m.toggle.isOn && create.participants.Count == 2));
@@ -209,7 +214,7 @@ namespace UniNote.Tests
             string id = Create(app)["idBrainstorm"].ToString();
             Create(app, "Kanban retrospective");
             Lobby(app, 2);
-            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+            app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
             app.Do("click Canvas/RightPanel/OptionsButton");
             app.Do("click Canvas/BrainstormOptions/DeleteButton");
             Assert.True(Player.Find("Canvas/DeletePanel").activeSelf);
@@ -231,7 +236,7 @@ namespace UniNote.Tests
             string declined = Create(app)["idBrainstorm"].ToString(), accepted = Create(app, "Kanban retrospective")["idBrainstorm"].ToString();
             Lobby(app, 2);
             int State(string id) => (int)Sync(() => app.server.Rest("token-1", "brainstorms/participants.php", ("idBrainstorm", id)))[1]["idInvitationState"];
-            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+            app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
             Assert.False(Player.Find("Canvas/RightPanel/JoinButton").activeSelf);
             app.Do("click Canvas/RightPanel/InvitationButtons/DeclineButton");
             app.Do("click Canvas/DeletePanel/CancelButton");
@@ -240,11 +245,11 @@ namespace UniNote.Tests
             app.Do("click Canvas/DeletePanel/ConfirmButton");
             Assert.True(App.Until(() => App.Find<LobbyManager>().brainstormGrid.transform.childCount == 1));
             Assert.Equal(3, State(declined));
-            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+            app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
             app.Do("click Canvas/RightPanel/InvitationButtons/AcceptButton");
             Assert.True(App.Until(() => Player.Find("Canvas/RightPanel/JoinButton").activeSelf));
             Assert.Equal(2, State(accepted));
-            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+            app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
             Assert.True(Player.Find("Canvas/RightPanel/JoinButton").activeSelf);
         }
 
@@ -256,7 +261,7 @@ namespace UniNote.Tests
             var alice = Sync(() => app.server.SignIn("token-1", 1));
             Lobby(app, 1);
             GameObject waitingRoom = Player.Find("Canvas/WaitingRoom");
-            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+            app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
             app.Do("click Canvas/RightPanel/InvitationButtons/AcceptButton");
             Assert.True(App.Until(() => Player.Find("Canvas/RightPanel/JoinButton").activeSelf));
             app.Do("click Canvas/RightPanel/JoinButton");
@@ -336,6 +341,10 @@ namespace UniNote.Tests
             var later = Comment(app, "token-2", brainstorm, "Later");
             Comment(app, "token-1", brainstorm, "Timing");
             Select(app, 4);
+            app.Do("mouse drag 1620 420");
+            app.Do("scroll -120");
+            Assert.Contains("(hit: Canvas/RightPanel)", app.Do("click Canvas/RightPanel/CommentsTab/Viewport/Comments/Comment(Clone)"));
+            app.Do("scroll 120");
             var his = Sync(() => app.server.Rest("token-2", "brainstorms/comments/delete.php", ("idBrainstorm", brainstorm["idBrainstorm"].ToString()), ("idComment", later["idComment"].ToString())));
             Sync(() => bruno.Send("delete brainstorm comment", new JsonObject { ["brainstormCode"] = (string)brainstorm["code"], ["comments"] = his.ToJsonString() }));
             Assert.True(App.Until(() => Comments().Length == 3));
@@ -367,13 +376,13 @@ namespace UniNote.Tests
             Sync(() => app.server.Rest("token-2", "brainstorms/comments/reaction/update.php", ("idReact", "1"), ("idComment", id)));
             Sync(() => bruno.Send("new comment reaction", new JsonObject { ["idComment"] = id, ["brainstormCode"] = (string)brainstorm["code"] }));
             Assert.True(App.Until(() => chips.GetChild(0).GetComponentInChildren<TMPro.TMP_Text>().text == "2"));
-            app.Do("click Canvas/RightPanel/CommentsTab/Comments/Comment(Clone)/Reactions/Reaction(Clone)");
+            app.Do("click Canvas/RightPanel/CommentsTab/Viewport/Comments/Comment(Clone)/Reactions/Reaction(Clone)");
             Assert.True(App.Until(() => chips.childCount == 1 && chips.GetChild(0).GetComponentInChildren<TMPro.TMP_Text>().text == "1"));
             Sync(() => app.server.Rest("token-2", "brainstorms/comments/reaction/update.php", ("idReact", "2"), ("idComment", id)));
             Sync(() => bruno.Send("new comment reaction", new JsonObject { ["idComment"] = id, ["brainstormCode"] = (string)brainstorm["code"] }));
             Assert.True(App.Until(() => chips.childCount == 2));
             Assert.Equal("Love", chips.GetChild(1).GetComponent<CommentReactionUIObject>().reactionImage.sprite?.name);
-            app.Do("click Canvas/RightPanel/CommentsTab/Comments/Comment(Clone)/Reactions/Reaction(Clone)[1]");
+            app.Do("click Canvas/RightPanel/CommentsTab/Viewport/Comments/Comment(Clone)/Reactions/Reaction(Clone)[1]");
             Assert.True(App.Until(() => chips.GetChild(1).GetComponentInChildren<TMPro.TMP_Text>().text == "2"));
         }
 

@@ -21,9 +21,9 @@ namespace UniNote.Tests
             string code = (string)Off(() => Scenario.CreateBrainstorm(app.server))["code"];
             app.Do("click Canvas/LobbyButton");
             Assert.True(App.Until(() => App.Find<BrainstormInfo>() != null));
-            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+            app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
             inLobby?.Invoke(app);
-            app.Do(plateforme == "Desktop" ? "click Canvas/RightPanel/JoinButton" : "click Canvas/BrainstormGrid/BrainstormWidget(Clone)/Details/JoinButton");
+            app.Do(plateforme == "Desktop" ? "click Canvas/RightPanel/JoinButton" : "click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)/Details/JoinButton");
             Assert.True(App.Until(() => App.Find<ViewManager>() != null));
             Ws bruno = Off(() => app.server.SignIn("token-2", 2));
             Off(async () => { await Scenario.Join(bruno, code); return 0; });
@@ -54,10 +54,10 @@ namespace UniNote.Tests
 
             app.Do("scene BrainstormLobby");
             Assert.True(App.Until(() => App.Find<BrainstormInfo>() != null));
-            Assert.Equal((LobbyScene.dark, LobbyScene.hoverDark), (ColorOf("Canvas/Background"), ColorOf("Canvas/BrainstormGrid/BrainstormWidget(Clone)")));
-            Assert.Equal(LobbyScene.light, ColorOf("Canvas/BrainstormGrid/BrainstormWidget(Clone)/Name"));
+            Assert.Equal((LobbyScene.dark, LobbyScene.hoverDark), (ColorOf("Canvas/Background"), ColorOf("Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)")));
+            Assert.Equal(LobbyScene.light, ColorOf("Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)/Name"));
             app.Do("click Canvas/LightDarkButton");
-            Assert.Equal((0, Color.white), (PlayerPrefs.GetInt("Mode"), ColorOf("Canvas/BrainstormGrid/BrainstormWidget(Clone)")));
+            Assert.Equal((0, Color.white), (PlayerPrefs.GetInt("Mode"), ColorOf("Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)")));
         }
 
         [Fact]

@@ -29,8 +29,8 @@ namespace UniNote.Tests
             }
             if (participant) other = Join("token-1", 1);
             app.Do("click Canvas/LobbyButton");
-            Assert.True(App.Until(() => GameObject.Find("Canvas/BrainstormGrid/BrainstormWidget(Clone)") != null));
-            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+            Assert.True(App.Until(() => GameObject.Find("Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)") != null));
+            app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
             app.Do("call LobbyManager.JoinBrainstorm");
             Assert.True(App.Until(() => SceneManager.GetActiveScene().name == "Brainstorm-View"), "not on the board");
             app.Do("wait 0.3");

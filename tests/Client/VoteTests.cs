@@ -44,8 +44,8 @@ namespace UniNote.Tests
             void Enter()
             {
                 app.Do("click Canvas/LobbyButton");
-                Assert.True(App.Until(() => GameObject.Find("Canvas/BrainstormGrid/BrainstormWidget(Clone)") != null));
-                Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)", "call LobbyManager.JoinBrainstorm");
+                Assert.True(App.Until(() => GameObject.Find("Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)") != null));
+                Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)", "call LobbyManager.JoinBrainstorm");
                 Assert.True(App.Until(() => SceneManager.GetActiveScene().name == "Brainstorm-View" && GameObject.Find("VoteManager")?.GetComponent<VoteManager>().gameManager != null));
             }
 
@@ -334,7 +334,7 @@ namespace UniNote.Tests
             Assert.True(App.Until(() => App.Find<VoteViewer>() != null));
             Assert.Contains("Count [text \"2\"]", board.app.Do("wait 0.3") + board.app.Do("show \"" + manager + "/Viewers/VoteViewer(Clone)/VotePanel/Categories/POID_TOP(Clone)/Choice 4\""));
 
-            board.Do("mouse down 960 594", "mouse drag 1068 648", "mouse drag 1176 702", "mouse up 1176 702");
+            board.Do("mouse down 959 594", "mouse drag 960 594", "mouse drag 1068 648", "mouse drag 1176 702", "mouse up 1176 702");
             JsonNode moved = JsonNode.Parse(App.Receive(board.alice, "moveVoteViewer"));
             Assert.Equal((1, true), ((int)moved["id"], (bool)moved["isMoving"]));
             while ((bool)moved["isMoving"]) moved = JsonNode.Parse(App.Receive(board.alice, "moveVoteViewer"));
