@@ -263,7 +263,7 @@ public static partial class LobbyScene
         AddVoidPersistentListener(Button("DeclineButton", info.btnsObject.transform, 100, 0).onClick, invitationManager.AskDeclineInvitation);
         Button join = Button("JoinButton", details, 0, 120);
         AddVoidPersistentListener(join.onClick, lobbyManager.JoinBrainstorm);
-        info.btnJoin = join.gameObject;
+        info.btnJoin = Inactive(join.gameObject);
         info.participantParent = Ui("Participants", details, -250, 0, 400, 200, typeof(VerticalLayoutGroup)).transform;
         info.commentParent = Ui("Comments", details, 250, 0, 400, 200, typeof(VerticalLayoutGroup), typeof(ScrollRectEx)).transform;
         info.commentParent.GetComponent<VerticalLayoutGroup>().spacing = 5;

@@ -251,23 +251,42 @@ namespace UniNote.Tests
         [Fact]
         public void J10_joining_waits_in_the_waiting_room_until_the_organiser_opens_the_board_with_the_role()
         {
-            using var app = new App("token-2");
-            string code = (string)Create(app)["code"];
-            var alice = Sync(() => app.server.SignIn("token-1", 1));
-            Lobby(app, 1);
-            GameObject waitingRoom = Player.Find("Canvas/WaitingRoom");
-            app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
-            app.Do("click Canvas/RightPanel/InvitationButtons/AcceptButton");
-            Assert.True(App.Until(() => Player.Find("Canvas/RightPanel/JoinButton").activeSelf));
-            app.Do("click Canvas/RightPanel/JoinButton");
-            Assert.True(App.Until(() => waitingRoom.activeSelf));
-            app.Do("click Canvas/WaitingRoom/LeaveButton");
-            Assert.False(waitingRoom.activeSelf);
-            app.Do("click Canvas/RightPanel/JoinButton");
-            Assert.True(App.Until(() => waitingRoom.activeSelf));
-            Sync(() => Scenario.Join(alice, code));
-            Assert.True(App.Until(() => SceneManager.GetActiveScene().name == "Brainstorm-View"));
-            Assert.Equal(("Participant", code), (app.gameManager.userRole.name, app.gameManager.room.code));
+            using (var app = new App("token-2"))
+            {
+                string code = (string)Create(app)["code"];
+                var alice = Sync(() => app.server.SignIn("token-1", 1));
+                Lobby(app, 1);
+                GameObject waitingRoom = Player.Find("Canvas/WaitingRoom");
+                app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)");
+                app.Do("click Canvas/RightPanel/InvitationButtons/AcceptButton");
+                Assert.True(App.Until(() => Player.Find("Canvas/RightPanel/JoinButton").activeSelf));
+                app.Do("click Canvas/RightPanel/JoinButton");
+                Assert.True(App.Until(() => waitingRoom.activeSelf));
+                app.Do("click Canvas/WaitingRoom/LeaveButton");
+                Assert.False(waitingRoom.activeSelf);
+                app.Do("click Canvas/RightPanel/JoinButton");
+                Assert.True(App.Until(() => waitingRoom.activeSelf));
+                Sync(() => Scenario.Join(alice, code));
+                Assert.True(App.Until(() => SceneManager.GetActiveScene().name == "Brainstorm-View"));
+                Assert.Equal(("Participant", code), (app.gameManager.userRole.name, app.gameManager.room.code));
+            }
+            // Mobile: a tile shows its own Join once selected, which joins its own brainstorm
+            using (var app = new App("token-2", "Mobile"))
+            {
+                Create(app);
+                string code = (string)Create(app, "Roadmap")["code"];
+                var alice = Sync(() => app.server.SignIn("token-1", 1));
+                Lobby(app, 2);
+                app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)[1]");
+                app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)[1]/Details/InvitationButtons/AcceptButton");
+                Assert.True(App.Until(() => Widget(1).btnJoin.activeSelf));
+                Assert.False(Widget(0).btnJoin.activeSelf);
+                app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)[1]/Details/JoinButton");
+                Assert.True(App.Until(() => Player.Find("Canvas/WaitingRoom").activeSelf));
+                Sync(() => Scenario.Join(alice, code));
+                Assert.True(App.Until(() => SceneManager.GetActiveScene().name == "Brainstorm-View - Mobile"));
+                Assert.Equal(code, app.gameManager.room.code);
+            }
         }
 
         [Fact]
