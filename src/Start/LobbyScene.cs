@@ -184,6 +184,8 @@ public static partial class LobbyScene
         Set(panel, "fondPanelRectTransform", fond.GetComponent<RectTransform>());
         Button close = Button("CloseButton", p, 420, 420, 40);
         close.onClick.AddListener(panel.ClosePanel);
+        Trigger(close.gameObject, EventTriggerType.PointerEnter, panel.EnterCloseBtn);
+        Trigger(close.gameObject, EventTriggerType.PointerExit, panel.ExitCloseBtn);
         Set(panel, "closeImage", close.GetComponent<Image>());
         Set(panel, "lobbyManager", lobbyManager);
         panel.brainstormImage = Ui<RawImage>("BrainstormImage", p, 0, 330, 300, 120);
@@ -210,7 +212,9 @@ public static partial class LobbyScene
         Set(backgrounds, "selectedMarks", marks);
         panel.chooseBrainstormBkgd = backgrounds;
         panel.memberSelectorManager = members;
-        Button("ValidateButton", p, 0, -420).onClick.AddListener(panel.ValidateInfo);
+        Button validate = Button("ValidateButton", p, 0, -420);
+        validate.onClick.AddListener(panel.ValidateInfo);
+        validate.onClick.AddListener(panel.HidePanel);
         Button("PhotoButton", p, 300, 250).onClick.AddListener(panel.OpenUnsplash);
 
         // Gallery of photos

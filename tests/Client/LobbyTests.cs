@@ -160,6 +160,8 @@ namespace UniNote.Tests
             app.Do("click Canvas/CreateBrainstormPanel/Backgrounds/SWOT");
             app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
             Assert.True(App.Until(() => App.Find<LobbyManager>().brainstormGrid.transform.childCount == 1));
+            Assert.False(Player.Find("Canvas/CreateBrainstormPanel").activeSelf);
+            Assert.DoesNotContain("error", app.Do("click Canvas/BrainstormGrid/BrainstormWidget(Clone)"));
             Assert.Equal(("Product ideas", "20-06-2030", 1), (Widget(0).brainstormName.text, Widget(0).dateText.text, Widget(0).properties.idBrainstormRole));
             var widget = JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "create brainstorm widget")));
             Assert.Equal(("Product ideas", 2, 1, 2, " "), ((string)widget["name"], (int)widget["idBrainstormBackground"], (int)widget["idInvState"], (int)widget["idBrainstormRole"], (string)widget["imageID"]));
@@ -186,12 +188,14 @@ namespace UniNote.Tests
             app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
             app.Do("wait 0.5");
             Assert.Null(bruno.Take("update brainstorm widget"));
+            Edit();
             app.Do("type Canvas/CreateBrainstormPanel/ThemeField Better ideas");
             app.Do("click Canvas/CreateBrainstormPanel/Backgrounds/Empty");
             app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
             var update = JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "update brainstorm widget")));
             Assert.Equal(("Better ideas", 1), ((string)update["name"], (int)update["idBrainstormBackground"]));
             Assert.Equal("Better ideas", Widget(0).brainstormName.text);
+            Edit();
             app.Do("click Canvas/MemberList/Member(Clone)[1]/Toggle");
             app.Do("click Canvas/CreateBrainstormPanel/CloseButton");
             Edit();
@@ -414,7 +418,6 @@ namespace UniNote.Tests
             Assert.Equal("photo-3", (string)JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "create brainstorm widget")))["imageID"]);
             Assert.True(App.Until(() => Widget(0).brainstormImage.texture != null));
             Assert.Equal("photo-3", Widget(0).brainstormImage.texture.name);
-            app.Do("click Canvas/CreateBrainstormPanel/CloseButton");
             OpenCreate(app);
             app.Do("type Canvas/CreateBrainstormPanel/ThemeField No picture");
             app.Do("click Canvas/MemberList/Member(Clone)/Toggle");

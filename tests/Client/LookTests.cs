@@ -69,6 +69,13 @@ namespace UniNote.Tests
             Assert.Equal((LobbyScene.hoverLight, Color.black), (ColorOf("Canvas/CreateButton"), ColorOf("Canvas/CreateButton/Label")));
             app.Do("mouse drag 300 300");
             Assert.Equal((LobbyScene.light, LobbyScene.dark), (ColorOf("Canvas/CreateButton"), ColorOf("Canvas/CreateButton/Label")));
+            app.Do("wait 0.5");
+            app.Do("click Canvas/CreateButton");
+            app.Do("mouse drag 1380 960");
+            Assert.Equal(Color.red, ColorOf("Canvas/CreateBrainstormPanel/CloseButton"));
+            app.Do("mouse drag 300 300");
+            Assert.Equal(Color.white, ColorOf("Canvas/CreateBrainstormPanel/CloseButton"));
+            app.Do("click Canvas/CreateBrainstormPanel/CloseButton");
 
             // The delete option turns red (text and icon), in the dark mode too
             app.Do("click Canvas/LightDarkButton");
