@@ -37,9 +37,10 @@ public static partial class LobbyScene
         Trigger(create.gameObject, EventTriggerType.PointerEnter, () => hover.ApplyHoverEffect(true));
         Trigger(create.gameObject, EventTriggerType.PointerExit, () => hover.ApplyHoverEffect(false));
 
-        // Comment options : grey on hover, the delete option red
+        // Comment options : the mode's colours, grey on hover, the delete option red (grey, read on both modes, out of hover)
         foreach (Transform option in canvas.Find("CommentMenu/MoreOptions"))
         {
+            LightDark(option.GetComponent<Image>(), LightDarkObject.Type.Image, light, dark);
             CommentColor color = option.gameObject.AddComponent<CommentColor>();
             color.normalLight = light;
             color.normalDark = dark;
@@ -50,7 +51,7 @@ public static partial class LobbyScene
                 color.dangerousUse = true;
                 color.text = Text("Label", option, "Delete");
                 color.icon = Ui<Image>("Icon", option, -60, 0, 24, 24);
-                color.normalColor = dark;
+                color.normalColor = color.text.color = color.icon.color = Color.gray;
                 color.hoverColor = Color.red;
             }
             Trigger(option.gameObject, EventTriggerType.PointerEnter, color.ChangeColorOnHover);

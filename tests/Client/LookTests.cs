@@ -56,6 +56,7 @@ namespace UniNote.Tests
             Assert.True(App.Until(() => App.Find<BrainstormInfo>() != null));
             Assert.Equal((LobbyScene.dark, LobbyScene.hoverDark), (ColorOf("Canvas/Background"), ColorOf("Canvas/BrainstormGrid/BrainstormWidget(Clone)")));
             Assert.Equal(LobbyScene.light, ColorOf("Canvas/BrainstormGrid/BrainstormWidget(Clone)/Name"));
+            Assert.Equal((LobbyScene.dark, Color.gray), (ColorOf("Canvas/CommentMenu/MoreOptions/ModifyOption"), ColorOf("Canvas/CommentMenu/MoreOptions/DeleteOption/Label")));
             app.Do("click Canvas/LightDarkButton");
             Assert.Equal((0, Color.white), (PlayerPrefs.GetInt("Mode"), ColorOf("Canvas/BrainstormGrid/BrainstormWidget(Clone)")));
         }
@@ -83,7 +84,7 @@ namespace UniNote.Tests
             delete.OnPointerEnter(null);
             Assert.Equal((LobbyScene.hoverDark, Color.red, Color.red), (delete.GetComponent<Image>().color, ColorOf("Canvas/CommentMenu/MoreOptions/DeleteOption/Label"), ColorOf("Canvas/CommentMenu/MoreOptions/DeleteOption/Icon")));
             delete.OnPointerExit(null);
-            Assert.Equal((LobbyScene.dark, LobbyScene.dark), (delete.GetComponent<Image>().color, ColorOf("Canvas/CommentMenu/MoreOptions/DeleteOption/Label")));
+            Assert.Equal((LobbyScene.dark, Color.gray), (delete.GetComponent<Image>().color, ColorOf("Canvas/CommentMenu/MoreOptions/DeleteOption/Label")));
         }
 
         [Fact]
