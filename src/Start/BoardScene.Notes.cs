@@ -45,8 +45,8 @@ public static partial class BoardScene
         Set(viewManager, "modifyNoteInputField", text);
         Button confirm = Button("ConfirmButton", p, 0, -250);
         ConfirmManager(text, confirm, "Modify");
-        confirm.onClick.AddListener(() => { noteSystem.ConfirmNote("update"); panel.SetActive(false); });
-        Button("CloseButton", p, 380, 280, 40).onClick.AddListener(() => panel.SetActive(false));
+        confirm.onClick.AddListener(() => { noteSystem.ConfirmNote("update"); panel.SetActive(false); client.gameManager.keyboardManager.CloseKeyboard(); });
+        Button("CloseButton", p, 380, 280, 40).onClick.AddListener(() => { panel.SetActive(false); client.gameManager.keyboardManager.CloseKeyboard(); });
         ColorButtons(Ui("ClassicColors", p, -280, -120, 250, 40).transform, color, () => noteSystem.NewColor(color), classicColors);
         ShapeButtons(Ui("Shapes", p, 280, 100, 250, 40).transform, noteSystem.NewShape);
     }

@@ -158,6 +158,12 @@ namespace UniNote.Tests
             var update = Receive(bruno, "update note");
             Assert.Equal(("Better", "#99E680FF", 3), ((string)update["text"], (string)update["color"], (int)update["shapeIndex"]));
             Assert.Equal(("Better", "Cloud"), (Text(Shown("1#1")), Shown("1#1").GetComponent<SpriteRenderer>().sprite.name));
+            GameObject keyboard = Player.Find("--- APP MANAGER ---/Keyboard Canvas/Keyboard");
+            Assert.False(keyboard.activeSelf, "the keyboard the edit's field opened stays over the board");
+            ClickNote(app, setting: "Modify");
+            app.Do("type Canvas/ModifyNotePanel/ModifierTextNote Not kept");
+            app.Do("click Canvas/ModifyNotePanel/CloseButton");
+            Assert.False(keyboard.activeSelf);
 
             GameObject his = Received(bruno, "new note", Note("2#1", "His", 2, 1), "2#1");
             Send(bruno, "update note", new JsonObject { ["id"] = "2#1", ["text"] = "His better", ["shapeIndex"] = 2 });
