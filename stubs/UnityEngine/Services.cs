@@ -67,12 +67,14 @@ namespace UnityEngine
 
     public static class Debug
     {
-        /// <summary>Whether Debug.Log lines are printed to the console (errors always are).</summary>
+        /// <summary>Whether Debug.Log lines are printed to the console (errors always are); else they go to Player.log in the
+        /// persistent data folder, as a built player's log.</summary>
         public static bool printLogs = true;
         static void Write(object message, LogType type)
         {
             string text = message?.ToString() ?? "Null";
             if (printLogs || type != LogType.Log) Console.Error.WriteLine((type == LogType.Log ? "" : type + ": ") + text);
+            else File.AppendAllText(Path.Combine(Application.persistentDataPath, "Player.log"), text + Environment.NewLine);
             Application.Log(text, "", type);
         }
         public static void Log(object message) => Write(message, LogType.Log);

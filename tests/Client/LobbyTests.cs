@@ -76,8 +76,11 @@ namespace UniNote.Tests
             string file = Path.Combine(AppStart.settings.dataFolder, "LogFile.txt");
             Assert.True(App.Until(() => File.ReadAllText(file).Contains("delete.php failed")));
             Debug.LogWarning("only a warning");
+            Debug.printLogs = false;
             app.Do("click Canvas/UserLogButton");
+            Debug.printLogs = true;
             string log = File.ReadAllText(file);
+            Assert.Contains(log, File.ReadAllText(Path.Combine(AppStart.settings.dataFolder, "Player.log")));
             Assert.False(called);
             Assert.Contains("| hello log", log);
             Assert.Contains("[Error] Request /v1/entity/brainstorms/delete.php failed", log);
