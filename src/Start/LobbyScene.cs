@@ -191,6 +191,8 @@ public static partial class LobbyScene
         Set(panel, "fondPanelRectTransform", fond.GetComponent<RectTransform>());
         Button close = Button("CloseButton", p, 420, 420, 40);
         close.onClick.AddListener(panel.ClosePanel);
+        Trigger(close.gameObject, EventTriggerType.PointerEnter, panel.EnterCloseBtn);
+        Trigger(close.gameObject, EventTriggerType.PointerExit, panel.ExitCloseBtn);
         Set(panel, "closeImage", close.GetComponent<Image>());
         Set(panel, "lobbyManager", lobbyManager);
         panel.brainstormImage = Ui<RawImage>("BrainstormImage", p, 0, 330, 300, 120);
@@ -217,7 +219,9 @@ public static partial class LobbyScene
         Set(backgrounds, "selectedMarks", marks);
         panel.chooseBrainstormBkgd = backgrounds;
         panel.memberSelectorManager = members;
-        Button("ValidateButton", p, 0, -420).onClick.AddListener(panel.ValidateInfo);
+        Button validate = Button("ValidateButton", p, 0, -420);
+        validate.onClick.AddListener(panel.ValidateInfo);
+        validate.onClick.AddListener(panel.HidePanel);
         Button("PhotoButton", p, 300, 250).onClick.AddListener(panel.OpenUnsplash);
 
         // Gallery of photos
@@ -270,7 +274,7 @@ public static partial class LobbyScene
         AddVoidPersistentListener(Button("DeclineButton", info.btnsObject.transform, 100, 0).onClick, invitationManager.AskDeclineInvitation);
         Button join = Button("JoinButton", details, 0, 120);
         AddVoidPersistentListener(join.onClick, lobbyManager.JoinBrainstorm);
-        info.btnJoin = join.gameObject;
+        info.btnJoin = Inactive(join.gameObject);
         info.participantParent = Ui("Participants", details, -250, 0, 400, 200, typeof(VerticalLayoutGroup)).transform;
         Transform commentsViewport = Ui("Viewport", details, 250, 0, 400, 200, typeof(RectMask2D)).transform;
         info.commentParent = Ui("Comments", commentsViewport, 0, 0, 400, 200, typeof(VerticalLayoutGroup), typeof(ScrollRectEx)).transform;

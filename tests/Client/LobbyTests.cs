@@ -76,8 +76,11 @@ namespace UniNote.Tests
             string file = Path.Combine(AppStart.settings.dataFolder, "LogFile.txt");
             Assert.True(App.Until(() => File.ReadAllText(file).Contains("delete.php failed")));
             Debug.LogWarning("only a warning");
+            Debug.printLogs = false;
             app.Do("click Canvas/UserLogButton");
+            Debug.printLogs = true;
             string log = File.ReadAllText(file);
+            Assert.Contains(log, File.ReadAllText(Path.Combine(AppStart.settings.dataFolder, "Player.log")));
             Assert.False(called);
             Assert.Contains("| hello log", log);
             Assert.Contains("[Error] Request /v1/entity/brainstorms/delete.php failed", log);
@@ -165,6 +168,8 @@ namespace UniNote.Tests
             app.Do("click Canvas/CreateBrainstormPanel/Backgrounds/SWOT");
             app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
             Assert.True(App.Until(() => App.Find<LobbyManager>().brainstormGrid.transform.childCount == 1));
+            Assert.False(Player.Find("Canvas/CreateBrainstormPanel").activeSelf);
+            Assert.DoesNotContain("error", app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)"));
             Assert.Equal(("Product ideas", "20-06-2030", 1), (Widget(0).brainstormName.text, Widget(0).dateText.text, Widget(0).properties.idBrainstormRole));
             var widget = JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "create brainstorm widget")));
             Assert.Equal(("Product ideas", 2, 1, 2, " "), ((string)widget["name"], (int)widget["idBrainstormBackground"], (int)widget["idInvState"], (int)widget["idBrainstormRole"], (string)widget["imageID"]));
@@ -191,12 +196,14 @@ namespace UniNote.Tests
             app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
             app.Do("wait 0.5");
             Assert.Null(bruno.Take("update brainstorm widget"));
+            Edit();
             app.Do("type Canvas/CreateBrainstormPanel/ThemeField Better ideas");
             app.Do("click Canvas/CreateBrainstormPanel/Backgrounds/Empty");
             app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
             var update = JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "update brainstorm widget")));
             Assert.Equal(("Better ideas", 1), ((string)update["name"], (int)update["idBrainstormBackground"]));
             Assert.Equal("Better ideas", Widget(0).brainstormName.text);
+            Edit();
             app.Do("click Canvas/MemberList/Member(Clone)[1]/Toggle");
             app.Do("click Canvas/CreateBrainstormPanel/CloseButton");
             Edit();
@@ -256,23 +263,42 @@ namespace UniNote.Tests
         [Fact]
         public void J10_joining_waits_in_the_waiting_room_until_the_organiser_opens_the_board_with_the_role()
         {
-            using var app = new App("token-2");
-            string code = (string)Create(app)["code"];
-            var alice = Sync(() => app.server.SignIn("token-1", 1));
-            Lobby(app, 1);
-            GameObject waitingRoom = Player.Find("Canvas/WaitingRoom");
-            app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
-            app.Do("click Canvas/RightPanel/InvitationButtons/AcceptButton");
-            Assert.True(App.Until(() => Player.Find("Canvas/RightPanel/JoinButton").activeSelf));
-            app.Do("click Canvas/RightPanel/JoinButton");
-            Assert.True(App.Until(() => waitingRoom.activeSelf));
-            app.Do("click Canvas/WaitingRoom/LeaveButton");
-            Assert.False(waitingRoom.activeSelf);
-            app.Do("click Canvas/RightPanel/JoinButton");
-            Assert.True(App.Until(() => waitingRoom.activeSelf));
-            Sync(() => Scenario.Join(alice, code));
-            Assert.True(App.Until(() => SceneManager.GetActiveScene().name == "Brainstorm-View"));
-            Assert.Equal(("Participant", code), (app.gameManager.userRole.name, app.gameManager.room.code));
+            using (var app = new App("token-2"))
+            {
+                string code = (string)Create(app)["code"];
+                var alice = Sync(() => app.server.SignIn("token-1", 1));
+                Lobby(app, 1);
+                GameObject waitingRoom = Player.Find("Canvas/WaitingRoom");
+                app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)");
+                app.Do("click Canvas/RightPanel/InvitationButtons/AcceptButton");
+                Assert.True(App.Until(() => Player.Find("Canvas/RightPanel/JoinButton").activeSelf));
+                app.Do("click Canvas/RightPanel/JoinButton");
+                Assert.True(App.Until(() => waitingRoom.activeSelf));
+                app.Do("click Canvas/WaitingRoom/LeaveButton");
+                Assert.False(waitingRoom.activeSelf);
+                app.Do("click Canvas/RightPanel/JoinButton");
+                Assert.True(App.Until(() => waitingRoom.activeSelf));
+                Sync(() => Scenario.Join(alice, code));
+                Assert.True(App.Until(() => SceneManager.GetActiveScene().name == "Brainstorm-View"));
+                Assert.Equal(("Participant", code), (app.gameManager.userRole.name, app.gameManager.room.code));
+            }
+            // Mobile: a tile shows its own Join once selected, which joins its own brainstorm
+            using (var app = new App("token-2", "Mobile"))
+            {
+                Create(app);
+                string code = (string)Create(app, "Roadmap")["code"];
+                var alice = Sync(() => app.server.SignIn("token-1", 1));
+                Lobby(app, 2);
+                app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)[1]");
+                app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)[1]/Details/InvitationButtons/AcceptButton");
+                Assert.True(App.Until(() => Widget(1).btnJoin.activeSelf));
+                Assert.False(Widget(0).btnJoin.activeSelf);
+                app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)[1]/Details/JoinButton");
+                Assert.True(App.Until(() => Player.Find("Canvas/WaitingRoom").activeSelf));
+                Sync(() => Scenario.Join(alice, code));
+                Assert.True(App.Until(() => SceneManager.GetActiveScene().name == "Brainstorm-View - Mobile"));
+                Assert.Equal(code, app.gameManager.room.code);
+            }
         }
 
         [Fact]
@@ -404,7 +430,6 @@ namespace UniNote.Tests
             Assert.Equal("photo-3", (string)JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "create brainstorm widget")))["imageID"]);
             Assert.True(App.Until(() => Widget(0).brainstormImage.texture != null));
             Assert.Equal("photo-3", Widget(0).brainstormImage.texture.name);
-            app.Do("click Canvas/CreateBrainstormPanel/CloseButton");
             OpenCreate(app);
             app.Do("type Canvas/CreateBrainstormPanel/ThemeField No picture");
             app.Do("click Canvas/MemberList/Member(Clone)/Toggle");

@@ -56,6 +56,7 @@ namespace UniNote.Tests
             Assert.True(App.Until(() => App.Find<BrainstormInfo>() != null));
             Assert.Equal((LobbyScene.dark, LobbyScene.hoverDark), (ColorOf("Canvas/Background"), ColorOf("Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)")));
             Assert.Equal(LobbyScene.light, ColorOf("Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)/Name"));
+            Assert.Equal((LobbyScene.dark, Color.gray), (ColorOf("Canvas/CommentMenu/MoreOptions/ModifyOption"), ColorOf("Canvas/CommentMenu/MoreOptions/DeleteOption/Label")));
             app.Do("click Canvas/LightDarkButton");
             Assert.Equal((0, Color.white), (PlayerPrefs.GetInt("Mode"), ColorOf("Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)")));
         }
@@ -69,6 +70,13 @@ namespace UniNote.Tests
             Assert.Equal((LobbyScene.hoverLight, Color.black), (ColorOf("Canvas/CreateButton"), ColorOf("Canvas/CreateButton/Label")));
             app.Do("mouse drag 300 300");
             Assert.Equal((LobbyScene.light, LobbyScene.dark), (ColorOf("Canvas/CreateButton"), ColorOf("Canvas/CreateButton/Label")));
+            app.Do("wait 0.5");
+            app.Do("click Canvas/CreateButton");
+            app.Do("mouse drag 1380 960");
+            Assert.Equal(Color.red, ColorOf("Canvas/CreateBrainstormPanel/CloseButton"));
+            app.Do("mouse drag 300 300");
+            Assert.Equal(Color.white, ColorOf("Canvas/CreateBrainstormPanel/CloseButton"));
+            app.Do("click Canvas/CreateBrainstormPanel/CloseButton");
 
             // The delete option turns red (text and icon), in the dark mode too
             app.Do("click Canvas/LightDarkButton");
@@ -76,7 +84,7 @@ namespace UniNote.Tests
             delete.OnPointerEnter(null);
             Assert.Equal((LobbyScene.hoverDark, Color.red, Color.red), (delete.GetComponent<Image>().color, ColorOf("Canvas/CommentMenu/MoreOptions/DeleteOption/Label"), ColorOf("Canvas/CommentMenu/MoreOptions/DeleteOption/Icon")));
             delete.OnPointerExit(null);
-            Assert.Equal((LobbyScene.dark, LobbyScene.dark), (delete.GetComponent<Image>().color, ColorOf("Canvas/CommentMenu/MoreOptions/DeleteOption/Label")));
+            Assert.Equal((LobbyScene.dark, Color.gray), (delete.GetComponent<Image>().color, ColorOf("Canvas/CommentMenu/MoreOptions/DeleteOption/Label")));
         }
 
         [Fact]
