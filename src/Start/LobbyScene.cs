@@ -32,7 +32,7 @@ public static partial class LobbyScene
         SearchBrainstorm search = Add<SearchBrainstorm>("Search", canvas);
         search.inputField = Input("SearchField", search.transform, -560, 480);
         search.inputField.onValueChanged.AddListener(_ => search.OnInputChanged());
-        // The widgets scroll in their area (a scroll view); in the middle of the grid; on mobile the details of each widget open under it
+        // The widgets, in the middle of the grid, scroll in their area (a scroll view); on mobile the details of each widget open under it
         GameObject viewport = Ui("Viewport", canvas, -400, 0, 1000, 800, typeof(Image), typeof(RectMask2D), typeof(ScrollRect));
         viewport.GetComponent<Image>().color = new Color(0, 0, 0, 0);
         GameObject grid = Ui("BrainstormGrid", viewport.transform, 0, 0, 1000, 800, typeof(VerticalLayoutGroup));

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (not Unity): the EventSystem and its pointer input module. Each frame it raycasts
 // the UI under Input.mousePosition and sends enter/exit, down/up/click, begin/drag/end and scroll handlers up the
-// hierarchy, as Unity's StandaloneInputModule does (a drag starts once the pointer leaves the press
-// point; a drag of another object than the pressed one cancels its click). The legacy OnMouseDown/Drag/Up messages go to the 2-D
+// hierarchy, as Unity's StandaloneInputModule does (a drag starts once the pointer leaves the press point; a drag of
+// another object than the pressed one cancels its click). The legacy OnMouseDown/Drag/Up messages go to the 2-D
 // collider under the mouse (SendMouseEvents).
 using System;
 using System.Collections.Generic;

@@ -211,8 +211,7 @@ namespace UnityEngine.UI
     }
 
     /// <summary>Hits the active Graphics with raycastTarget under its canvas whose screen rect holds the point (and the rect of
-    /// each RectMask2D above them), sorted by the
-    /// order of their nearest canvas (a dropdown's list has its own).</summary>
+    /// each RectMask2D above them), sorted by the order of their nearest canvas (a dropdown's list has its own).</summary>
     public class GraphicRaycaster : BaseRaycaster
     {
         /// <summary>None for a screen space overlay canvas; a world space canvas is seen through its camera (else the main one).</summary>
