@@ -124,8 +124,8 @@ public static partial class LobbyScene
         leaveWaitingRoom.onClick.AddListener(() => waitingRoomManager.waitingRoom.SetActive(false));
 
         CreateBrainstormPanel createPanel = BuildCreatePanel(canvas, lobbyManager);
-        Button("CreateButton", canvas, -200, 480).onClick.AddListener(() => { createPanel.ResetPanel(); createPanel.SetModeCreation(true); createPanel.ShowPanel(); });
-        Button("EditButton", option.transform, 0, 20).onClick.AddListener(() => { createPanel.ResetPanel(); optionsManager.SetBrainstormInfo(); createPanel.SetModeCreation(false); createPanel.ShowPanel(); });
+        Button("CreateButton", canvas, -200, 480).onClick.AddListener(() => { createPanel.ResetPanel(); createPanel.SetModeCreation(true); createPanel.ShowPanel(); createPanel.memberSelectorManager.gameObject.SetActive(true); });
+        Button("EditButton", option.transform, 0, 20).onClick.AddListener(() => { createPanel.ResetPanel(); optionsManager.SetBrainstormInfo(); createPanel.SetModeCreation(false); createPanel.ShowPanel(); createPanel.memberSelectorManager.gameObject.SetActive(true); });
         Button("DeleteButton", option.transform, 0, -20).onClick.AddListener(optionsManager.AskDeleteBrainstorm);
         Button("LeaveLobbyButton", canvas, -860, 480).onClick.AddListener(lobbyManager.LeaveLobby);
 
@@ -177,7 +177,8 @@ public static partial class LobbyScene
     /// </summary>
     static CreateBrainstormPanel BuildCreatePanel(Transform canvas, LobbyManager lobbyManager)
     {
-        // The member list starts with the scene (it clears its children then), the panel when it is opened; the list lies over the panel
+        // The member list starts with the scene (it clears its children then; empty, it shows nothing), the panel when it is opened;
+        // the list lies over the panel and is shown and hidden with it
         MemberSelectorManager members = Ui<MemberSelectorManager>("MemberList", canvas, 300, -150, 300, 600);
         members.gameObject.AddComponent<VerticalLayoutGroup>();
         members.prefabMember = MemberPrefab();
@@ -191,6 +192,7 @@ public static partial class LobbyScene
         Set(panel, "fondPanelRectTransform", fond.GetComponent<RectTransform>());
         Button close = Button("CloseButton", p, 420, 420, 40);
         close.onClick.AddListener(panel.ClosePanel);
+        close.onClick.AddListener(() => members.gameObject.SetActive(false));
         Trigger(close.gameObject, EventTriggerType.PointerEnter, panel.EnterCloseBtn);
         Trigger(close.gameObject, EventTriggerType.PointerExit, panel.ExitCloseBtn);
         Set(panel, "closeImage", close.GetComponent<Image>());
@@ -222,6 +224,7 @@ public static partial class LobbyScene
         Button validate = Button("ValidateButton", p, 0, -420);
         validate.onClick.AddListener(panel.ValidateInfo);
         validate.onClick.AddListener(panel.HidePanel);
+        validate.onClick.AddListener(() => members.gameObject.SetActive(false));
         Button("PhotoButton", p, 300, 250).onClick.AddListener(panel.OpenUnsplash);
 
         // Gallery of photos

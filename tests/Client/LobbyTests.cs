@@ -168,8 +168,13 @@ namespace UniNote.Tests
             app.Do("click Canvas/CreateBrainstormPanel/Backgrounds/SWOT");
             app.Do("click Canvas/CreateBrainstormPanel/ValidateButton");
             Assert.True(App.Until(() => App.Find<LobbyManager>().brainstormGrid.transform.childCount == 1));
-            Assert.False(Player.Find("Canvas/CreateBrainstormPanel").activeSelf);
+            Assert.False(Player.Find("Canvas/CreateBrainstormPanel").activeSelf || Player.Find("Canvas/MemberList").activeSelf);
             Assert.DoesNotContain("error", app.Do("click Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)"));
+            app.Do("click Canvas/CreateButton");
+            var list = Player.Find("Canvas/MemberList").GetComponent<MemberSelectorManager>();
+            Assert.True(list.gameObject.activeSelf && list.memberSelectors.Count == 3 && !list.memberSelectors[0].toggle.isOn);
+            app.Do("click Canvas/CreateBrainstormPanel/CloseButton");
+            Assert.False(list.gameObject.activeSelf);
             Assert.Equal(("Product ideas", "20-06-2030", 1), (Widget(0).brainstormName.text, Widget(0).dateText.text, Widget(0).properties.idBrainstormRole));
             var widget = JsonNode.Parse((string)JsonNode.Parse(App.Receive(bruno, "create brainstorm widget")));
             Assert.Equal(("Product ideas", 2, 1, 2, " "), ((string)widget["name"], (int)widget["idBrainstormBackground"], (int)widget["idInvState"], (int)widget["idBrainstormRole"], (string)widget["imageID"]));
