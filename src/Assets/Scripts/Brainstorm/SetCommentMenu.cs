@@ -60,7 +60,7 @@ public class SetCommentMenu : MonoBehaviour
         argument.Clear();
         argument.Add("idReact", (commentManager.commentReactionSprites.IndexOf(obj.GetComponent<Image>().sprite)+1).ToString());
         argument.Add("idComment", commentManager.actualCommentProperties.idComment);
-        ApiManager.Instance.SendRequest("/v1/entity/brainstorms/comments/reaction/update.php \n", ReactionUpdatedOnBDD, argument);
+        ApiManager.Instance.SendRequest("/v1/entity/brainstorms/comments/reaction/update.php", ReactionUpdatedOnBDD, argument);
     }
 
     public void ReactionUpdatedOnBDD(string reactionProperties)
