@@ -229,6 +229,11 @@ namespace UniNote.Tests
             board.app.Do("mouse drag 420 540");
             board.app.Do("mouse up 420 540 right");
             Near(5, 0, Board.Camera.transform.position);
+            // Not from the organiser's widget, a canvas made when the board opened
+            board.app.Do("mouse down 1700 975 right");
+            board.app.Do("mouse drag 1160 975");
+            board.app.Do("mouse up 1160 975 right");
+            Near(5, 0, Board.Camera.transform.position);
             board.app.Do("scroll 120");
             Assert.Equal(4.7f, Board.Camera.orthographicSize, 3);
             board.app.Do("scroll -120");

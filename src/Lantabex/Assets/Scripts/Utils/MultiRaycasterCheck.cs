@@ -17,6 +17,7 @@ public class MultiRaycasterCheck : MonoBehaviour
 
     public bool IsPointerOverAnyUI(Vector2 screenPosition)
     {
+        raycasters = new List<GraphicRaycaster>(FindObjectsOfType<GraphicRaycaster>());
         PointerEventData pointerData = new PointerEventData(eventSystem)
         {
             position = screenPosition
