@@ -283,7 +283,7 @@ public class LobbyManager : MonoBehaviour
         properties.brainstormDate = dateParseUTC.ToString("yyyy-MM-dd HH:mm");
 
         properties.idBrainstormStatus = (int)roomInfo["idBrainstormStatus"];
-        properties.libBrainstormStatus = roomInfo["idBrainstormStatus"]?.ToString();
+        properties.libBrainstormStatus = roomInfo["libBrainstormStatus"]?.ToString();
 
         properties.idBrainstormRole = (int)roomInfo["idBrainstormRole"];
         properties.libBrainstormRole = roomInfo["libBrainstormRole"]?.ToString();
