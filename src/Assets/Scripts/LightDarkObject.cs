@@ -28,7 +28,7 @@ public class LightDarkObject : MonoBehaviour
      protected virtual void Start()
      {
           currentMode = PlayerPrefs.GetInt("Mode");
-          if (currentMode != 0 || currentMode != 1)
+          if (currentMode != 0 && currentMode != 1)
                return;
           nextColor = (currentMode == 0) ? LightColor : darkColor;
      }
