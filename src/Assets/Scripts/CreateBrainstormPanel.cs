@@ -198,9 +198,10 @@ public class CreateBrainstormPanel : MonoBehaviour
             }
         }
         brainstormMinute.value = minutes / 5;
-        var dimension = fondPanelRectTransform.rect;
-        if (fondPanel.animateOnWidth) dimension.width = fondPanel.startWidth;
-        if (fondPanel.animateOnHeight) dimension.height = fondPanel.startHeight;
+        var dimension = fondPanelRectTransform.sizeDelta;
+        if (fondPanel.animateOnWidth) dimension.x = fondPanel.startWidth;
+        if (fondPanel.animateOnHeight) dimension.y = fondPanel.startHeight;
+        fondPanelRectTransform.sizeDelta = dimension;
     }
 
     public void GetMembers()
