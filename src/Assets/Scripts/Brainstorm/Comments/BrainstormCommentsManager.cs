@@ -351,7 +351,7 @@ public class BrainstormCommentsManager : MonoBehaviour
                     + subComment.ElementAtOrDefault(1)
                     + " ...\"";
 
-                return comment.properties.firstname + comment.properties.lastname + commentAfterSplit;
+                return comment.properties.firstname + " " + comment.properties.lastname + commentAfterSplit;
             }
         return null;
     }
