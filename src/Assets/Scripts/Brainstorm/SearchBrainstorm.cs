@@ -196,7 +196,7 @@ public class SearchBrainstorm : MonoBehaviour
 
         for(int i = 0; i < results.Count; i++)
         {
-            int index = brainstormSearchInfos.FindIndex(x => x.brainstormName == results[i].name);
+            int index = brainstormSearchInfos.FindIndex(x => x.brainstormName == results[i].name && !x.brainstormObject.activeSelf);
             
             brainstormSearchInfos[index].brainstormObject.SetActive(true);
             brainstormSearchInfos[index].brainstormObject.transform.SetSiblingIndex(i);
