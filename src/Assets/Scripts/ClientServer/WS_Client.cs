@@ -72,8 +72,8 @@ public class WS_Client : MonoBehaviour
     /// <param name="data">JSON CONTENT FORMAT WITH MSG-TYPE AND MSG-CONTENT</param>
     public async void SendData(string data)
     {
-        if (ws.State != WebSocketState.Open) ws = gameManager.ws;
-        if (ws.State == WebSocketState.Open)
+        if (ws?.State != WebSocketState.Open) ws = gameManager.ws;
+        if (ws?.State == WebSocketState.Open)
         {
             await ws.SendText(data);
         }
