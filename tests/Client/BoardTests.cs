@@ -194,6 +194,14 @@ namespace UniNote.Tests
             Assert.Equal(new Vector3(-2, -1, 0), hers.transform.localPosition);
             Send(alice, "release note", new JsonObject { ["id"] = "1#1", ["position"] = new JsonObject { ["x"] = -3, ["y"] = 1, ["z"] = 0 }, ["isPicked"] = false });
             Assert.True(App.Until(() => hers.transform.localPosition == new Vector3(-3, 1, 0)));
+
+            // A role that grants the move alone: her note moves, its settings offer neither Modify nor Delete
+            app.gameManager.userRole.move = true;
+            app.Do("mouse down 636 648");
+            app.Do("mouse drag 700 700");
+            app.Do("mouse up 700 700");
+            Assert.NotEqual(new Vector3(-3, 1, 0), hers.transform.localPosition);
+            Assert.False(Player.Find("Canvas/NotePanel/NoteSettings/Modify").activeSelf || Player.Find("Canvas/NotePanel/NoteSettings/Delete").activeSelf, "settings beyond the role's rights");
         }
 
         [Fact]

@@ -88,16 +88,15 @@ public class NoteMovement : MonoBehaviour
 
         if (gameManager.idMember == stringDivision[0] && cameraController.GetCanInteract())
         {
-            noteIsMine = true;
+            noteIsMine = canUpdate = canDelete = true;
         }
-        else if (gameManager.userRole.modification || gameManager.userRole.move || gameManager.userRole.delete)
+        else if (gameManager.userRole != null && gameManager.userRole.move)
         {
             noteIsMine = true;
         }
         else
         {
             noteIsMine = false;
-            return;
         }
 
         if (gameManager.userRole != null)
@@ -137,7 +136,7 @@ public class NoteMovement : MonoBehaviour
 
             if (noteIsMine)
             {
-                notePanel.noteSettings.GetComponent<SettingsObject>().UpdateObjectState(true, true);
+                notePanel.noteSettings.GetComponent<SettingsObject>().UpdateObjectState(canUpdate, canDelete);
             } else
             {
                 notePanel.noteSettings.GetComponent<SettingsObject>().UpdateObjectState(canUpdate,canDelete);
