@@ -248,6 +248,16 @@ namespace UniNote.Tests
             ClickNote(app, 917, 475);
             Assert.Contains("[\"2\"]", (string)Receive(bruno, "new reaction")["reactionListWrapper"]);
             Assert.Equal("1", count.text);
+
+            // Four reactions, the fourth behind "show more"; the others take back a shown one: the fourth is shown
+            string Reactions(params int[] indexes) => "{\"reactionList\":[" + string.Join(",", indexes.Select(i => "{\"usersId\":[\"2\"],\"reactionIndex\":" + i + "}")) + "]}";
+            var four = Note("2#2", "Four", 2, 1);
+            four["reactionListWrapper"] = Reactions(0, 1, 2, 3);
+            NoteReaction reactions = Received(bruno, "new note", four, "2#2").GetComponentInChildren<NoteReaction>();
+            Send(bruno, "new reaction", new JsonObject { ["id"] = "2#2", ["reactionListWrapper"] = Reactions(1, 2, 3) });
+            Assert.True(App.Until(() => reactions.GetComponentsInChildren<ReactionObject>(true).Length == 3));
+            Assert.All(reactions.GetComponentsInChildren<ReactionObject>(true), reaction => Assert.True(reaction.gameObject.activeSelf));
+            Assert.False(reactions.showMoreReaction.gameObject.activeSelf);
         }
 
         [Fact]

@@ -120,6 +120,10 @@ public class NoteReaction : MonoBehaviour
                 if (noteGestion.note.reactionListWrapper.reactionList.Count < 4) //Vérifier si on peut encore enlever une reaction
                 {
                     showMoreReaction.gameObject.SetActive(false); // Désactiver bouton SHOW more
+                    showMoreReaction.reactionsToShow.Clear();
+                    hideMoreReaction.gameObject.SetActive(false); // Désactiver bouton HIDE more
+                    hideMoreReaction.reactionsToHide.Clear();
+                    CheckRemainingReactions();
                 }
 
                 break;
