@@ -291,6 +291,16 @@ namespace UniNote.Tests
 
             Send(bruno, "update note", new JsonObject { ["id"] = "2#1", ["text"] = "His better" });
             Assert.True(App.Until(() => UnityEngine.Object.FindObjectsOfType<UiNotesObject>().Any(item => item.noteTMP.text == "His better")));
+
+            // A note in a section: go to it goes where the note is on the board
+            Send(bruno, "new section", new JsonObject { ["id"] = "2#Section1", ["name"] = "His", ["color"] = "#FFFFFFFF", ["position"] = new JsonObject { ["x"] = 5, ["y"] = 3, ["z"] = 1 }, ["size"] = new JsonObject { ["x"] = 4, ["y"] = 4 }, ["parentId"] = "" });
+            var inSection = Note("2#2", "Inside", 1, 1);
+            inSection["parentId"] = "2#Section1";
+            GameObject inside = Received(bruno, "new note", inSection, "2#2");
+            app.Do("click Canvas/NoteView/Notes/NoteViewItem(Clone)[2]");
+            app.Do("click Canvas/NoteViewOptions/GoToOption");
+            Assert.Equal(new Vector2(6, 4), (Vector2)inside.transform.position);
+            Assert.Equal(new Vector2(6, 4), (Vector2)camera.transform.position);
         }
 
         [Fact]

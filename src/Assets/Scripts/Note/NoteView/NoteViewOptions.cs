@@ -19,7 +19,7 @@ public class NoteViewOptions : MonoBehaviour
 
     public void EnableOptions(UiNotesObject uiNote)
     {
-        if (uiNote.gameObject == actualUiNotes?.gameObject)
+        if (actualUiNotes && uiNote.gameObject == actualUiNotes.gameObject)
         {
             showHideOption.SetActive(false);
             goToOption.SetActive(false);
@@ -92,7 +92,7 @@ public class NoteViewOptions : MonoBehaviour
         {
             if (noteSystemManager.notesDictionary.TryGetValue(noteView.id, out GameObject noteGameObject))
             {
-                Vector3 worldPosition = noteGameObject.transform.TransformPoint(noteView.position);
+                Vector3 worldPosition = noteGameObject.transform.parent.TransformPoint(noteView.position);
                 mainCamera.transform.position = new Vector3(worldPosition.x, worldPosition.y, mainCamera.transform.position.z);
             }
         }
