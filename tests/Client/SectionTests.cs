@@ -325,6 +325,17 @@ namespace UniNote.Tests
             Assert.Equal(Board.Root("--- NOTES ---"), Board.Note("1#1").transform.parent);
             Near(3, 1, Board.Note("1#1").transform.position);
             Assert.Null(board.other.Take("update note"));
+
+            // Two children moved along by the other's selection, then taken out of the section: none is left listed
+            board.Section(300, 800, 800, 300);
+            board.Note("Juice", 500, 700);
+            board.Drag(1284, 648, 600, 600);
+            SectionObject second = Board.Section("1#Section2");
+            Assert.Equal(2, second.sectionProperties.childrenInformation.iDList.Count);
+            board.Send("update parent pos", "{\"parentPos\":{\"x\":0,\"y\":0,\"z\":0},\"notesId\":[\"1#1\",\"1#2\"]}");
+            board.Send("update section", "{\"id\":\"1#Section2\",\"childrenInformation\":\"{\\\"iDList\\\":[],\\\"positionList\\\":[]}\"}");
+            Assert.True(App.Until(() => second.sectionProperties.childrenInformation.iDList.Count < 2));
+            Assert.Empty(second.sectionProperties.childrenInformation.iDList);
         }
 
         [Fact]

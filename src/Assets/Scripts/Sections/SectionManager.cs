@@ -502,7 +502,7 @@ public class SectionManager : MonoBehaviour
                 }
                 else if (properties.childrenInformation.iDList.Count < sectionObject.sectionProperties.childrenInformation.iDList.Count)
                 {
-                    for (int i = 0; i < sectionObject.sectionProperties.childrenInformation.iDList.Count; i++)
+                    for (int i = sectionObject.sectionProperties.childrenInformation.iDList.Count - 1; i >= 0; i--)
                     {
                         if (!properties.childrenInformation.iDList.Contains(sectionObject.sectionProperties.childrenInformation.iDList[i]))
                         {
