@@ -338,6 +338,7 @@ public class MultipleNoteSelectionManager : MonoBehaviour
                 mousePos.y > topLeft.y && mousePos.y < bottomRight.y)
             {
                 RemoveNoteFromSelectedList(listOfSelectedNotes[i]);
+                i--;
             }
         }
 
@@ -467,7 +468,7 @@ public class MultipleNoteSelectionManager : MonoBehaviour
             }
         }
 
-        tempNoteParent.transform.position = properti.parentPos;
+        if (tempNoteParent) tempNoteParent.transform.position = properti.parentPos;
     }
 
     public void EndSelectionFromServer()

@@ -82,7 +82,7 @@ public class NewNoteSystemManager : MonoBehaviour
     {
         var switchManager = anonymeToggle.GetComponent<SwitchManager>();
         localNoteProperties.isAnonymous = switchManager.isOn;
-        isAnonymeChanged = switchManager.isOn;
+        isAnonymeChanged = true;
     }
 
     public void NewShape(int shapeIndex)
@@ -343,6 +343,7 @@ public class NewNoteSystemManager : MonoBehaviour
         else
         {
             noteViewManager.RemoveNoteInList(receivedNoteToUpdate.GetComponent<NoteGestion>().note);
+            notesDictionary.Remove(receivedNoteToUpdate.GetComponent<NoteGestion>().note.id);
             Destroy(receivedNoteToUpdate);
         }
     }
@@ -519,7 +520,7 @@ public class NewNoteSystemManager : MonoBehaviour
         }
         else
         {
-            localNoteProperties.reactionListWrapper = new ReactionWrapper()
+            noteProperties.reactionListWrapper = new ReactionWrapper()
             {
                 reactionList = new List<ReactionProperties>()
             };

@@ -315,6 +315,7 @@ public class SectionManager : MonoBehaviour
     {
         sectionCollider.size = new Vector2(sectionCollider.size.x < 2 ? 2 : sectionCollider.size.x, sectionCollider.size.y < 2 ? 2 : sectionCollider.size.y); 
         sectionSpriteRenderer.size = sectionCollider.size;
+        sectionMask.localScale = sectionSpriteRenderer.size;
 
         sectionText.transform.localPosition = new Vector2(0, sectionCollider.size.y / 2 + 0.1f);
 

@@ -176,6 +176,7 @@ public class SectionObject : MonoBehaviour
             CheckAddOrRemoveObject(false);
         }
         initialChildPositions.Clear();
+        movementMagnitude = 0;
         sectionProperties.isPicked = false;
         sectionManager.SendUpdatedSection(sectionProperties, false, false, false, true, false, true, false);
 
