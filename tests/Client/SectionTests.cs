@@ -87,7 +87,7 @@ namespace UniNote.Tests
         static T Run<T>(Func<Task<T>> task) => Task.Run(task).GetAwaiter().GetResult();
 
         public static SectionObject Section(string id) => UnityEngine.Object.FindObjectsByType<SectionObject>(FindObjectsSortMode.None).FirstOrDefault(s => s.sectionProperties.id == id);
-        public static NoteGestion Note(string id) => UnityEngine.Object.FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).First(n => n.note.id == id);
+        public static NoteGestion Note(string id) => UnityEngine.Object.FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).First(n => n.note.id == id && n.GetComponent<NoteMovement>());
         public static Transform Root(string name) => GameObject.Find(name).transform;
         public static Camera Camera => UnityEngine.Camera.main;
 
@@ -313,8 +313,10 @@ namespace UniNote.Tests
             board.Note("Tea", 1400, 540);
             SectionObject section = Board.Section("1#Section1");
 
+            board.app.Do("click Canvas/NoteViewButton");
             board.Send("update section", "{\"id\":\"1#Section1\",\"position\":{\"x\":2,\"y\":0,\"z\":1},\"size\":{\"x\":6,\"y\":5},\"childrenInformation\":\"{\\\"iDList\\\":[\\\"1#1\\\"],\\\"positionList\\\":[{\\\"x\\\":1,\\\"y\\\":1,\\\"z\\\":0}]}\"}");
-            Assert.True(App.Until(() => Board.Note("1#1").transform.parent == section.notesParentInSection));
+            Assert.True(App.Until(() => Board.Note("1#1").transform.parent == section.notesParentInSection), "the note list's item taken for the note");
+            board.app.Do("click Canvas/NoteViewButton");
             Near(2, 0, section.transform.position);
             Assert.Equal(new Vector2(6, 5), section.sectionCollider.size);
             Near(3, 1, Board.Note("1#1").transform.position);
@@ -349,6 +351,13 @@ namespace UniNote.Tests
             board.Send("selection end", "no properties");
             Assert.True(App.Until(() => Board.Note("1#1").transform.parent == Board.Root("--- NOTES ---")));
             Near(-1.41f, 0.5f, Board.Note("1#1").transform.position);
+            board.app.Do("click Canvas/NoteViewButton");
+            board.Send("update parent pos", "{\"parentPos\":{\"x\":1,\"y\":0.5,\"z\":0},\"notesId\":[\"1#1\"]}");
+            Assert.True(App.Until(() => Board.Note("1#1").transform.parent.name == "tempNoteParent"));
+            board.Send("selection end", "no properties");
+            Assert.True(App.Until(() => Board.Note("1#1").transform.parent == Board.Root("--- NOTES ---")), "the note stays with the others' selection");
+            Assert.NotNull(GameObject.Find("Canvas/NoteView/Notes/NoteViewItem(Clone)"));
+            board.app.Do("click Canvas/NoteViewButton");
 
             board.Section(300, 800, 800, 300);
             board.Click(400, 700);

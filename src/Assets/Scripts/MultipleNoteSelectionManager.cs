@@ -451,7 +451,7 @@ public class MultipleNoteSelectionManager : MonoBehaviour
         {
             foreach (string notesId in properti.notesId)
             {
-                if (note.note.id == notesId)
+                if (note.note.id == notesId && note.GetComponent<NoteMovement>())
                 {
                     if (!tempNoteParent) tempNoteParent = new GameObject("tempNoteParent");
 

@@ -349,7 +349,7 @@ public class SectionManager : MonoBehaviour
 
     public void SectionReceived(SectionProperties properties, string action)
     {
-        NoteGestion[] notes = FindObjectsByType<NoteGestion>(FindObjectsSortMode.None);
+        NoteGestion[] notes = FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).Where(note => note.GetComponent<NoteMovement>()).ToArray();
         SectionObject[] sections = FindObjectsByType<SectionObject>(FindObjectsSortMode.None);
         SectionObject sectionTarget = sections.FirstOrDefault(item => item.sectionProperties.id == properties.id);
 
