@@ -97,6 +97,7 @@ public class NoteMovement : MonoBehaviour
         else
         {
             noteIsMine = false;
+            return;
         }
 
         if (gameManager.userRole != null)
