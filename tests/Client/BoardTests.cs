@@ -194,6 +194,14 @@ namespace UniNote.Tests
             Assert.Equal(new Vector3(-2, -1, 0), hers.transform.localPosition);
             Send(alice, "release note", new JsonObject { ["id"] = "1#1", ["position"] = new JsonObject { ["x"] = -3, ["y"] = 1, ["z"] = 0 }, ["isPicked"] = false });
             Assert.True(App.Until(() => hers.transform.localPosition == new Vector3(-3, 1, 0)));
+
+            // A role that grants the move alone: her note moves, its settings offer neither Modify nor Delete
+            app.gameManager.userRole.move = true;
+            app.Do("mouse down 636 648");
+            app.Do("mouse drag 700 700");
+            app.Do("mouse up 700 700");
+            Assert.NotEqual(new Vector3(-3, 1, 0), hers.transform.localPosition);
+            Assert.False(Player.Find("Canvas/NotePanel/NoteSettings/Modify").activeSelf || Player.Find("Canvas/NotePanel/NoteSettings/Delete").activeSelf, "settings beyond the role's rights");
         }
 
         [Fact]
@@ -240,6 +248,16 @@ namespace UniNote.Tests
             ClickNote(app, 917, 475);
             Assert.Contains("[\"2\"]", (string)Receive(bruno, "new reaction")["reactionListWrapper"]);
             Assert.Equal("1", count.text);
+
+            // Four reactions, the fourth behind "show more"; the others take back a shown one: the fourth is shown
+            string Reactions(params int[] indexes) => "{\"reactionList\":[" + string.Join(",", indexes.Select(i => "{\"usersId\":[\"2\"],\"reactionIndex\":" + i + "}")) + "]}";
+            var four = Note("2#2", "Four", 2, 1);
+            four["reactionListWrapper"] = Reactions(0, 1, 2, 3);
+            NoteReaction reactions = Received(bruno, "new note", four, "2#2").GetComponentInChildren<NoteReaction>();
+            Send(bruno, "new reaction", new JsonObject { ["id"] = "2#2", ["reactionListWrapper"] = Reactions(1, 2, 3) });
+            Assert.True(App.Until(() => reactions.GetComponentsInChildren<ReactionObject>(true).Length == 3));
+            Assert.All(reactions.GetComponentsInChildren<ReactionObject>(true), reaction => Assert.True(reaction.gameObject.activeSelf));
+            Assert.False(reactions.showMoreReaction.gameObject.activeSelf);
         }
 
         [Fact]
@@ -273,6 +291,16 @@ namespace UniNote.Tests
 
             Send(bruno, "update note", new JsonObject { ["id"] = "2#1", ["text"] = "His better" });
             Assert.True(App.Until(() => UnityEngine.Object.FindObjectsOfType<UiNotesObject>().Any(item => item.noteTMP.text == "His better")));
+
+            // A note in a section: go to it goes where the note is on the board
+            Send(bruno, "new section", new JsonObject { ["id"] = "2#Section1", ["name"] = "His", ["color"] = "#FFFFFFFF", ["position"] = new JsonObject { ["x"] = 5, ["y"] = 3, ["z"] = 1 }, ["size"] = new JsonObject { ["x"] = 4, ["y"] = 4 }, ["parentId"] = "" });
+            var inSection = Note("2#2", "Inside", 1, 1);
+            inSection["parentId"] = "2#Section1";
+            GameObject inside = Received(bruno, "new note", inSection, "2#2");
+            app.Do("click Canvas/NoteView/Notes/NoteViewItem(Clone)[2]");
+            app.Do("click Canvas/NoteViewOptions/GoToOption");
+            Assert.Equal(new Vector2(6, 4), (Vector2)inside.transform.position);
+            Assert.Equal(new Vector2(6, 4), (Vector2)camera.transform.position);
         }
 
         [Fact]

@@ -87,7 +87,7 @@ namespace UniNote.Tests
         static T Run<T>(Func<Task<T>> task) => Task.Run(task).GetAwaiter().GetResult();
 
         public static SectionObject Section(string id) => UnityEngine.Object.FindObjectsByType<SectionObject>(FindObjectsSortMode.None).FirstOrDefault(s => s.sectionProperties.id == id);
-        public static NoteGestion Note(string id) => UnityEngine.Object.FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).First(n => n.note.id == id);
+        public static NoteGestion Note(string id) => UnityEngine.Object.FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).First(n => n.note.id == id && n.GetComponent<NoteMovement>());
         public static Transform Root(string name) => GameObject.Find(name).transform;
         public static Camera Camera => UnityEngine.Camera.main;
 
@@ -318,8 +318,10 @@ namespace UniNote.Tests
             board.Note("Tea", 1400, 540);
             SectionObject section = Board.Section("1#Section1");
 
+            board.app.Do("click Canvas/NoteViewButton");
             board.Send("update section", "{\"id\":\"1#Section1\",\"position\":{\"x\":2,\"y\":0,\"z\":1},\"size\":{\"x\":6,\"y\":5},\"childrenInformation\":\"{\\\"iDList\\\":[\\\"1#1\\\"],\\\"positionList\\\":[{\\\"x\\\":1,\\\"y\\\":1,\\\"z\\\":0}]}\"}");
-            Assert.True(App.Until(() => Board.Note("1#1").transform.parent == section.notesParentInSection));
+            Assert.True(App.Until(() => Board.Note("1#1").transform.parent == section.notesParentInSection), "the note list's item taken for the note");
+            board.app.Do("click Canvas/NoteViewButton");
             Near(2, 0, section.transform.position);
             Assert.Equal(new Vector2(6, 5), section.sectionCollider.size);
             Near(3, 1, Board.Note("1#1").transform.position);
@@ -330,6 +332,17 @@ namespace UniNote.Tests
             Assert.Equal(Board.Root("--- NOTES ---"), Board.Note("1#1").transform.parent);
             Near(3, 1, Board.Note("1#1").transform.position);
             Assert.Null(board.other.Take("update note"));
+
+            // Two children moved along by the other's selection, then taken out of the section: none is left listed
+            board.Section(300, 800, 800, 300);
+            board.Note("Juice", 500, 700);
+            board.Drag(1284, 648, 600, 600);
+            SectionObject second = Board.Section("1#Section2");
+            Assert.Equal(2, second.sectionProperties.childrenInformation.iDList.Count);
+            board.Send("update parent pos", "{\"parentPos\":{\"x\":0,\"y\":0,\"z\":0},\"notesId\":[\"1#1\",\"1#2\"]}");
+            board.Send("update section", "{\"id\":\"1#Section2\",\"childrenInformation\":\"{\\\"iDList\\\":[],\\\"positionList\\\":[]}\"}");
+            Assert.True(App.Until(() => second.sectionProperties.childrenInformation.iDList.Count < 2));
+            Assert.Empty(second.sectionProperties.childrenInformation.iDList);
         }
 
         [Fact]
@@ -343,6 +356,13 @@ namespace UniNote.Tests
             board.Send("selection end", "no properties");
             Assert.True(App.Until(() => Board.Note("1#1").transform.parent == Board.Root("--- NOTES ---")));
             Near(-1.41f, 0.5f, Board.Note("1#1").transform.position);
+            board.app.Do("click Canvas/NoteViewButton");
+            board.Send("update parent pos", "{\"parentPos\":{\"x\":1,\"y\":0.5,\"z\":0},\"notesId\":[\"1#1\"]}");
+            Assert.True(App.Until(() => Board.Note("1#1").transform.parent.name == "tempNoteParent"));
+            board.Send("selection end", "no properties");
+            Assert.True(App.Until(() => Board.Note("1#1").transform.parent == Board.Root("--- NOTES ---")), "the note stays with the others' selection");
+            Assert.NotNull(GameObject.Find("Canvas/NoteView/Notes/NoteViewItem(Clone)"));
+            board.app.Do("click Canvas/NoteViewButton");
 
             board.Section(300, 800, 800, 300);
             board.Click(400, 700);

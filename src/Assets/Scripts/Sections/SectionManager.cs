@@ -315,6 +315,7 @@ public class SectionManager : MonoBehaviour
     {
         sectionCollider.size = new Vector2(sectionCollider.size.x < 2 ? 2 : sectionCollider.size.x, sectionCollider.size.y < 2 ? 2 : sectionCollider.size.y); 
         sectionSpriteRenderer.size = sectionCollider.size;
+        sectionMask.localScale = sectionSpriteRenderer.size;
 
         sectionText.transform.localPosition = new Vector2(0, sectionCollider.size.y / 2 + 0.1f);
 
@@ -348,7 +349,7 @@ public class SectionManager : MonoBehaviour
 
     public void SectionReceived(SectionProperties properties, string action)
     {
-        NoteGestion[] notes = FindObjectsByType<NoteGestion>(FindObjectsSortMode.None);
+        NoteGestion[] notes = FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).Where(note => note.GetComponent<NoteMovement>()).ToArray();
         SectionObject[] sections = FindObjectsByType<SectionObject>(FindObjectsSortMode.None);
         SectionObject sectionTarget = sections.FirstOrDefault(item => item.sectionProperties.id == properties.id);
 
@@ -502,7 +503,7 @@ public class SectionManager : MonoBehaviour
                 }
                 else if (properties.childrenInformation.iDList.Count < sectionObject.sectionProperties.childrenInformation.iDList.Count)
                 {
-                    for (int i = 0; i < sectionObject.sectionProperties.childrenInformation.iDList.Count; i++)
+                    for (int i = sectionObject.sectionProperties.childrenInformation.iDList.Count - 1; i >= 0; i--)
                     {
                         if (!properties.childrenInformation.iDList.Contains(sectionObject.sectionProperties.childrenInformation.iDList[i]))
                         {
