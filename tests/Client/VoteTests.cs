@@ -187,6 +187,24 @@ namespace UniNote.Tests
             JsonNode timedOut = JsonNode.Parse(App.Receive(board.bruno, "changeVoteState"));
             Assert.Equal(("result", 0), ((string)timedOut["stateVote"], timedOut["votes"].AsArray().Count));
             Assert.Contains("Timer [text \"0\"]", board.app.Do("show " + V + "/Timer"));
+
+            // ALL : Bruno's timer runs out first; the results stop Alice's, and the next vote counts down once
+            board.Do("click Canvas/Vote/VoteTool/StartCancelButton");
+            App.Receive(board.bruno, "cancelVote");
+            Assert.True(App.Until(() => board.vote.voteTool.mode == VoteTool.Mode.Start));
+            board.Open(VoteModelType.KANO, VoteType.ALL, 0);
+            board.Start();
+            Send(board.bruno, "newVote", Ballot(2, 0, 0, 0, "{\"x\":0.1,\"y\":0.1}"));
+            Send(board.bruno, "newTimeElapsed", "{\"time\":0}");
+            App.Receive(board.bruno, "changeVoteState");
+            Assert.True(App.Until(() => board.vote.votePhase.voteTime == VoteTime.END));
+            Assert.Contains("Timer (inactive)", board.app.Do("wait 1.5") + board.app.Do("show " + V + "/Timer"));
+            board.Do("click Canvas/Vote/VoteTool/StartCancelButton");
+            App.Receive(board.bruno, "cancelVote");
+            board.Open(VoteModelType.KANO, VoteType.OBO, 0);
+            board.Start();
+            board.Do("wait 2.5");
+            Assert.InRange(board.vote.votePanel.timeLeft, 7, 8);
         }
 
         [Fact]

@@ -215,7 +215,7 @@ public class VotePanel: MonoBehaviour
     public void ShowResults(VoteModelType modelTypeSelected, List<VoteParticipant> participants, List<Vote> votes)
     {
         gameObject.SetActive(true);
-        isTimerRunning = false;
+        StopTimer();
         userBubbleManager.ManageCommentIcon(votes);
         userScroll.SetActive(true);
         touchDetector.SetActive(false);
