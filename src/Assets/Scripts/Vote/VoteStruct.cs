@@ -49,7 +49,7 @@ public class VoteState
     public string stateVote;
 }
 
-[SerializeField]
+[Serializable]
 public class Vote
 {
     public int idUser;
@@ -59,25 +59,25 @@ public class Vote
     public Phase phase = new Phase();
 }
 
-[SerializeField]
+[Serializable]
 public class PositionVote : Vote
 {
     public Vector2 voteData;
 }
 
-[SerializeField]
+[Serializable]
 public class SingleVote : Vote
 {
     public int voteData;
 }
 
-[SerializeField]
+[Serializable]
 public class MultipleVote : Vote
 {
     public List<int> voteData = new List<int>();
 }
 
-[SerializeField]
+[Serializable]
 public class BoolVote : Vote
 {
     public bool voteData;
