@@ -155,6 +155,7 @@ public class VotePosition : MonoBehaviour, IPointerClickHandler
     public Vector2 GetAveragePosition(List<Vote> votes)
     {
         Vector2 averagePosition = new Vector2(0, 0);
+        int count = 0;
 
         foreach (var vote in votes)
         {
@@ -163,9 +164,11 @@ public class VotePosition : MonoBehaviour, IPointerClickHandler
             if (positionVote != null)
             {
                 averagePosition += GetAbsolutePosition(positionVote.voteData, this.rectTransform.rect.width, this.rectTransform.rect.height);
+                count++;
             }
         }
-        averagePosition = averagePosition / votes.Count;
+        if (count > 0)
+            averagePosition = averagePosition / count;
 
         return averagePosition;
     }
