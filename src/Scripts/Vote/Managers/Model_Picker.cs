@@ -64,7 +64,7 @@ public class Model : MonoBehaviour, IPointerClickHandler, IPointerDownHandler
     {
         if(isModelSelected) {
             button.color = lightDarkObject.GetCurrentMode() == 0 ? lightDarkObject.GetSecondLightColor() : lightDarkObject.GetSecondDarkColor();
-            text.color = textLightDark.GetCurrentMode() == 0 ? textLightDark.GetSecondDarkColor() : textLightDark.GetSecondLightColor();
+            text.color = textLightDark.GetCurrentMode() == 0 ? textLightDark.GetSecondLightColor() : textLightDark.GetSecondDarkColor();
         } else {
             button.color = lightDarkObject.GetCurrentMode() == 0 ? lightDarkObject.GetLightColor() : lightDarkObject.GetDarkColor();
             text.color = textLightDark.GetCurrentMode() == 0 ? textLightDark.GetLightColor() : textLightDark.GetDarkColor();
