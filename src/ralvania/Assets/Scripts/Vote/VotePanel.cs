@@ -258,6 +258,8 @@ public class VotePanel: MonoBehaviour
             return;
 
         UserBubble lastUserBubble = userBubbleManager.FindLastHighlight();
+        if (lastUserBubble == null)
+            return;
 
         AskingComment askingCommon = new AskingComment()
         {
