@@ -11,6 +11,7 @@ public class BoolVoteBehavior : MonoBehaviour, IBeginDragHandler, IDragHandler, 
     private Vector2 originalPosition;
     private Quaternion originalRotation;
     public float rotationMultiplier = 0.1f;
+    private Coroutine disappearCoroutine;
 
     [Header("Manager")]
     private VoteBool voteBool;
@@ -62,9 +63,11 @@ public class BoolVoteBehavior : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 
     public void OnEndDrag(PointerEventData eventData)
     {
+        if (disappearCoroutine != null) return;
+
         if (Vector2.Distance(originalPosition, rectTransform.anchoredPosition) > 100)
         {
-            StartCoroutine(Disappear(originalPosition.x < rectTransform.anchoredPosition.x));
+            disappearCoroutine = StartCoroutine(Disappear(originalPosition.x < rectTransform.anchoredPosition.x));
         }
         else
         {
