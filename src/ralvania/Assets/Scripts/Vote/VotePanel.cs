@@ -215,7 +215,7 @@ public class VotePanel: MonoBehaviour
     public void ShowResults(VoteModelType modelTypeSelected, List<VoteParticipant> participants, List<Vote> votes)
     {
         gameObject.SetActive(true);
-        isTimerRunning = false;
+        StopTimer();
         userBubbleManager.ManageCommentIcon(votes);
         userScroll.SetActive(true);
         touchDetector.SetActive(false);
@@ -258,6 +258,8 @@ public class VotePanel: MonoBehaviour
             return;
 
         UserBubble lastUserBubble = userBubbleManager.FindLastHighlight();
+        if (lastUserBubble == null)
+            return;
 
         AskingComment askingCommon = new AskingComment()
         {
