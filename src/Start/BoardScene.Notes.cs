@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static LobbyScene;
 using static SceneBuilder;
-using static UnityEditor.Events.UnityEventTools;
 
 /// <summary>
 /// The note views : the modify panel, the note settings, the list of all notes, the anonymous notes'

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using static SceneBuilder;
 using static LobbyScene;
-using static UnityEditor.Events.UnityEventTools;
 
 /// <summary>
 /// The vote's views : subject selection, model picker, waiting room, the join notification, the vote panel with its

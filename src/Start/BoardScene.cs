@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using static SceneBuilder;
-using static UnityEditor.Events.UnityEventTools;
 
 /// <summary>
 /// The board (desktop and mobile) : camera and map, notes and sections, the selection, the panels, the vote tool,

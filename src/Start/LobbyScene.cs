@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static SceneBuilder;
-using static UnityEditor.Events.UnityEventTools;
 
 /// <summary>
 /// The lobby (desktop and mobile) : the brainstorm widgets, the right panel (details, participants, comments),

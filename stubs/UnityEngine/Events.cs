@@ -14,6 +14,8 @@ namespace UnityEngine.Events
         // The inspector's listeners, called first: methods of Objects, which Instantiate points at the copies of their objects
         internal readonly List<UnityAction> persistentCalls = new List<UnityAction>();
         protected void InvokePersistent() { foreach (var c in persistentCalls.ToArray()) c(); }
+        // Unity's own (internal), which the editor's UnityEventTools calls
+        internal void AddVoidPersistentListener(UnityAction call) => persistentCalls.Add(call);
     }
 
     [Serializable]
@@ -52,6 +54,6 @@ namespace UnityEditor.Events
     /// <summary>The editor's way to set a listener in the inspector (a method of an Object, no argument), which the scene or prefab keeps.</summary>
     public static class UnityEventTools
     {
-        public static void AddVoidPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Events.UnityAction call) => unityEvent.persistentCalls.Add(call);
+        public static void AddVoidPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Events.UnityAction call) => unityEvent.AddVoidPersistentListener(call);
     }
 }
