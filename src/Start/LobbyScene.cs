@@ -65,11 +65,12 @@ public static partial class LobbyScene
         GameObject commentsTab = Ui("CommentsTab", rightPanel, 0, -150, 560, 300);
         Set(lobbyManager, "participantsTab", participantsTab);
         Set(lobbyManager, "commentsTab", commentsTab);
-        // The comments scroll in their area (ScrollRectEx on the list, in a viewport)
+        // The comments scroll in their area (ScrollRectEx on the list, its content, in its viewport)
         GameObject commentsViewport = Ui("Viewport", commentsTab.transform, 0, 30, 560, 240, typeof(RectMask2D));
         GameObject comments = Ui("Comments", commentsViewport.transform, 0, 0, 560, 240, typeof(VerticalLayoutGroup), typeof(ScrollRectEx));
         comments.GetComponent<VerticalLayoutGroup>().spacing = 5;
         comments.GetComponent<ScrollRectEx>().content = comments.GetComponent<RectTransform>();
+        comments.GetComponent<ScrollRectEx>().viewport = commentsViewport.GetComponent<RectTransform>();
         TMP_InputField commentInput = Input("CommentInputField", commentsTab.transform, -50, -130, 460);
         Button("SendCommentButton", commentsTab.transform, 240, -130, 60).onClick.AddListener(commentsManager.CommentInteraction);
         Set(lobbyManager, "commentInputField", commentInput);
@@ -282,6 +283,7 @@ public static partial class LobbyScene
         info.commentParent = Ui("Comments", commentsViewport, 0, 0, 400, 200, typeof(VerticalLayoutGroup), typeof(ScrollRectEx)).transform;
         info.commentParent.GetComponent<VerticalLayoutGroup>().spacing = 5;
         info.commentParent.GetComponent<ScrollRectEx>().content = (RectTransform)info.commentParent;
+        info.commentParent.GetComponent<ScrollRectEx>().viewport = (RectTransform)commentsViewport;
         info.commentInputField = Input("CommentInputField", details, 250, -180);
         AddVoidPersistentListener(Button("SendCommentButton", details, 440, -180, 60).onClick, commentsManager.CommentInteraction);
         return widget;

@@ -113,12 +113,13 @@ namespace UnityEngine.UI
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
     }
 
-    /// <summary>Moves its content up and down by the wheel and the drag, kept within the content's parent (the viewport) as
-    /// an elastic ScrollRect settles: from its top at the viewport's top to its last active child's bottom (and its layout's bottom
-    /// padding) at the viewport's bottom.</summary>
+    /// <summary>Moves its content up and down by the wheel and the drag, kept within its viewport (its own rect when none is set;
+    /// the content's parent, else nothing moves) as an elastic ScrollRect settles: from its top at the viewport's top to its last
+    /// active child's bottom (and its layout's bottom padding) at the viewport's bottom.</summary>
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         public RectTransform content;
+        public RectTransform viewport;
         public float scrollSensitivity = 1f;
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) => Move(eventData.delta.y);
@@ -127,7 +128,8 @@ namespace UnityEngine.UI
 
         void Move(float dy)
         {
-            if (content == null || !(content.parent is RectTransform view)) return;
+            RectTransform view = viewport != null ? viewport : (RectTransform)transform;
+            if (content == null || content.parent != view) return;
             Rect area = content.rect;
             float height = area.height, bottom = content.GetComponent<LayoutGroup>() is LayoutGroup group ? group.padding.bottom : 0;
             foreach (RectTransform child in content.children.OfType<RectTransform>().Where(c => c.gameObject.activeSelf))

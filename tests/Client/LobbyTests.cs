@@ -137,7 +137,7 @@ namespace UniNote.Tests
                 Create(app, "Kanban retrospective");
                 Create(app, "Roadmap");
                 var brainstorm = Create(app);
-                Comment(app, "token-1", brainstorm, "Hello from Alice");
+                foreach (string text in new[] { "Hello from Alice", "Budget", "Timing" }) Comment(app, "token-1", brainstorm, text);
                 Lobby(app, 3);
                 const string third = "Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)[2]";
                 Assert.Contains("(hit: off screen)", app.Do("click " + third));
@@ -146,11 +146,14 @@ namespace UniNote.Tests
                 app.Do("click " + third);
                 app.Do("click Canvas/ParticipantsButton");
                 app.Do("click Canvas/CommentsButton");
-                Assert.True(App.Until(() => Widget(2).participantParent.childCount == 2 && Widget(2).commentParent.childCount == 1));
+                Assert.True(App.Until(() => Widget(2).participantParent.childCount == 2 && Widget(2).commentParent.childCount == 3));
                 Assert.True(Widget(2).btnsObject.activeSelf);
                 app.Do("type " + third + "/Details/CommentInputField From my phone");
                 app.Do("click " + third + "/Details/SendCommentButton");
-                Assert.True(App.Until(() => Widget(2).commentParent.childCount == 2), "the comment is shown on the selected widget");
+                Assert.True(App.Until(() => Widget(2).commentParent.childCount == 4), "the comment is shown on the selected widget");
+                app.Do("click " + third + "/Details/Viewport/Comments/Comment(Clone)");
+                app.Do("scroll -120");
+                Assert.DoesNotContain("error", app.Do("click " + third + "/Details/Viewport/Comments/Comment(Clone)[3]"));
             }
         }
 
@@ -375,6 +378,7 @@ namespace UniNote.Tests
             app.Do("mouse drag 1620 420");
             app.Do("scroll -120");
             Assert.Contains("(hit: Canvas/RightPanel)", app.Do("click Canvas/RightPanel/CommentsTab/Viewport/Comments/Comment(Clone)"));
+            Assert.DoesNotContain("error", app.Do("click Canvas/RightPanel/CommentsTab/Viewport/Comments/Comment(Clone)[3]"));
             app.Do("scroll 120");
             var his = Sync(() => app.server.Rest("token-2", "brainstorms/comments/delete.php", ("idBrainstorm", brainstorm["idBrainstorm"].ToString()), ("idComment", later["idComment"].ToString())));
             Sync(() => bruno.Send("delete brainstorm comment", new JsonObject { ["brainstormCode"] = (string)brainstorm["code"], ["comments"] = his.ToJsonString() }));
