@@ -59,9 +59,9 @@ public class Player
                 default: output.AppendLine("unknown command: " + words[0]); return output.ToString();
             }
         }
-        catch (Exception e) when (e is ArgumentException || e is InvalidOperationException || e is IndexOutOfRangeException || e is NullReferenceException)
+        catch (Exception e) when (e is ArgumentException || e is InvalidOperationException || e is IndexOutOfRangeException || e is NullReferenceException || e is FormatException || e is TargetInvocationException)
         {
-            output.AppendLine("error: " + e.Message);
+            output.AppendLine("error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
         }
         Engine.Run(0.1f);
         return output.ToString();

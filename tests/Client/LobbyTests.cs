@@ -141,6 +141,7 @@ namespace UniNote.Tests
                 Lobby(app, 3);
                 const string third = "Canvas/Viewport/BrainstormGrid/BrainstormWidget(Clone)[2]";
                 Assert.Contains("(hit: off screen)", app.Do("click " + third));
+                foreach (string command in new[] { "scroll down", "click " + third.Replace("[2]", "[third]") }) Assert.StartsWith("error: ", app.Do(command));
                 app.Do("mouse drag 560 860");
                 for (int i = 0; i < 6; i++) app.Do("scroll -120");
                 app.Do("click " + third);
@@ -190,6 +191,7 @@ namespace UniNote.Tests
             var bruno = Bruno(app);
             Create(app);
             Lobby(app, 1);
+            Assert.StartsWith("error: ", app.Do("call BrainstormOptionsManager.SetBrainstormInfo"));
             CreateBrainstormPanel create = Player.Find("Canvas/CreateBrainstormPanel").GetComponent<CreateBrainstormPanel>();
             void Edit()
             {
