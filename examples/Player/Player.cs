@@ -123,7 +123,7 @@ public class Player
         if (type == typeof(string)) return arg;
         if (type == typeof(GameObject)) return Find(arg);
         if (typeof(Component).IsAssignableFrom(type)) return Find(arg).GetComponent(type);
-        if (type == typeof(Color)) { ColorUtility.TryParseHtmlString(arg, out Color c); return c; }
+        if (type == typeof(Color)) return ColorUtility.TryParseHtmlString(arg, out Color c) ? c : throw new ArgumentException("no colour " + arg);
         if (type == typeof(InputAction.CallbackContext)) return new InputAction.CallbackContext(null, InputActionPhase.Performed);
         if (type.IsEnum) return Enum.Parse(type, arg);
         return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
