@@ -59,9 +59,9 @@ public class Player
                 default: output.AppendLine("unknown command: " + words[0]); return output.ToString();
             }
         }
-        catch (Exception e) when (e is ArgumentException || e is InvalidOperationException || e is IndexOutOfRangeException || e is NullReferenceException)
+        catch (Exception e) when (e is ArgumentException || e is InvalidOperationException || e is IndexOutOfRangeException || e is NullReferenceException || e is FormatException || e is TargetInvocationException)
         {
-            output.AppendLine("error: " + e.Message);
+            output.AppendLine("error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
         }
         Engine.Run(0.1f);
         return output.ToString();
@@ -123,7 +123,7 @@ public class Player
         if (type == typeof(string)) return arg;
         if (type == typeof(GameObject)) return Find(arg);
         if (typeof(Component).IsAssignableFrom(type)) return Find(arg).GetComponent(type);
-        if (type == typeof(Color)) { ColorUtility.TryParseHtmlString(arg, out Color c); return c; }
+        if (type == typeof(Color)) return ColorUtility.TryParseHtmlString(arg, out Color c) ? c : throw new ArgumentException("no colour " + arg);
         if (type == typeof(InputAction.CallbackContext)) return new InputAction.CallbackContext(null, InputActionPhase.Performed);
         if (type.IsEnum) return Enum.Parse(type, arg);
         return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
