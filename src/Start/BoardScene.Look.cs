@@ -40,6 +40,7 @@ public static partial class BoardScene
         Transform s = settingsPanel.transform;
         Button("LightDarkButton", s, 0, 250).onClick.AddListener(modeManager.ChangeColor);
         CryptManager crypt = Add<CryptManager>("CryptManager", s);
+        Set(crypt, "unityKey", AppStart.settings.cryptKey);
         TMP_InputField cryptField = Input("CryptField", s, 0, 150, 360);
         Button("EncryptButton", s, -90, 90).onClick.AddListener(() => cryptField.text = crypt.EncryptString(cryptField.text));
         Button("DecryptButton", s, 90, 90).onClick.AddListener(() => cryptField.text = crypt.DecryptString(cryptField.text));

@@ -3,7 +3,8 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// The app's settings (settings.json beside the program) : server addresses, the signed in member, platform, data folder
+/// The app's settings (settings.json beside the program) : server addresses, the signed in member, platform, data folder, the
+/// encryption key
 /// </summary>
 [Serializable]
 public class Settings
@@ -18,6 +19,7 @@ public class Settings
     public string userName;
     public string plateforme;
     public string dataFolder;
+    public string cryptKey;
 
     public static Settings Load(string path)
     {

@@ -28,7 +28,7 @@ namespace UniNote.Tests
             {
                 websocketUrl = ws, apiUrl = server.Url, photosUrl = server.Url, versionUrl = server.Url + "/update/version.txt",
                 installerUrl = server.Url + "/update/OrbProject_Setup.exe", accessToken = token, entityID = "1", userName = "Alice",
-                plateforme = plateforme, dataFolder = Path.Combine(Path.GetTempPath(), "uninote-tests", Guid.NewGuid().ToString("N")),
+                plateforme = plateforme, cryptKey = "YOUR_32_BYTE_ENCRYPTION_KEY_HERE", dataFolder = Path.Combine(Path.GetTempPath(), "uninote-tests", Guid.NewGuid().ToString("N")),
             };
             player = Player.Start(settings);
             gameManager = UnityEngine.Object.FindFirstObjectByType<GameManager>();

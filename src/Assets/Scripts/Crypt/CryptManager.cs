@@ -6,7 +6,7 @@ using UnityEngine;
 
     public class CryptManager : MonoBehaviour
     {
-        private static string unityKey = "YOUR_32_BYTE_ENCRYPTION_KEY_HERE";
+        [SerializeField] private string unityKey;
         void Start()
         {
 
