@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not Unity): UnityEvent and UnityAction. Listeners added by code; an Instantiate
-// copy keeps only the persistent listeners (the inspector's, UnityEventTools), as Unity serializes those alone.
+// copy keeps only the persistent listeners (the inspector's, AddVoidPersistentListener), as Unity serializes those alone.
 using System;
 using System.Collections.Generic;
 
@@ -14,7 +14,7 @@ namespace UnityEngine.Events
         // The inspector's listeners, called first: methods of Objects, which Instantiate points at the copies of their objects
         internal readonly List<UnityAction> persistentCalls = new List<UnityAction>();
         protected void InvokePersistent() { foreach (var c in persistentCalls.ToArray()) c(); }
-        // Unity's own (internal), which the editor's UnityEventTools calls
+        // Unity's own (internal), which the inspector's listeners go through
         internal void AddVoidPersistentListener(UnityAction call) => persistentCalls.Add(call);
     }
 
@@ -46,14 +46,5 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0, T1> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(); foreach (var c in calls.ToArray()) c(arg0, arg1); }
-    }
-}
-
-namespace UnityEditor.Events
-{
-    /// <summary>The editor's way to set a listener in the inspector (a method of an Object, no argument), which the scene or prefab keeps.</summary>
-    public static class UnityEventTools
-    {
-        public static void AddVoidPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Events.UnityAction call) => unityEvent.AddVoidPersistentListener(call);
     }
 }
