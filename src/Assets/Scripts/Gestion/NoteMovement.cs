@@ -175,7 +175,7 @@ public class NoteMovement : MonoBehaviour
 
             clickDuration += Time.deltaTime;
 
-            gameManager.cursorManager.SetCursor(4);
+            gameManager.cursorManager.SetCursor((int)CursorType.Grab);
 
 
             if (Input.mousePosition.x > Screen.width - 100 || Input.mousePosition.x < 100 || Input.mousePosition.y > Screen.height - 100 || Input.mousePosition.y < 100)

@@ -179,35 +179,35 @@ public class CameraController : MonoBehaviour
 
         if (deltaX < 0 && deltaY < 0)
         {
-            gameManager.cursorManager.SetCursor(11);
+            gameManager.cursorManager.SetCursor((int)CursorType.ScrollDownLeft);
         }
         else if (deltaX < 0 && deltaY > 0)
         {
-            gameManager.cursorManager.SetCursor(6);
+            gameManager.cursorManager.SetCursor((int)CursorType.ScrollUpLeft);
         }
         else if (deltaX > 0 && deltaY < 0)
         {
-            gameManager.cursorManager.SetCursor(13);
+            gameManager.cursorManager.SetCursor((int)CursorType.ScrollDownRight);
         }
         else if (deltaX > 0 && deltaY > 0)
         {
-            gameManager.cursorManager.SetCursor(8);
+            gameManager.cursorManager.SetCursor((int)CursorType.ScrollUpRight);
         }
         else if (deltaX < 0 && deltaY == 0)
         {
-            gameManager.cursorManager.SetCursor(9);
+            gameManager.cursorManager.SetCursor((int)CursorType.ScrollLeft);
         }
         else if (deltaX > 0 && deltaY == 0)
         {
-            gameManager.cursorManager.SetCursor(10);
+            gameManager.cursorManager.SetCursor((int)CursorType.ScrollRight);
         }
         else if (deltaY < 0 && deltaX == 0)
         {
-            gameManager.cursorManager.SetCursor(12);
+            gameManager.cursorManager.SetCursor((int)CursorType.ScrollDown);
         }
         else if (deltaY > 0 && deltaX == 0)
         {
-            gameManager.cursorManager.SetCursor(7);
+            gameManager.cursorManager.SetCursor((int)CursorType.ScrollUp);
         }
     }
 
