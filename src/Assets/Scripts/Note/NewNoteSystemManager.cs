@@ -365,25 +365,25 @@ public class NewNoteSystemManager : MonoBehaviour
         {
             var noteGestion = localNoteToUpdate.GetComponent<NoteGestion>();
             TMPDistribution(localNoteToUpdate);
-            if (jsonObject.TryGetValue("id", out var value))
+            if (jsonObject.TryGetValue("id", out var id))
             {
-                localNoteProperties.id = value.ToString();
+                localNoteProperties.id = id.ToString();
                 noteGestion.note.id = localNoteProperties.id;
             }
 
-            if (jsonObject.TryGetValue("position", out var value1))
+            if (jsonObject.TryGetValue("position", out var position))
             {
                 localNoteProperties.position = new Vector3(
-                    value1.Value<float>("x"),
-                    value1.Value<float>("y"),
-                    value1.Value<float>("z"));
+                    position.Value<float>("x"),
+                    position.Value<float>("y"),
+                    position.Value<float>("z"));
                 localNoteToUpdate.transform.localPosition = localNoteProperties.position;
                 noteGestion.note.position = localNoteProperties.position;
             }
 
-            if (jsonObject.TryGetValue("color", out var value2))
+            if (jsonObject.TryGetValue("color", out var color))
             {
-                localNoteProperties.color = value2.ToString();
+                localNoteProperties.color = color.ToString();
                 localNoteToUpdate.GetComponent<SpriteRenderer>().color =
                     colorConverter.StringToColor(localNoteProperties.color);
                 localNoteToUpdate.GetComponent<SpriteRenderer>().material.color =
@@ -393,73 +393,73 @@ public class NewNoteSystemManager : MonoBehaviour
                 noteGestion.note.color = localNoteProperties.color;
             }
 
-            if (jsonObject.TryGetValue("text", out var value3))
+            if (jsonObject.TryGetValue("text", out var text))
             {
-                localNoteProperties.text = value3.ToString();
+                localNoteProperties.text = text.ToString();
                 noteText.text = localNoteProperties.text;
                 noteGestion.note.text = localNoteProperties.text;
             }
 
-            if (jsonObject.TryGetValue("textColor", out var value4))
+            if (jsonObject.TryGetValue("textColor", out var textColor))
             {
-                localNoteProperties.textColor = value4.ToString();
+                localNoteProperties.textColor = textColor.ToString();
                 noteText.color = colorConverter.StringToColor(localNoteProperties.textColor);
                 noteGestion.note.textColor = localNoteProperties.textColor;
             }
 
-            if (jsonObject.TryGetValue("creatorNameColor", out var value5))
+            if (jsonObject.TryGetValue("creatorNameColor", out var creatorNameColor))
             {
-                localNoteProperties.creatorNameColor = value5.ToString();
+                localNoteProperties.creatorNameColor = creatorNameColor.ToString();
                 noteName.color = colorConverter.StringToColor(localNoteProperties.creatorNameColor);
                 noteGestion.note.creatorNameColor = localNoteProperties.creatorNameColor;
             }
 
-            if (jsonObject.TryGetValue("isPicked", out var value6))
+            if (jsonObject.TryGetValue("isPicked", out var isPicked))
             {
-                localNoteProperties.isPicked = value6.ToObject<bool>();
+                localNoteProperties.isPicked = isPicked.ToObject<bool>();
                 noteGestion.note.isPicked = localNoteProperties.isPicked;
             }
 
-            if (jsonObject.TryGetValue("isAnonymous", out var value7))
+            if (jsonObject.TryGetValue("isAnonymous", out var isAnonymous))
             {
-                localNoteProperties.isAnonymous = value7.ToObject<bool>();
+                localNoteProperties.isAnonymous = isAnonymous.ToObject<bool>();
                 noteGestion.note.isAnonymous = localNoteProperties.isAnonymous;
             }
 
-            if (jsonObject.TryGetValue("shapeIndex", out var value9))
+            if (jsonObject.TryGetValue("shapeIndex", out var shapeIndex))
             {
-                noteGestion.note.shapeIndex = localNoteProperties.shapeIndex = value9.ToObject<int>();
+                noteGestion.note.shapeIndex = localNoteProperties.shapeIndex = shapeIndex.ToObject<int>();
                 ChangeNoteShape(localNoteToUpdate, localNoteProperties.shapeIndex);
             }
 
-            if (jsonObject.TryGetValue("reactionListWrapper", out var value8))
+            if (jsonObject.TryGetValue("reactionListWrapper", out var reactionListWrapper))
             {
-                localNoteProperties.reactionListWrapper = JsonUtility.FromJson<ReactionWrapper>(value8.ToString());
+                localNoteProperties.reactionListWrapper = JsonUtility.FromJson<ReactionWrapper>(reactionListWrapper.ToString());
             }
         }
         else
         {
             var noteGestion = receivedNoteToUpdate.GetComponent<NoteGestion>();
             TMPDistribution(receivedNoteToUpdate);
-            if (jsonObject.TryGetValue("id", out var value))
+            if (jsonObject.TryGetValue("id", out var id))
             {
-                receivedNoteProperties.id = value.ToString();
+                receivedNoteProperties.id = id.ToString();
                 noteGestion.note.id = receivedNoteProperties.id;
             }
 
-            if (jsonObject.TryGetValue("position", out var value1))
+            if (jsonObject.TryGetValue("position", out var position))
             {
                 receivedNoteProperties.position = new Vector3(
-                    value1.Value<float>("x"),
-                    value1.Value<float>("y"),
-                    value1.Value<float>("z"));
+                    position.Value<float>("x"),
+                    position.Value<float>("y"),
+                    position.Value<float>("z"));
                 receivedNoteToUpdate.transform.localPosition = receivedNoteProperties.position;
                 noteGestion.note.position = receivedNoteProperties.position;
             }
 
-            if (jsonObject.TryGetValue("color", out var value2))
+            if (jsonObject.TryGetValue("color", out var color))
             {
-                receivedNoteProperties.color = value2.ToString();
+                receivedNoteProperties.color = color.ToString();
                 receivedNoteToUpdate.GetComponent<SpriteRenderer>().color =
                     colorConverter.StringToColor(receivedNoteProperties.color);
                 receivedNoteToUpdate.GetComponent<SpriteRenderer>().material.color =
@@ -469,42 +469,42 @@ public class NewNoteSystemManager : MonoBehaviour
                 noteGestion.note.color = receivedNoteProperties.color;
             }
 
-            if (jsonObject.TryGetValue("text", out var value3))
+            if (jsonObject.TryGetValue("text", out var text))
             {
-                receivedNoteProperties.text = value3.ToString();
+                receivedNoteProperties.text = text.ToString();
                 noteText.text = receivedNoteProperties.text;
                 noteGestion.note.text = receivedNoteProperties.text;
             }
 
-            if (jsonObject.TryGetValue("textColor", out var value4))
+            if (jsonObject.TryGetValue("textColor", out var textColor))
             {
-                receivedNoteProperties.textColor = value4.ToString();
+                receivedNoteProperties.textColor = textColor.ToString();
                 noteText.color = colorConverter.StringToColor(receivedNoteProperties.textColor);
                 noteGestion.note.textColor = receivedNoteProperties.textColor;
             }
 
-            if (jsonObject.TryGetValue("creatorNameColor", out var value5))
+            if (jsonObject.TryGetValue("creatorNameColor", out var creatorNameColor))
             {
-                receivedNoteProperties.creatorNameColor = value5.ToString();
+                receivedNoteProperties.creatorNameColor = creatorNameColor.ToString();
                 noteName.color = colorConverter.StringToColor(receivedNoteProperties.creatorNameColor);
                 noteGestion.note.creatorNameColor = receivedNoteProperties.creatorNameColor;
             }
             
-            if (jsonObject.TryGetValue("isPicked", out var value6))
+            if (jsonObject.TryGetValue("isPicked", out var isPicked))
             {
-                receivedNoteProperties.isPicked = value6.ToObject<bool>();
+                receivedNoteProperties.isPicked = isPicked.ToObject<bool>();
                 noteGestion.note.isPicked = receivedNoteProperties.isPicked;
             }
 
-            if (jsonObject.TryGetValue("isAnonymous", out var value7))
+            if (jsonObject.TryGetValue("isAnonymous", out var isAnonymous))
             {
-                receivedNoteProperties.isAnonymous = value7.ToObject<bool>();
+                receivedNoteProperties.isAnonymous = isAnonymous.ToObject<bool>();
                 noteGestion.note.isAnonymous = receivedNoteProperties.isAnonymous;
             }
 
-            if (jsonObject.TryGetValue("shapeIndex", out var value8))
+            if (jsonObject.TryGetValue("shapeIndex", out var shapeIndex))
             {
-                noteGestion.note.shapeIndex = value8.ToObject<int>();
+                noteGestion.note.shapeIndex = shapeIndex.ToObject<int>();
                 ChangeNoteShape(receivedNoteToUpdate, noteGestion.note.shapeIndex);
             }
             noteViewManager.UpdateNoteInList(noteGestion.note);
