@@ -352,9 +352,9 @@ public class NewNoteSystemManager : MonoBehaviour
     {
         var properties = JsonUtility.FromJson<NewNoteProperties>(noteProperties);
 
-        if (notesDictionary.TryGetValue(properties.id, out var noteProperty))
+        if (notesDictionary.TryGetValue(properties.id, out var noteGameObject))
         {
-            receivedNoteToUpdate = noteProperty;
+            receivedNoteToUpdate = noteGameObject;
             TMPDistribution(receivedNoteToUpdate);
         }
     }

@@ -25,9 +25,9 @@ public class NotePanel : MonoBehaviour
         if (WorldAnchor != null && Camera != null)
         {
             float zoomRatio = Mathf.InverseLerp(1, 15, Camera.orthographicSize);
-            float AnchorpositionXInterpolated = Mathf.Lerp(.6f, 1.4f, zoomRatio);
+            float AnchorpositionYInterpolated = Mathf.Lerp(.6f, 1.4f, zoomRatio);
 
-            WorldAnchor.localPosition = new Vector3(WorldAnchor.localPosition.x, AnchorpositionXInterpolated, WorldAnchor.localPosition.z);
+            WorldAnchor.localPosition = new Vector3(WorldAnchor.localPosition.x, AnchorpositionYInterpolated, WorldAnchor.localPosition.z);
 
             Vector3 screenPosition = Camera.WorldToScreenPoint(WorldAnchor.position);
 

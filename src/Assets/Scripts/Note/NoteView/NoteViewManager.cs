@@ -37,9 +37,9 @@ public class NoteViewManager : MonoBehaviour
                 noteGestion.uiNotesObject = actualNoteObject;
 
                 EventTrigger trigger = noteObject.GetComponent<EventTrigger>();
-                var stringDivision = noteSystemManager.gameManager.plateforme;
+                var plateforme = noteSystemManager.gameManager.plateforme;
 
-                if (stringDivision == "Desktop")
+                if (plateforme == "Desktop")
                 {
                     EventTrigger.Entry entry = new EventTrigger.Entry
                     {
