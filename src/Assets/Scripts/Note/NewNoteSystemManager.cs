@@ -616,7 +616,7 @@ public class NewNoteSystemManager : MonoBehaviour
     }
     public NewNoteProperties GetNewNoteProperties(NewNoteProperties propertiesToSet)
     {
-        NewNoteProperties newNoteProperties = new NewNoteProperties()
+        return new NewNoteProperties()
         {
             id = propertiesToSet.id,
             position = propertiesToSet.position,
@@ -632,7 +632,6 @@ public class NewNoteSystemManager : MonoBehaviour
             reactionListWrapper = propertiesToSet.reactionListWrapper,
             parentId = propertiesToSet.parentId
         };
-        return newNoteProperties;
     }
     public void TMPDistribution(GameObject instance)
     {
