@@ -487,7 +487,7 @@ public class BrainstormCommentsManager : MonoBehaviour
                     {
                         if (comment.idComment == newCommentReaction.idComment)
                         {
-                            var test = commentParent
+                            var commentReaction = commentParent
                                 .transform.GetChild(
                                     actualBrainstorm
                                         .GetComponent<BrainstormInfo>()
@@ -498,14 +498,14 @@ public class BrainstormCommentsManager : MonoBehaviour
                                 comment.reactionListWrapper.reactionList.Count
                                 > reactionWrapper.reactionList.Count
                             )
-                                test.NewServerReaction(-1, reactionWrapper);
+                                commentReaction.NewServerReaction(-1, reactionWrapper);
                             else if (
                                 comment.reactionListWrapper.reactionList.Count
                                 < reactionWrapper.reactionList.Count
                             )
-                                test.NewServerReaction(1, reactionWrapper);
+                                commentReaction.NewServerReaction(1, reactionWrapper);
                             else
-                                test.NewServerReaction(0, reactionWrapper);
+                                commentReaction.NewServerReaction(0, reactionWrapper);
                         }
                     }
                 }
