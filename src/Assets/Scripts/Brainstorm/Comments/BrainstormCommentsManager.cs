@@ -517,13 +517,13 @@ public class BrainstormCommentsManager : MonoBehaviour
     {
         var jsonSplit = JObject.Parse(properties);
         var commentToDelete = jsonSplit["comments"]?.ToString();
-        var jsonSplit2 = JArray.Parse(commentToDelete);
+        var comments = JArray.Parse(commentToDelete);
         int i = 0;
 
-        foreach (var comment in jsonSplit2)
+        foreach (var comment in comments)
         {
-            var comment1 = (JObject)comment;
-            var id = (int)comment1["idComment"];
+            var commentJson = (JObject)comment;
+            var id = (int)commentJson["idComment"];
             for (int j = 0; j < brainstormGrid.transform.childCount; j++)
             {
                 var brainstorm = brainstormGrid.transform.GetChild(j).gameObject;
