@@ -562,8 +562,8 @@ public class BrainstormCommentsManager : MonoBehaviour
 
     private void SendComment(string action)
     {
-        var contributionArray = JsonUtility.ToJson(actualCommentProperties);
-        var commentInfo = new DataEmit { action = action, properties = contributionArray };
+        var commentJson = JsonUtility.ToJson(actualCommentProperties);
+        var commentInfo = new DataEmit { action = action, properties = commentJson };
         ws.SendData(JsonUtility.ToJson(commentInfo));
     }
 
