@@ -297,18 +297,18 @@ public class LobbyManager : MonoBehaviour
         properties.libInvState = roomInfo["libInvState"]?.ToString();
 
         BrainstormProperties roomProperties= properties;
-        GameObject newQueryAccount = Instantiate(brainstormPrefab);
-        newQueryAccount.transform.SetParent(brainstormGrid.transform);
-        newQueryAccount.transform.localScale = new Vector3(1, 1, 1);
+        GameObject brainstormObject = Instantiate(brainstormPrefab);
+        brainstormObject.transform.SetParent(brainstormGrid.transform);
+        brainstormObject.transform.localScale = new Vector3(1, 1, 1);
 
         if(wsClient.plateforme == "Mobile")
         {
             lobbyBrainstormCode = roomProperties.code;
         }
 
-        BrainstormInfo brainstorm = newQueryAccount.GetComponent<BrainstormInfo>();
+        BrainstormInfo brainstorm = brainstormObject.GetComponent<BrainstormInfo>();
         brainstorm.SetBrainstormInfo(roomProperties, (BrainstormStatus)(roomProperties.idBrainstormStatus - 1));
-        searchBrainstorm.AddBrainstormToList(newQueryAccount, roomProperties.name, roomProperties.idBrainstorm);
+        searchBrainstorm.AddBrainstormToList(brainstormObject, roomProperties.name, roomProperties.idBrainstorm);
     }
 
 
