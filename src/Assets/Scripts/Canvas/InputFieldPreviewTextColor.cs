@@ -22,7 +22,7 @@ public class InputFieldPreviewTextColor : MonoBehaviour
         }
     }
 
-    void OpenKeyboard(string TmpInputField) => client.gameManager.keyboardManager.OpenKeyboard(inputField);
+    void OpenKeyboard(string input) => client.gameManager.keyboardManager.OpenKeyboard(inputField);
 
     public void UpdatePreviewTextColor(int value)
     {
