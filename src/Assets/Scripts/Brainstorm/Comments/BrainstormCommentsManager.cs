@@ -487,7 +487,7 @@ public class BrainstormCommentsManager : MonoBehaviour
                     {
                         if (comment.idComment == newCommentReaction.idComment)
                         {
-                            var test = commentParent
+                            var commentReaction = commentParent
                                 .transform.GetChild(
                                     actualBrainstorm
                                         .GetComponent<BrainstormInfo>()
@@ -498,14 +498,14 @@ public class BrainstormCommentsManager : MonoBehaviour
                                 comment.reactionListWrapper.reactionList.Count
                                 > reactionWrapper.reactionList.Count
                             )
-                                test.NewServerReaction(-1, reactionWrapper);
+                                commentReaction.NewServerReaction(-1, reactionWrapper);
                             else if (
                                 comment.reactionListWrapper.reactionList.Count
                                 < reactionWrapper.reactionList.Count
                             )
-                                test.NewServerReaction(1, reactionWrapper);
+                                commentReaction.NewServerReaction(1, reactionWrapper);
                             else
-                                test.NewServerReaction(0, reactionWrapper);
+                                commentReaction.NewServerReaction(0, reactionWrapper);
                         }
                     }
                 }
@@ -517,13 +517,13 @@ public class BrainstormCommentsManager : MonoBehaviour
     {
         var jsonSplit = JObject.Parse(properties);
         var commentToDelete = jsonSplit["comments"]?.ToString();
-        var jsonSplit2 = JArray.Parse(commentToDelete);
+        var comments = JArray.Parse(commentToDelete);
         int i = 0;
 
-        foreach (var comment in jsonSplit2)
+        foreach (var comment in comments)
         {
-            var comment1 = (JObject)comment;
-            var id = (int)comment1["idComment"];
+            var commentJson = (JObject)comment;
+            var id = (int)commentJson["idComment"];
             for (int j = 0; j < brainstormGrid.transform.childCount; j++)
             {
                 var brainstorm = brainstormGrid.transform.GetChild(j).gameObject;
@@ -562,8 +562,8 @@ public class BrainstormCommentsManager : MonoBehaviour
 
     private void SendComment(string action)
     {
-        var contributionArray = JsonUtility.ToJson(actualCommentProperties);
-        var commentInfo = new DataEmit { action = action, properties = contributionArray };
+        var commentJson = JsonUtility.ToJson(actualCommentProperties);
+        var commentInfo = new DataEmit { action = action, properties = commentJson };
         ws.SendData(JsonUtility.ToJson(commentInfo));
     }
 
